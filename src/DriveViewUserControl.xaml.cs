@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using LiveCharts.Configurations;
+using ZALVEFEN.View_Models;
+
+namespace ZALVEFEN
+{
+	public partial class DriveViewUserControl : UserControl
+	{
+        public DriveViewUserControl()
+		{
+			this.InitializeComponent();
+            // Bindings in the XAML resolve against the static DriveViewViewModel.Instance.
+            this.DataContext = DriveViewViewModel.Instance;
+			
+		}
+	}
+}

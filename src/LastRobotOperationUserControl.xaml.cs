@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using ZALVEFEN.Models.PageBL;
+using ZALVEFEN.View_Models;
+
+namespace ZALVEFEN
+{
+    /// <summary>
+    /// Interaction logic for LastRobotOperationUserControl.xaml
+    /// </summary>
+    public partial class LastRobotOperationUserControl : UserControl
+    {
+        public LastRobotOperationUserControl()
+        {
+            this.InitializeComponent();
+            // The serial box and other children inherit this DataContext through the element tree.
+            this.DataContext = LastRobotOperationViewModel.Instance;
+        }
+    }
+}

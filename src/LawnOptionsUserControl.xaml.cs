@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+using ZALVEFEN.View_Models;
+
+namespace ZALVEFEN
+{
+	public partial class LawnOptionsUserControl : UserControl
+	{
+        public LawnOptionsUserControl()
+        {
+            this.InitializeComponent();
+            // The check boxes and time pickers inherit this DataContext.
+            this.DataContext = LawnOptionsViewModel.Instance;
+        }
+	}
+}

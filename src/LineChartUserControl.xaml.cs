@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ZALVEFEN.View_Models;
+
+namespace ZALVEFEN
+{
+	public partial class LineChartUserControl : UserControl
+	{
+		public LineChartUserControl()
+		{
+			this.InitializeComponent();
+			// Unlike the other controls, each instance builds its own view model here.
+			this.DataContext = new LineChartViewModel();
+		}
+
+		private void LineChart_AccessKeyPressed(object sender, AccessKeyPressedEventArgs e)
+		{
+
+		}
+	}
+}

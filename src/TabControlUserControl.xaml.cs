@@ -1,0 +1,17 @@
+using MahApps.Metro.Controls;
+using System.Windows;
+using System.Windows.Controls;
+using ZalveFen;
+
+namespace ZALVEFEN
+{
+    public partial class TabControlUserControl : UserControl
+    {
+        public TabControlUserControl()
+        {
+            InitializeComponent();
+            // Every instance of this control binds to the one shared view model.
+            DataContext = TabControlViewModel.Instance;
+        }
+    }
+}

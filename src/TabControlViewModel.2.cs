@@ -1,0 +1,170 @@
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using VideoFeedback;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.CommandWpf;
+using Microsoft.Win32;
+using Server;
+using Server.Commands;
+using Server.Events;
+using DispatcherTimer = System.Windows.Threading.DispatcherTimer;
+using FontFamily = System.Windows.Media.FontFamily;
+using System.Windows.Media.Animation;
+using GalaSoft.MvvmLight.Messaging;
+using ZalveFen;
+using Server.Helpers;
+using Server.Simulations.Parameters;
+using Server.Database_Connection;
+using Server.Serial_Connection;
+
+namespace ZALVEFEN
+{
+    public partial class TabControlViewModel : ViewModelBase
+    {
+        #region Singelton
+
+        private static readonly object lockObj = new object();
+        /// <summary>
+        /// Volatile so the double-checked lock cannot publish a partially constructed object.
+        /// </summary>
+        private static volatile TabControlViewModel instance;
+
+        public static TabControlViewModel Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    lock (lockObj)
+                    {
+                        if (instance == null)
+                        {
+                            instance = new TabControlViewModel();
+                        }
+                    }
+                }
+                return instance;
+            }
+        }
+
+        #endregion
+        #region Properties
+        string tmp_data_hist_message;
+        public string Tmp_data_hist_message
+        {
+            get
+            {
+                // This is the same lock that guards singleton creation, and the change
+                // notification is raised while it is held.
+                lock (lockObj)
+                {
+                    return tmp_data_hist_message;
+                }
+            }
+            set
+            {
+                lock (lockObj)
+                {
+                    tmp_data_hist_message = value;
+                    On_property_changed("Tmp_data_hist_message");
+                }
+            }
+        }
+		#endregion
+
+		#region Constructors
+
+		private TabControlViewModel()
+		{
+			Publisher.Instance.Raise_custom_event += Process_event_core;
+        }
+		#endregion
+
+		#region Event Handlers
+
+		/// <summary>
+		/// Event types other than these three are ignored.
+		/// </summary>
+		private void Process_event_core(object sender, BaseEventArgs event_to_process)
+		{
+			if (event_to_process is ThreadEvent)
+			{
+				Handle_thread_event(event_to_process as ThreadEvent);
+			}
+			else if (event_to_process is ConnectedRobotChangeEvent)
+			{
+				Handle_selected_robot_change_event(event_to_process as ConnectedRobotChangeEvent);
+			}
+            else if (event_to_process is RobotRX_DataAvailable)
+			{
+                Handle_data_hist_message(event_to_process as RobotRX_DataAvailable);
+			}
+		}
+
+		private void Handle_thread_event(ThreadEvent thread_event)
+		{
+			switch (thread_event.Event_type)
+			{
+				case GlobalVariables.EventType.ThreadAbort:
+					{
+						// Abort only sets a stop request on the running worker. The reference
+						// itself is cleared when ThreadClosing arrives.
+						Current_thread_worker.Stop_request = true;
+						break;
+					}
+				case GlobalVariables.EventType.ThreadClosing:
+					{
+						Current_thread_worker = null;
+
+						Default_mouse_cursor();
+						break;
+					}
+			}
+		}
+
+		private void Handle_selected_robot_change_event(ConnectedRobotChangeEvent selected_robot_change_event)
+		{
+			// R1000, R1200 and YM801 share one tab layout and differ only in their buttons. F15_E
+			// has its own tab layout.
+			switch (selected_robot_change_event.Robot_type)
+			{
+				case GlobalVariables.RobotType.R1000:
+					{
+						R1000_and_R1200_and_YM801_visibilities();
+						R1000_buttons_visibilities();
+						break;
+					}
+				case GlobalVariables.RobotType.R1200:
+					{
+						R1000_and_R1200_and_YM801_visibilities();
+						R1200_buttons_visibilities();
+						break;
+					}
+				case GlobalVariables.RobotType.YM801:
+					{
+						R1000_and_R1200_and_YM801_visibilities();
+						YM801_buttons_visibilities();
+						break;
+					}
+				case GlobalVariables.RobotType.F15_E:
+					{
+						F15_E_visibilities();
+						F15_E_buttons_visibilities();
+						break;
+					}
+			}
+		}
+
+        private void Handle_data_hist_message(RobotRX_DataAvailable data_available)
+        {
+            // The text is rebuilt from the full history on every message. Each += raises its own
+            // notification, so 3 history lines cause 4 updates. An empty history leaves "".
+            Tmp_data_hist_message = "";
+            foreach (string str in Protocol.Instance.Data_hist_messages)
+                Tmp_data_hist_message += str + "\n";
+        }
+
+        #endregion
+    }
+}
