@@ -1,0 +1,9 @@
+namespace Robot
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}
