@@ -1,6 +1,4 @@
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Wireless_Communication;
-using ZALVEFEN.View;
+using Server;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -76,12 +74,12 @@ namespace ZALVEFEN
             else if (current_app.Contains("BETA"))
             {
                 ViewModelBase.Button_icons_path = @"C:\RenbeLio\Zalvefen\Project\Files\Buttons Icon\Beta\";
-                Manager.User_type = GlobalVariables.UserType.Beta;
+                Manager.User_type = GlobalVariables.UserType.Operator;
             }
             else
             {
                 ViewModelBase.Button_icons_path = @"C:\RenbeLio\Zalvefen\Project\Files\Buttons Icon\";
-                Manager.User_type = GlobalVariables.UserType.Production;
+                Manager.User_type = GlobalVariables.UserType.View;
             }
                 
             Manager.Load_default_app_translations();

@@ -9,11 +9,10 @@
  * static, so every instance reads and writes the same panel state.
  */
 using GalaSoft.MvvmLight.Command;
-using ZALVEFEN.Commands;
 using ZALVEFEN.Models;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -537,7 +536,7 @@ namespace ZALVEFEN {
         /// </summary>
         private const string RS_DOWN_BUTTON_IMAGE_PATH = @"/Icons/Panels/Rs Down button.png";
         private const string RS_UP_BUTTON_IMAGE_PATH = @"/Icons/Panels/Rs Up button.png";
-        private const string RS_GO_BUTTON_IMAGE_PATH = @" /Icons/Panels/Rs Go button.png";
+        private const string RS_GO_BUTTON_IMAGE_PATH = @"/Icons/Panels/Rs Go button.png";
         private const string RS_RETURN_BUTTON_IMAGE_PATH = @"/Icons/Panels/Rs Return button.png";
 
         /// <summary>
@@ -574,19 +573,19 @@ namespace ZALVEFEN {
         /// </summary>
         private void Handle_selected_robot_change_event(ConnectedRobotChangeEvent selected_robot_change_event) {
             switch (selected_robot_change_event.Robot_type) {
-                case RobotType.RS_type_C:
+                case RobotType.RS:
                     Displayed_image_path = RS_PANEL_IMAGE_PATH;
                     Rs_buttons_visibility = Visibility.Visible;
                     Rc_buttons_visibility = Visibility.Collapsed;
                     Rx_buttons_visibility = Visibility.Collapsed;
                     break;
-                case RobotType.Rc_typeC:
+                case RobotType.RC:
                     Displayed_image_path = RC_PANEL_IMAGE_PATH;
                     Rs_buttons_visibility = Visibility.Collapsed;
                     Rc_buttons_visibility = Visibility.Visible;
                     Rx_buttons_visibility = Visibility.Collapsed;
                     break;
-                case RobotType.Rx_typeC:
+                case RobotType.RX:
                     Displayed_image_path = RX_PANEL_IMAGE_PATH;
                     Rs_buttons_visibility = Visibility.Collapsed;
                     Rc_buttons_visibility = Visibility.Collapsed;
@@ -620,7 +619,7 @@ namespace ZALVEFEN {
                 // Resets State to Enable first; each pressed button found below moves it to Work.
                 State = GuiVariables.ComponentState.Enable;
                 switch (Connected_robot_type) {
-                    case RobotType.RS_type_C:
+                    case RobotType.RS:
                         // Skipped while a simulated press is active, so its highlights survive
                         // until Fake_button clears the flag.
                         if (!User_pressed) {
@@ -661,7 +660,7 @@ namespace ZALVEFEN {
                             }
                         }
                         break;
-                    case RobotType.Rc_typeC:
+                    case RobotType.RC:
                         if (!User_pressed) {
                             // RC mask bits are OK 1, left arrow 2, right arrow 4, Stop 8, Settings
                             // 16 and Home 32. For example, a mask of 40 lights Stop and Home.
@@ -715,7 +714,7 @@ namespace ZALVEFEN {
                             }
                         }
                         break;
-                    case RobotType.Rx_typeC:
+                    case RobotType.RX:
                         if (!User_pressed) {
 
                             // RX mask bits are Go 1 and Stop 2, so a mask of 3 lights both.
@@ -740,7 +739,7 @@ namespace ZALVEFEN {
                     case RobotType.Rx_typeC_evo:
                         if (!User_pressed) {
 
-                            // Same checks as Rx_typeC, since both types use the RX layout and
+                            // Same checks as RX, since both types use the RX layout and
                             // buttons.
                             if (Check_button_pressed(RX_robot_buttons_index.button_go.GetHashCode(), response_info[telemetry_api_table_index].api_parameters[telemetry_api_parameter_index["robot_buttons"]].parameter)) {
                                 State = GuiVariables.ComponentState.Work;
@@ -877,7 +876,7 @@ namespace ZALVEFEN {
         }
 
         /// <summary>
-        /// RX telemetry masks, Go 1 and Stop 2, used for both Rx_typeC and Rx_typeC_evo.
+        /// RX telemetry masks, Go 1 and Stop 2, used for both RX and Rx_typeC_evo.
         /// </summary>
         public enum RX_robot_buttons_index {
             button_go = 1,

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using GuiVariables;
+using static ZALVEFEN.GuiVariables;
 using System;
 using System.Windows;
 using System.Collections.Generic;
@@ -354,27 +354,27 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                case RobotType.ROBOT_TYPE_RS:
+                case RobotType.RS:
                     Background_image_path = "/SystemView Background/RS Charging.png";
                     Charging_source_visibility = Visibility.Visible;
                     Charging_volt_balance_visibility = Visibility.Visible;
 
                     break;
 
-                case RobotType.ROBOT_TYPE_RC:
+                case RobotType.RC:
                     Background_image_path = "/SystemView Background/RC Charging.png";
                     Charging_source_visibility = Visibility.Visible;
                     Charging_volt_balance_visibility = Visibility.Visible;
 
                     break;
 
-                case RobotType.ROBOT_TYPE_RX:
+                case RobotType.RX:
                     Background_image_path = "/SystemView Background/RX Charging.png";
                     Charging_source_visibility = Visibility.Collapsed;
                     Charging_volt_balance_visibility = Visibility.Collapsed;
                     break;
 
-                case RobotType.ROBOT_TYPE_RK:
+                case RobotType.RK:
                     Background_image_path = "/SystemView Background/RK Charging.png";
                     Charging_source_visibility = Visibility.Collapsed;
                     Charging_volt_balance_visibility = Visibility.Collapsed;
@@ -384,7 +384,7 @@ namespace ZALVEFEN
                 // RI, invalid and unknown types leave the previous image and visibilities in
                 // place.
                 case RobotType.ROBOT_TYPE_RI:
-                case RobotType.ROBOT_TYPE_INVALID:
+                case RobotType.None:
                 default:
                     break;
             }
@@ -403,7 +403,7 @@ namespace ZALVEFEN
                 // the handler.
                 ObservableCollection<ResponseInfoType> response_info = new ObservableCollection<ResponseInfoType>(telemetry_response_event.Response_info);
 
-                int telemetry_index = Manager.Get_api_message_id("Telemetry", DeviceType.DEVICE_TYPE_NOT_SET);
+                int telemetry_index = Manager.Get_api_message_id("Telemetry", DeviceType.None);
                 Dictionary<string, int> local_dictionary = telemetry_response_event.Telemetry_data_dictionary;
 
                 // Read once here for the stage text. The range checks below read the same
@@ -447,7 +447,7 @@ namespace ZALVEFEN
                 // other types leave source, balance and current unchanged.
                 switch (Connected_robot_type)
                 {
-                    case RobotType.ROBOT_TYPE_RS:
+                    case RobotType.RS:
                         Charging_charge_source = Convert_robot_charge_source_to_string(response_info[telemetry_index].api_parameters[local_dictionary["charge_source"]].parameter);
                         // Any nonzero value counts as balancing, so 2 gives true and only 0 gives
                         // false.
@@ -457,14 +457,14 @@ namespace ZALVEFEN
 
                         break;
 
-                    case RobotType.ROBOT_TYPE_RC:
+                    case RobotType.RC:
                         Charging_charge_source = Convert_robot_charge_source_to_string(response_info[telemetry_index].api_parameters[local_dictionary["charge_source"]].parameter);
                         Charging_cell_volt_balance = (response_info[telemetry_index].api_parameters[local_dictionary["charge_battery_cell_voltage_balance"]].parameter == 0) ? false : true;
 
                         Charging_charge_current = Convert_robot_current_to_string(response_info[telemetry_index].api_parameters[local_dictionary["charge_current"]].parameter);
                         break;
 
-                    case RobotType.ROBOT_TYPE_RX:
+                    case RobotType.RX:
                         // On RX and RK the current is shown only while the PWM value is nonzero.
                         // With PWM 0 the text is "Not Set".
                         if (response_info[telemetry_index].api_parameters[local_dictionary["charge_pwm"]].parameter != 0)
@@ -473,7 +473,7 @@ namespace ZALVEFEN
                             Charging_charge_current = "Not Set";
                         break;
 
-                    case RobotType.ROBOT_TYPE_RK:
+                    case RobotType.RK:
                         if (response_info[telemetry_index].api_parameters[local_dictionary["charge_pwm"]].parameter != 0)
                             Charging_charge_current = Convert_robot_current_to_string(response_info[telemetry_index].api_parameters[local_dictionary["charge_current"]].parameter);
                         else Charging_charge_current = "Not Set";

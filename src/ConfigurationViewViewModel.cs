@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Server;
-using GuiVariables;
+using static ZALVEFEN.GuiVariables;
 using Server.Events;
 using static Server.GlobalVariables;
 using static Server.GlobalFunctions;
@@ -467,25 +467,25 @@ namespace ZALVEFEN
         {
             switch (connected_robot_change_event.Robot_type)
             {
-                case RobotType.ROBOT_TYPE_RS:
+                case RobotType.RS:
                     Copro_data_visibility = Visibility.Collapsed;
                     Robot_date_time_visibility = Visibility.Collapsed;
                     Background_image_path = "/SystemView Background/RS Configuration.png";
                     break;
 
-                case RobotType.ROBOT_TYPE_RC:
+                case RobotType.RC:
                     Copro_data_visibility = Visibility.Collapsed;
                     Robot_date_time_visibility = Visibility.Collapsed;
                     Background_image_path = "/SystemView Background/RC Configuration.png";
                     break;
 
-                case RobotType.ROBOT_TYPE_RX:
+                case RobotType.RX:
                     Copro_data_visibility = Visibility.Visible;
                     Robot_date_time_visibility = Visibility.Visible;
                     Background_image_path = "/SystemView Background/RX Configuration.png";
                     break;
 
-                case RobotType.ROBOT_TYPE_RK:
+                case RobotType.RK:
                     Copro_data_visibility = Visibility.Visible;
                     Robot_date_time_visibility = Visibility.Visible;
                     Background_image_path = "/SystemView Background/RK Configuration.png";
@@ -536,7 +536,7 @@ namespace ZALVEFEN
             {
                 ObservableCollection<ResponseInfoType> response_info = new ObservableCollection<ResponseInfoType>(telemetry_response_event.Response_info);
 
-                int telemetry_index = Get_api_message_id("Telemetry", DeviceType.DEVICE_TYPE_NOT_SET);
+                int telemetry_index = Get_api_message_id("Telemetry", DeviceType.None);
                 // Software_test_version must be set before Software_id, because Software_id is
                 // built from it. Version 12 with test id 3 gives "12.3", while test id 0xFF gives
                 // an empty test version and "12.".
@@ -565,12 +565,12 @@ namespace ZALVEFEN
                 // Coprocessor ids set before the failure keep their new values.
                 switch (Connected_robot_type)
                 {
-                    case RobotType.ROBOT_TYPE_RS:
-                    case RobotType.ROBOT_TYPE_RC:
+                    case RobotType.RS:
+                    case RobotType.RC:
                         break;
 
-                    case RobotType.ROBOT_TYPE_RX:
-                    case RobotType.ROBOT_TYPE_RK:
+                    case RobotType.RX:
+                    case RobotType.RK:
                         try
                         {
                             Copro_Software_id = response_info[telemetry_index].api_parameters[local_dictionary["coprocessor_software_version"]].parameter.ToString();
@@ -641,7 +641,7 @@ namespace ZALVEFEN
             // is collapsed unless an earlier event showed them.
             switch (robot_configuration_event.Robot_type)
             {
-                case RobotType.ROBOT_TYPE_RS:
+                case RobotType.RS:
                     if (robot_configuration_event.Robot_configuration >= 3)
                     {
                         Wire_signal_type_visibility = Visibility.Visible;
@@ -652,7 +652,7 @@ namespace ZALVEFEN
                     }
                     break;
 
-                case RobotType.ROBOT_TYPE_RC:
+                case RobotType.RC:
                     if (robot_configuration_event.Robot_configuration >= 4)
                     {
                         Wire_signal_type_visibility = Visibility.Visible;
@@ -660,8 +660,8 @@ namespace ZALVEFEN
                     }
                     break;
 
-                case RobotType.ROBOT_TYPE_RX:
-                case RobotType.ROBOT_TYPE_RK:
+                case RobotType.RX:
+                case RobotType.RK:
                     Wire_signal_type_visibility = Visibility.Visible;
                     Wire_signal_type = Convert_robot_wire_signal_type_to_string(Get_robot_eeprom_parameter_value_by_index((short)Get_index_of_enum_value("EepromParameterId", "API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID"), false));
                     break;

@@ -241,7 +241,7 @@ namespace ZALVEFEN
             // Event_aggregator 
             Server.Publisher.Instance.Raise_custom_event += new System.EventHandler<Server.Events.BaseEventArgs>(Process_event_core);
             // Disable until the first telemetry message sets Enable or Work. The image set below
-            // is the one also chosen for RobotType.Sherpa, and it stays until a robot change event
+            // is the one also chosen for RobotType.RS, and it stays until a robot change event
             // arrives.
             State = GuiVariables.ComponentState.Disable;
 
@@ -288,7 +288,7 @@ namespace ZALVEFEN
                 // The telemetry message id is used directly as the index into the response list,
                 // so the list must hold that message at the position equal to its id. An id past
                 // the end throws ArgumentOutOfRangeException, which the catch below handles.
-                int message_id = Server.Manager.Get_api_message_id("Telemetry", Server.GlobalVariables.DeviceType.Core);
+                int message_id = Server.Manager.Get_api_message_id("Telemetry", Server.GlobalVariables.DeviceType.Robot);
                 // Maps each telemetry field name to its position in api_parameters. A name missing
                 // from the dictionary throws KeyNotFoundException: properties assigned before it
                 // keep their new values and the rest keep their previous ones.
@@ -322,18 +322,18 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                case Server.GlobalVariables.RobotType.Sherpa:
+                case Server.GlobalVariables.RobotType.RS:
                     Background_image_path = "/SystemView Background/" + "RS Tilt.png";
                     break;
 
-                case Server.GlobalVariables.RobotType.SherpaC:
+                case Server.GlobalVariables.RobotType.RC:
                     Background_image_path = "/SystemView Background/" + "RC Tilt.png";
                     break;
 
-                case Server.GlobalVariables.RobotType.Samson:
+                case Server.GlobalVariables.RobotType.RX:
                     Background_image_path = "/SystemView Background/" + "RX Tilt.png";
                     break;
-                case Server.GlobalVariables.RobotType.SherpaK:
+                case Server.GlobalVariables.RobotType.RK:
                     Background_image_path = "/SystemView Background/" + "RK Tilt.png";
                     break;
             }
@@ -789,7 +789,7 @@ namespace ZALVEFEN
 
             // GUI
             Background_image_path = "/SystemView Background/" + "RS Battery.png";
-            // Disable until the first telemetry message sets Enable or Error. The Sherpa image set
+            // Disable until the first telemetry message sets Enable or Error. The RS image set
             // above stays until a robot change event arrives.
             State = GuiVariables.ComponentState.Disable;
             
@@ -828,9 +828,9 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                // Samson and SherpaK collapse the current, capacity and cell fields. This matches
+                // RX and RK collapse the current, capacity and cell fields. This matches
                 // the telemetry handler, which fills only voltage and state for these two types.
-                case Server.GlobalVariables.RobotType.Samson:
+                case Server.GlobalVariables.RobotType.RX:
                     Background_image_path = "/SystemView Background/" + "RX Battery.png";
                     Battery_current_visibility = System.Windows.Visibility.Collapsed;
                     Max_battery_capacity_visibility = System.Windows.Visibility.Collapsed;
@@ -840,20 +840,20 @@ namespace ZALVEFEN
                     Battery_cells_absolute_voltage_visibility = System.Windows.Visibility.Collapsed;
                     break;
 
-                case Server.GlobalVariables.RobotType.Sherpa:
+                case Server.GlobalVariables.RobotType.RS:
                     Background_image_path = "/SystemView Background/" + "RS Battery.png";
                     Battery_current_visibility = System.Windows.Visibility.Visible;
                     Max_battery_capacity_visibility = System.Windows.Visibility.Visible;
                     Actual_battery_capacity_visibility = System.Windows.Visibility.Visible;
                     Battery_capacity_returend_visibility = System.Windows.Visibility.Visible;
                     Battery_cells_visibility = System.Windows.Visibility.Visible;
-                    // Sherpa offers absolute cell voltages only from configuration 3 upward;
-                    // SherpaC below needs 4. For example, configuration 3 shows the option on a
-                    // Sherpa but collapses it on a SherpaC.
+                    // RS offers absolute cell voltages only from configuration 3 upward;
+                    // RC below needs 4. For example, configuration 3 shows the option on a
+                    // RS but collapses it on an RC.
                     Battery_cells_absolute_voltage_visibility = Server.Manager.Get_robot_configuration() >= 3 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     break;
 
-                case Server.GlobalVariables.RobotType.SherpaC:
+                case Server.GlobalVariables.RobotType.RC:
                     Background_image_path = "/SystemView Background/" + "RC Battery.png";
                     Battery_current_visibility = System.Windows.Visibility.Visible;
                     Max_battery_capacity_visibility = System.Windows.Visibility.Visible;
@@ -863,7 +863,7 @@ namespace ZALVEFEN
                     Battery_cells_absolute_voltage_visibility = Server.Manager.Get_robot_configuration() >= 4 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     break;
 
-                case Server.GlobalVariables.RobotType.SherpaK:
+                case Server.GlobalVariables.RobotType.RK:
                     Background_image_path = "/SystemView Background/" + "RK Battery.png";
                     Battery_current_visibility = System.Windows.Visibility.Collapsed;
                     Max_battery_capacity_visibility = System.Windows.Visibility.Collapsed;
@@ -885,7 +885,7 @@ namespace ZALVEFEN
                 System.Collections.ObjectModel.ObservableCollection<Server.GlobalVariables.ResponseInfoType> Temp_info = new System.Collections.ObjectModel.ObservableCollection<Server.GlobalVariables.ResponseInfoType>(telemetry_response_event.Response_info);
                 // As in the tilt panel, the message id doubles as the index into the response
                 // list.
-                int message_id = Server.Manager.Get_api_message_id("Telemetry", Server.GlobalVariables.DeviceType.Core);
+                int message_id = Server.Manager.Get_api_message_id("Telemetry", Server.GlobalVariables.DeviceType.Robot);
                 System.Collections.Generic.Dictionary<string, int> Temp_telemetry_dictionary = telemetry_response_event.Telemetry_data_dictionary;
 
 
@@ -901,13 +901,13 @@ namespace ZALVEFEN
 
                 switch (robot_to_work)
                 {
-                    // Samson and SherpaK refresh only voltage and state. Their capacity, current
+                    // RX and RK refresh only voltage and state. Their capacity, current
                     // and cell texts keep whatever they last held.
-                    case Server.GlobalVariables.RobotType.Samson:
+                    case Server.GlobalVariables.RobotType.RX:
                         break;
 
-                    case Server.GlobalVariables.RobotType.Sherpa:
-                    case Server.GlobalVariables.RobotType.SherpaC:
+                    case Server.GlobalVariables.RobotType.RS:
+                    case Server.GlobalVariables.RobotType.RC:
                         // The second converter argument is 10 here and for the returned charge,
                         // but 1000 for actual capacity. Keep each one paired with its key when
                         // editing.
@@ -943,7 +943,7 @@ namespace ZALVEFEN
 
                         break;
 
-                    case Server.GlobalVariables.RobotType.SherpaK:
+                    case Server.GlobalVariables.RobotType.RK:
                         break;
 
                     default:

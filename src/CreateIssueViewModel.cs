@@ -1,9 +1,9 @@
 using GalaSoft.MvvmLight.CommandWpf;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
-using ZALVEFEN.Server.Other_API;
+using Server;
+using Server.Events;
+using Server.Other_API;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -473,10 +473,10 @@ namespace ZALVEFEN
         {
             if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "",
                                           "Are You Sure? These Logs will Help Us to Improve the Product.",
-                                          null, null, GlobalVariables.DialogsUserButton.OK,
+                                          null, null, GlobalVariables.DialogsUserButton.Ok,
                                           GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                           null, false, null, null, "", GlobalVariables.DialogsUserButton.None, Visibility.Collapsed)
-                                          == GlobalVariables.DialogsUserButton.OK)
+                                          == GlobalVariables.DialogsUserButton.Ok)
                 Send_logs = true;
         }
 

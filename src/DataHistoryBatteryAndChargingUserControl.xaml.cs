@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using LiveCharts.Wpf;
-using ZALVEFEN.Models.PageBL;
-using ZALVEFEN.View_Models;
 using Color = System.Windows.Media.Color;
 
 namespace ZALVEFEN

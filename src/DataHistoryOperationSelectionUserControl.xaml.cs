@@ -1,4 +1,3 @@
-using ZALVEFEN.Utilities;
 using Server;
 using System.Windows.Controls;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using LiveCharts.Configurations;
-using ZALVEFEN.View_Models;
 
 namespace ZALVEFEN
 {

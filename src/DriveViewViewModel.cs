@@ -535,22 +535,22 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                case GlobalVariables.RobotType.Rs:
+                case GlobalVariables.RobotType.RS:
                     Grid_default_background_image_alignment_x = AlignmentX.Right;
                     Background_image_path = "/SystemView Background/RS Drive.png";
                     break;
 
-                case GlobalVariables.RobotType.Rc:
+                case GlobalVariables.RobotType.RC:
                     Grid_default_background_image_alignment_x = AlignmentX.Right;
                     Background_image_path = "/SystemView Background/RC Drive.png";
                     break;
 
-                case GlobalVariables.RobotType.Rx:
+                case GlobalVariables.RobotType.RX:
                     Grid_default_background_image_alignment_x = AlignmentX.Right;
                     Background_image_path = "/SystemView Background/RX Drive.png";
                     break;
 
-                case GlobalVariables.RobotType.Rk:
+                case GlobalVariables.RobotType.RK:
                     Grid_default_background_image_alignment_x = AlignmentX.Right;
                     Background_image_path = "/SystemView Background/RK Drive.png";
                     break;
@@ -564,7 +564,7 @@ namespace ZALVEFEN
                 ObservableCollection<GlobalVariables.ResponseInfoType> response_info = new ObservableCollection<GlobalVariables.ResponseInfoType>(telemetry_response_event.Response_info);
                 // The message id is used directly as a position in response_info, so the list must
                 // be ordered so that the entry at index id is the telemetry response.
-                int telemetry_response_info_id = Manager.Get_api_message_id("Telemetry", GlobalVariables.DeviceType.Local);
+                int telemetry_response_info_id = Manager.Get_api_message_id("Telemetry", GlobalVariables.DeviceType.Robot);
                 Dictionary<string, int> telemetry_data_dictionary = telemetry_response_event.Telemetry_data_dictionary;
 
                 if (Is_parameters_view)

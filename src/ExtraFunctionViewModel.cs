@@ -19,7 +19,7 @@ using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 
 namespace ZALVEFEN
 {
@@ -180,7 +180,7 @@ namespace ZALVEFEN
 
             /// <summary>
             /// Backed by robot_function_visibility. It is visible only while a robot of a type
-            /// other than Invalid is connected.
+            /// other than None is connected.
             /// </summary>
             public Visibility Robot_connection_visibility
             {
@@ -611,10 +611,10 @@ namespace ZALVEFEN
 
             private void Handle_selected_robot_change_event(ConnectedRobotChangeEvent selected_robot_change_event)
             {
-                // Any type other than Invalid counts as a connection. All four name dictionaries
+                // Any type other than None counts as a connection. All four name dictionaries
                 // are reloaded from Manager for this robot, replacing any from an earlier robot,
                 // and the error parser defaults to this robot's type.
-                if (selected_robot_change_event.Robot_type != RobotType.Invalid)
+                if (selected_robot_change_event.Robot_type != RobotType.None)
                 {
                     Robot_connection_visibility = Visibility.Visible;
                     Eeprom_param_names = Manager.Get_robot_eeprom_param_names();
@@ -624,12 +624,12 @@ namespace ZALVEFEN
                     Bit_parse_robot_type = selected_robot_change_event.Robot_type;
 
                     // Final test functions are shown to debug users on newer firmware or on specific robot types
-                    if (Manager.Get_robot_info() != null && User_type == UserType.Debug)
+                    if (Manager.Get_robot_info() != null && User_type == UserType.Dev)
                     {
                         // For example, a debug user on release id 60001 sees the final test
                         // section, and so does one on a Maguro or Cetus of any release. The
                         // visibility is only raised here; it drops back to Collapsed only when an
-                        // Invalid robot event arrives.
+                        // None robot event arrives.
                         if (Manager.Get_robot_info().Software_release_id > 60000 || selected_robot_change_event.Robot_type == RobotType.Maguro || selected_robot_change_event.Robot_type == RobotType.Cetus)
                             Final_test_functions_visibility = Visibility.Visible;
                     }
@@ -641,7 +641,7 @@ namespace ZALVEFEN
                     Robot_connection_visibility = Visibility.Collapsed;
                 }
 
-                // Runs for every event, including Invalid, so the right sensor fields are shown
+                // Runs for every event, including None, so the right sensor fields are shown
                 // for Guardian and hidden for every other type.
                 switch (selected_robot_change_event.Robot_type)
                 {
@@ -677,7 +677,7 @@ namespace ZALVEFEN
             private async void Handle_load_settings_result_event(LoadSettingsResultEvent load_settings_result_event)
             {
                 // Update process dialog process state
-                Update_process_dialog(ProcesState.Complete);
+                Update_process_dialog(ProcesState.Finished);
 
                 // Close message dialog process
                 Close_message_dialog("Handle_load_settings_result_event", 1054);
@@ -716,7 +716,7 @@ namespace ZALVEFEN
                     Save_settings_process_enable = false;
 
                     // Update process dialog process state
-                    Update_process_dialog(ProcesState.Complete);
+                    Update_process_dialog(ProcesState.Finished);
 
                     // Close message dialog process
                     await Close_message_dialog("Handle_eeprom_parameters_response_event", 1073);
@@ -1563,10 +1563,10 @@ namespace ZALVEFEN
 
                 // Open process dialog
                 DialogsUserButton response = await Open_message_dialog(GuiVariables.DialogType.Process, "Save Robot Settings", "Please wait:", null, null, DialogsUserButton.Ok, DialogsUserButton.Cancel, 
-                    15, 15, () => Manager.Robot_enable_get_settings(), true, null, null, "", DialogsUserButton.None, Visibility.Collapsed, 15000);
+                    15, 15, () => Manager.Robot_enable_get_settings(), true, null, null, "", DialogsUserButton.None, Visibility.Collapsed, 15);
 
                 // Update process dialog process state
-                Update_process_dialog(ProcesState.Complete);
+                Update_process_dialog(ProcesState.Finished);
 
                 // Close message dialog process
                 await Close_message_dialog("Save_robot_setting", 1646);
@@ -1583,10 +1583,10 @@ namespace ZALVEFEN
                     return;
                 }
 
-                // Parameter_1 is reported as a settings timeout, and the flag is cleared for the
+                // Exit is reported as a settings timeout, and the flag is cleared for the
                 // same reason as on cancel. Any other response leaves the flag alone; the response
                 // handler has already cleared it after a save.
-                if (response == DialogsUserButton.Parameter_1)
+                if (response == DialogsUserButton.Exit)
                 {
                     Save_settings_process_enable = false;
                     await Open_message_dialog(GuiVariables.DialogType.Ok, "Save Robot Settings", "Get robot settings timeout reached.");
@@ -1627,7 +1627,7 @@ namespace ZALVEFEN
                 CustomDialogViewModel.Instance.Custom_content_selected_item = string.Empty;
 
                 // Open selection of settings to be loaded
-                DialogsUserButton ret = await Open_message_dialog(GuiVariables.DialogType.Selection, "Load Robot Settings", "Select Settings File", null, null, DialogsUserButton.Selection, 
+                DialogsUserButton ret = await Open_message_dialog(GuiVariables.DialogType.Selection, "Load Robot Settings", "Select Settings File", null, null, DialogsUserButton.Ok, 
                     DialogsUserButton.Cancel, 15, 15, null, false, null, settings_names);
 
                 // Check if user has pressed cancel

@@ -4,8 +4,8 @@
  * created instance is shared through Instance, and the constructor binds Fake_button_command to
  * Fake_button.
  */
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 using GalaSoft.MvvmLight.Command;
 
 namespace ZALVEFEN
@@ -50,29 +50,29 @@ namespace ZALVEFEN
 
         private void Fake_button(string button)
         {
-            GlobalVariables.FakeButtons button_to_emulate;
+            GlobalVariables.ConnectedRobotButtons button_to_emulate;
             // Matching is case-sensitive, so "go", null or any unknown parameter reaches default
             // and returns without sending anything.
             switch (button)
             {
                 case "GO":
                     {
-                        button_to_emulate = GlobalVariables.FakeButtons.Go;
+                        button_to_emulate = GlobalVariables.ConnectedRobotButtons.Robot_go_button;
                     }
                     break;
                 case "CANCEL":
                     {
-                        button_to_emulate = GlobalVariables.FakeButtons.Cancel;
+                        button_to_emulate = GlobalVariables.ConnectedRobotButtons.Robot_cancel_button;
                     }
                     break;
                 case "UP":
                     {
-                        button_to_emulate = GlobalVariables.FakeButtons.Up;
+                        button_to_emulate = GlobalVariables.ConnectedRobotButtons.Robot_up_button;
                     }
                     break;
                 case "DOWN":
                     {
-                        button_to_emulate = GlobalVariables.FakeButtons.Down;
+                        button_to_emulate = GlobalVariables.ConnectedRobotButtons.Robot_down_button;
                     }
                     break;
                 default:
@@ -82,7 +82,7 @@ namespace ZALVEFEN
             }
             // The enum value is narrowed to its underlying byte before sending; for other user
             // types the press is dropped with no message.
-            if (ViewModelBase.User_type == GlobalVariables.UserType.Admin)
+            if (ViewModelBase.User_type == GlobalVariables.UserType.Super_user)
                 Manager.Robot_fake_button_press((byte)button_to_emulate);
         }
     }

@@ -1,9 +1,7 @@
 using System.Windows.Controls;
 using Server;
 using System.Windows;
-using Server.Helpers;
 using System.Windows.Threading;
-using ZALVEFEN.Helpers;
 
 namespace ZALVEFEN
 {

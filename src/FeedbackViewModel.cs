@@ -7,8 +7,8 @@
  * form, a first failure triggers one resend, and a second failure shows an error dialog.
  */
 using GalaSoft.MvvmLight.CommandWpf;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -186,7 +186,7 @@ namespace ZALVEFEN
                 // The process dialog is ended and closed, then a 500 ms pause comes before the
                 // result dialog; the form is cleared only after the awaited Open_message_dialog
                 // completes.
-                Update_process_dialog(GlobalVariables.ProcesState.Set_end);
+                Update_process_dialog(GlobalVariables.ProcesState.Finished);
                 Close_message_dialog("Send_feedback_response_event");
                 await Task.Delay(500);
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Send Feedback", send_feedback_response_event.Message);
@@ -203,7 +203,7 @@ namespace ZALVEFEN
             }
             else
             {
-                Update_process_dialog(GlobalVariables.ProcesState.Set_end);
+                Update_process_dialog(GlobalVariables.ProcesState.Finished);
                 Close_message_dialog("Send_feedback_response_event");
                 await Task.Delay(500);
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Send Feedback", "The Action has Failed." + Environment.NewLine + send_feedback_response_event.Message);

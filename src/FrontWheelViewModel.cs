@@ -7,8 +7,8 @@
  * settings are static, so all instances of this class share them.
  */
 using GalaSoft.MvvmLight.Command;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 using System;
 
 namespace ZALVEFEN
@@ -285,7 +285,7 @@ namespace ZALVEFEN
 
             Border_double_click_command = new RelayCommand<object>(Border_resize);
 
-            // This is the same image Handle_selected_robot_change_event picks for ER, so it shows
+            // This is the same image Handle_selected_robot_change_event picks for RS, so it shows
             // before any robot change event.
             Background_image_path = "/SystemView Background/RS Front Wheel.png";
             Grid_default_background_image_alignment_x = System.Windows.Media.AlignmentX.Left;
@@ -336,8 +336,8 @@ namespace ZALVEFEN
                 // leaves every value unchanged.
                 switch (Connected_robot_type)
                 {
-                    case GlobalVariables.RobotType.ER:
-                    case GlobalVariables.RobotType.RD:
+                    case GlobalVariables.RobotType.RS:
+                    case GlobalVariables.RobotType.RC:
                         // A nonzero dropoff state gives Work and zero gives Enable; for example,
                         // parameter 3 shows Work.
                         if (response[api_telemetry_id].api_parameters[telemetry_data_dictionary["front_wheel_dropoff_state"]].parameter != 0)
@@ -373,11 +373,11 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                case GlobalVariables.RobotType.ER:
+                case GlobalVariables.RobotType.RS:
                     Background_image_path = "/SystemView Background/RS Front Wheel.png";
                     Front_wheel_reading_visibility = System.Windows.Visibility.Visible;
                     break;
-                case GlobalVariables.RobotType.RD:
+                case GlobalVariables.RobotType.RC:
                     Background_image_path = "/SystemView Background/RC Front Wheel.png";
                     Front_wheel_reading_visibility = System.Windows.Visibility.Visible;
                     break;

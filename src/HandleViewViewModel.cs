@@ -8,8 +8,8 @@
  * class.
  */
 using GalaSoft.MvvmLight.Command;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 using System;
 
 namespace ZALVEFEN
@@ -304,9 +304,9 @@ namespace ZALVEFEN
                 System.Collections.ObjectModel.ObservableCollection<GlobalVariables.ResponseInfoType> response = new System.Collections.ObjectModel.ObservableCollection<GlobalVariables.ResponseInfoType>(telemetry_response_event.Response_info);
                 int api_telemetry_id = Manager.Get_api_message_id("Telemetry");
                 System.Collections.Generic.Dictionary<string, int> telemetry_data_dictionary = telemetry_response_event.Telemetry_data_dictionary;
-                // Only ER telemetry updates this view; for other types State stays Disable until
-                // ER telemetry arrives.
-                if (Connected_robot_type == GlobalVariables.RobotType.ER)
+                // Only RS telemetry updates this view; for other types State stays Disable until
+                // RS telemetry arrives.
+                if (Connected_robot_type == GlobalVariables.RobotType.RS)
                 {
                     // Exactly one raw handle_state value drives both this text and the State
                     // choice below.

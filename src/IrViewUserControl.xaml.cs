@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 using Server;
 
 namespace ZALVEFEN

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 using static ZALVEFEN.GuiVariables;
 using System.Windows.Media;
 
@@ -284,7 +284,7 @@ namespace ZALVEFEN
                 ObservableCollection<ResponseInfoType> response_info = 
                     new ObservableCollection<ResponseInfoType>(telemetry_response_event.Response_info);
                 // The message id is used directly as an index into Response_info.
-                int telemetry_response_id = Manager.Get_api_message_id("Telemetry", DeviceType.System);
+                int telemetry_response_id = Manager.Get_api_message_id("Telemetry", DeviceType.Robot);
                 // Must contain "ds_ir_detect_front" and "ds_ir_detect_rear"; each maps to a
                 // position in api_parameters.
                 Dictionary<string, int> telemetry_data_dictionary = telemetry_response_event.Telemetry_data_dictionary;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ZALVEFEN.Models.PageBL;
-using ZALVEFEN.View_Models;
 
 namespace ZALVEFEN
 {

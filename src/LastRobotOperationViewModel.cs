@@ -8,8 +8,8 @@ using System.Data;
 using System.Globalization;
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 
 namespace ZALVEFEN
 {

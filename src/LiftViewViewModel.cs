@@ -350,7 +350,7 @@ namespace ZALVEFEN
                 // Response_info is indexed by API message id. telemetry_cmd picks the telemetry
                 // response, and the dictionary maps field names to parameter positions within it.
                 ObservableCollection<ResponseInfoType> api_cmd_response_collection = new ObservableCollection<ResponseInfoType>(telemetry_response_event.Response_info);
-                int telemetry_cmd = Manager.Get_api_message_id("Telemetry", DeviceType.NONE);
+                int telemetry_cmd = Manager.Get_api_message_id("Telemetry", DeviceType.None);
                 Dictionary<string, int> telemetry_cmd_data_dictionary = telemetry_response_event.Telemetry_data_dictionary;
                 // The branch follows Connected_robot_type, not the type from the last change
                 // event. Robot types other than RK and RK_LongLife update nothing.

@@ -12,7 +12,7 @@ using Server;
 using Server.Events;
 using static Server.GlobalVariables.GraphType;
 using System.Windows.Input;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 
 
 namespace ZALVEFEN
@@ -135,8 +135,8 @@ namespace ZALVEFEN
             Line_charts.Add(new LineChartUserControl());
 
             List<string> tmp = Enum.GetNames(typeof(RobotType)).ToList();
-            // UNKNOW is left out so the user cannot pick it; OPF is the default.
-            tmp.Remove(RobotType.UNKNOW.ToString());
+            // None is left out so the user cannot pick it; OPF is the default.
+            tmp.Remove(RobotType.None.ToString());
             Robots_type = new ObservableCollection<string>(tmp);
             Selected_robot_type = RobotType.OPF.ToString();
             Fixed_rows_count = "0";
@@ -291,7 +291,7 @@ namespace ZALVEFEN
                         // rebuilding the display string, so identical rows all match.
                         if (debug_params_source.SelectedItems.Contains(debug_pair_item.DateTime.ToString("HH:mm:ss:ff") + " - " + debug_pair_item.String))
                         {
-                            parameter_list.Add(new Parameter(debug_pair_item.DateTime, 0, debug_pair_item.String, "HH:mm:ss:ff"));
+                            parameter_list.Add(new Parameter(debug_pair_item.DateTime, 0, "HH:mm:ss:ff", debug_pair_item.String));
                         }
                     }
                 }

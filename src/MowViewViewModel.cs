@@ -384,17 +384,17 @@ namespace ZALVEFEN
         /// Dispatches by runtime type, and any other event type is ignored. The as casts cannot
         /// give null here because each one follows a matching is test.
         /// </summary>
-        private void Process_event_core(object sender, Events.BaseEventArgs event_to_process)
+        private void Process_event_core(object sender, Server.Events.BaseEventArgs event_to_process)
         {
             // If event is Live Event for Robot discretionary output
-            if (event_to_process is Events.TelemetryResponseEvent)
+            if (event_to_process is Server.Events.TelemetryResponseEvent)
             {
-                Handle_telemetry_response_event(event_to_process as Events.TelemetryResponseEvent);
+                Handle_telemetry_response_event(event_to_process as Server.Events.TelemetryResponseEvent);
             }
             // If event is Inline Selected Robot Change Event
-            else if (event_to_process is Events.ConnectedRobotChangeEvent)
+            else if (event_to_process is Server.Events.ConnectedRobotChangeEvent)
             {
-                Handle_selected_robot_change_event(event_to_process as Events.ConnectedRobotChangeEvent);
+                Handle_selected_robot_change_event(event_to_process as Server.Events.ConnectedRobotChangeEvent);
             }
         }
 
@@ -402,7 +402,7 @@ namespace ZALVEFEN
         /// Changes only the layout: it reads no telemetry and leaves the current readings and State
         /// as they are. An unknown model goes to the default branch and keeps the previous layout.
         /// </summary>
-        private void Handle_selected_robot_change_event(Events.ConnectedRobotChangeEvent selected_robot_change_event)
+        private void Handle_selected_robot_change_event(Server.Events.ConnectedRobotChangeEvent selected_robot_change_event)
         {
             // Put here what to do when Inline Selected Robot change event has arrived
             switch (selected_robot_change_event.Robot_type)
@@ -513,7 +513,7 @@ namespace ZALVEFEN
         /// robot data for display in view
         /// </summary>
         /// <param name="telemetry_response_event">telemetry response event object</param>
-        public void Handle_telemetry_response_event(Events.TelemetryResponseEvent telemetry_response_event)
+        public void Handle_telemetry_response_event(Server.Events.TelemetryResponseEvent telemetry_response_event)
         {
             // Every read below can throw: a key missing from the dictionary raises
             // KeyNotFoundException, and a bad position raises ArgumentOutOfRangeException. The

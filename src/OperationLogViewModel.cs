@@ -262,11 +262,11 @@ namespace ZALVEFEN
 
         async void Erase_events_data()
         {
-           // Awaiting the dialog keeps the UI running while the user decides. Only the Ok value
+           // Awaiting the dialog keeps the UI running while the user decides. Only the Yes value
            // starts the erase; any other answer does nothing.
            var dialog_result = await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Erase operations events data", "Are you sure you want to erase Operations Events Log?");
 
-            if(dialog_result == GlobalVariables.DialogsUserButton.Ok)
+            if(dialog_result == GlobalVariables.DialogsUserButton.Yes)
                 Manager.Erase_operation_log_data();
         }
         async void Erase_battery_data()
@@ -274,7 +274,7 @@ namespace ZALVEFEN
             // Same confirm-then-erase flow, applied to the battery run-time log.
             var dialog_result = await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Erase battery run time data", "Are you sure you want to erase Battery Run Time Log?");
 
-            if (dialog_result == GlobalVariables.DialogsUserButton.Ok)
+            if (dialog_result == GlobalVariables.DialogsUserButton.Yes)
                 Manager.Erase_battery_run_time_log_data();
         }
     }

@@ -165,17 +165,17 @@ namespace ZALVEFEN
         /// Dispatches by runtime type and ignores any other event. Each as cast follows a matching
         /// is test, so it cannot give null.
         /// </summary>
-        private void Process_event_core(object sender, Events.BaseEventArgs event_to_process)
+        private void Process_event_core(object sender, Server.Events.BaseEventArgs event_to_process)
         {
             // If event is Live Event for Robot discretionary output
-            if (event_to_process is Events.TelemetryResponseEvent)
+            if (event_to_process is Server.Events.TelemetryResponseEvent)
             {
-                Handle_telemetry_response_event(event_to_process as Events.TelemetryResponseEvent);
+                Handle_telemetry_response_event(event_to_process as Server.Events.TelemetryResponseEvent);
             }
             // If event is Inline Selected Robot Change Event
-            else if (event_to_process is Events.ConnectedRobotChangeEvent)
+            else if (event_to_process is Server.Events.ConnectedRobotChangeEvent)
             {
-                Handle_selected_robot_change_event(event_to_process as Events.ConnectedRobotChangeEvent);
+                Handle_selected_robot_change_event(event_to_process as Server.Events.ConnectedRobotChangeEvent);
             }
         }
 
@@ -187,7 +187,7 @@ namespace ZALVEFEN
         /// robot data for display in view
         /// </summary>
         /// <param name="telemetry_response_event">telemetry response event object</param>
-        public void Handle_telemetry_response_event(Events.TelemetryResponseEvent telemetry_response_event)
+        public void Handle_telemetry_response_event(Server.Events.TelemetryResponseEvent telemetry_response_event)
         {
             // A missing "humidity_reading" key or a bad position throws. The catch passes the
             // exception to Manager.Catch_exception and leaves the reading and State as they were.
@@ -228,7 +228,7 @@ namespace ZALVEFEN
         /// Set the background image for the connected Robot type
         /// </summary>
         /// <param name="selected_robot_change_event">selected robot change event object</param>
-        private void Handle_selected_robot_change_event(Events.ConnectedRobotChangeEvent selected_robot_change_event)
+        private void Handle_selected_robot_change_event(Server.Events.ConnectedRobotChangeEvent selected_robot_change_event)
         {
             // Only the picture changes; alignment, stretch, tiling and opacity keep their
             // constructor values.

@@ -1,4 +1,3 @@
-using ZALVEFEN.View_Models;
 using System.Windows;
 using System.Windows.Controls;
 

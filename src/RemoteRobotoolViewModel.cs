@@ -10,7 +10,6 @@
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.Remote_access;
 using System.Windows;
 
 namespace ZALVEFEN
@@ -186,7 +185,7 @@ namespace ZALVEFEN
                 // casts to double prevent integer division, which would give 0 for any index below
                 // the count.
                 double state = ((double)remote_access_event.Recived_eeprom_index / (double)remote_access_event.Eeprom_count) * 100;
-                Update_process_dialog(GlobalVariables.ProcesState.Indeterminate, state, "Wait For robot setting", remote_access_event.User_message, false);
+                Update_process_dialog(GlobalVariables.ProcesState.Processing, state, "Wait For robot setting", remote_access_event.User_message, false);
                 // Progress events end here and leave the session fields and the mode unchanged.
                 return;
             }
@@ -205,7 +204,7 @@ namespace ZALVEFEN
                 Update_message_dialog("Remote access connection", "Wait for robot setting");
                 // Opens the progress dialog at 0; the progress events above then update it while
                 // the settings arrive.
-                Update_process_dialog(GlobalVariables.ProcesState.Indeterminate, 0, "Wait For robot setting", null, true);
+                Update_process_dialog(GlobalVariables.ProcesState.Processing, 0, "Wait For robot setting", null, true);
             }
             else
                 Remote_access_mode = false;
@@ -217,7 +216,7 @@ namespace ZALVEFEN
             // request with Get_settings_init false. Any other parameter response leaves them open.
             if (Remote_access_mode && eeprom_parameter_response_event.All_params_requested && (!eeprom_parameter_response_event.Get_settings_init))
             {
-                Update_process_dialog(GlobalVariables.ProcesState.Close_dialog);
+                Update_process_dialog(GlobalVariables.ProcesState.Finished);
                 Close_message_dialog();
             }
 

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 using Server.RobotAPI;
 using System;
 using System.Collections.Generic;
@@ -171,7 +171,7 @@ namespace ZALVEFEN
             Load_user_settings_state = load_settings_result_event.Sucess;
 
             /// Close esc save and load dialogs.
-            Update_process_dialog(ProcesState.End_ok_segments);
+            Update_process_dialog(ProcesState.Finished);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ZALVEFEN
                             if (!Load_user_settings_state)
                             {
                                 /// Close esc save and load dialogs.
-                                Update_process_dialog(ProcesState.End_ok_segments);
+                                Update_process_dialog(ProcesState.Finished);
                                 Close_message_dialog();
 
                                 // Lets the closed dialogs go before the next one opens, like the
@@ -266,7 +266,7 @@ namespace ZALVEFEN
                         await Open_message_dialog(DialogType.Selection, "Load Robot Settings", "Select Settings File", null, null, DialogsUserButton.Ok, DialogsUserButton.Close, 15, 15, null, false, null, settings_names);
 
                         /// Close esc save and load dialogs.
-                        Update_process_dialog(ProcesState.End_ok_segments);
+                        Update_process_dialog(ProcesState.Finished);
                         // Closes the selection dialog and any process dialog before the load
                         // dialog opens.
                         Close_message_dialog();
@@ -284,7 +284,7 @@ namespace ZALVEFEN
                             if (!Load_user_settings_state)
                             {
                                 /// Close esc save and load dialogs.
-                                Update_process_dialog(ProcesState.End_ok_segments);
+                                Update_process_dialog(ProcesState.Finished);
                                 Close_message_dialog();
                                 await Task.Delay(500);
 
@@ -334,7 +334,7 @@ namespace ZALVEFEN
                 if (diagnostic_test_result_event.Test.Test_state != TestState.Diagnostic)
                 {
                     // Close the ongoing processing window..
-                    Update_process_dialog(ProcesState.End_ok_segments);
+                    Update_process_dialog(ProcesState.Finished);
 
                     // Check if the test was not canceled because result event.
                     if (diagnostic_test_result_event.Test.Test_state != TestState.Canceled)

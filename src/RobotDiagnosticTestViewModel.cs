@@ -24,7 +24,6 @@ using ZALVEFEN.Models;
 using Server.Events;
 using Server;
 using Path = System.Windows.Shapes.Path;
-using Server.Source;
 
 namespace ZALVEFEN
 {
@@ -264,29 +263,29 @@ namespace ZALVEFEN
                 string user_message = diagnostic_test_result_event.User_message.Replace(@"\n", Environment.NewLine);
 
                 GlobalVariables.DialogsUserButton ok_button_content = diagnostic_test_result_event.Ok_button_text;
-                // When the event gives no OK button, the cancel button is forced to IGNORE, so the
+                // When the event gives no OK button, the cancel button is forced to Cancel, so the
                 // dialog still has a button to press.
-                GlobalVariables.DialogsUserButton cancel_button_content = (ok_button_content == GlobalVariables.DialogsUserButton.NONE) 
-                        ? GlobalVariables.DialogsUserButton.IGNORE : diagnostic_test_result_event.Cancel_button_text;
+                GlobalVariables.DialogsUserButton cancel_button_content = (ok_button_content == GlobalVariables.DialogsUserButton.None) 
+                        ? GlobalVariables.DialogsUserButton.Cancel : diagnostic_test_result_event.Cancel_button_text;
 
                 // A warning keeps the run going and updates the open dialog in place, without
                 // ending the process state.
-                if (diagnostic_test_result_event.Test.Test_state == GlobalVariables.TestState.COMPLETED_WITH_WARNING)             // warning
+                if (diagnostic_test_result_event.Test.Test_state == GlobalVariables.TestState.Diagnostic)             // warning
                 {
-                    Update_message_dialog(UserMessage: user_message, Image_path: image_path,
-                       OK_button_text: ok_button_content, Cancel_button_text: cancel_button_content);
+                    Update_message_dialog(message: user_message, image_path: image_path,
+                       ok_button: ok_button_content, cancel_button: cancel_button_content);
                 }
                 else
                 {
-                    Update_process_dialog(Process_state: GlobalVariables.ProcesState.PROCESS_NOT_RUNNING);
-                    // When the state is still IN_PROGRESS, the process dialog is ended with no
+                    Update_process_dialog(process_state: GlobalVariables.ProcesState.Finished);
+                    // When the test was canceled, the process dialog is ended with no
                     // result message.
-                    if (diagnostic_test_result_event.Test.Test_state != GlobalVariables.TestState.IN_PROGRESS)              // if test was not stopped
+                    if (diagnostic_test_result_event.Test.Test_state != GlobalVariables.TestState.Canceled)              // if test was not stopped
                     {
                         // The one-second pause separates ending the process dialog from opening
                         // the Ok dialog with the result.
                         await Task.Delay(1000);
-                        await Open_message_dialog(dialog_type: GuiVariables.DialogType.Ok, UserMessage: user_message, First_image_path: image_path);
+                        await Open_message_dialog(dialog_type: GuiVariables.DialogType.Ok, message: user_message, image_path: image_path);
                     }
                 }
             }
@@ -302,7 +301,7 @@ namespace ZALVEFEN
         {
             // Check_robot_Charging returns true when the robot is on its charger. In that case it
             // shows the given alert and the test is not started.
-            if (await Check_robot_Charging(alert: true,title: "Robot test" ,user_message: "Remove the Robot from its docking station before Starting The Test" )) return;
+            if (await Check_robot_Charging(show_message: true,header: "Robot test" ,message: "Remove the Robot from its docking station before Starting The Test" )) return;
                 // A fresh collection is assigned rather than cleared, so results from the previous
                 // run are dropped and bindings get a property change.
                 Bit_test_param = new ObservableCollection<DiagnosticBitsParamModel>();
@@ -311,7 +310,7 @@ namespace ZALVEFEN
             Manager.Cancel_diagnostic_process(false);
             // Resets the user's last button choice so an answer from an earlier dialog cannot
             // carry into this run.
-            Pressed_button = GlobalVariables.DialogsUserButton.NONE;
+            Pressed_button = GlobalVariables.DialogsUserButton.None;
             // Looks the test up in the table kept from Handle_server_properties_event, by the id
             // that came from the pressed button.
             GlobalVariables.TestType current_test = Test_types.Find(test => test.Test_id == diagnostic_id);
@@ -323,7 +322,7 @@ namespace ZALVEFEN
             // Manager.Start_test runs only through the confirmation action, so the test starts
             // only after the user confirms in the dialog.
             await Open_message_dialog(GuiVariables.DialogType.Process, "Robot test", test_message, test_image_path, 
-                confirmation_action: () => Manager.Start_test(diagnostic_id));
+                action: () => Manager.Start_test(diagnostic_id));
         }
 
         /// <summary>
@@ -334,7 +333,7 @@ namespace ZALVEFEN
             // Order matters here: the test is cancelled first, then the process state is ended and
             // the dialog is closed, and finally the timing values are frozen.
             Manager.Cancel_diagnostic_process(true);
-            Update_process_dialog(Process_state: GlobalVariables.ProcesState.PROCESS_NOT_RUNNING);
+            Update_process_dialog(process_state: GlobalVariables.ProcesState.Finished);
             Close_message_dialog("Stop_test");
             Stop_test_init_param();
         }

@@ -335,7 +335,7 @@ namespace ZALVEFEN
             Cell_changed_command = new RelayCommand<object>(Cell_changed_event);
             Cell_edit_command = new RelayCommand<object>(Cell_edit_event);
 
-            // The buttons stay disabled until a robot type other than Offline is reported.
+            // The buttons stay disabled until a robot type other than None is reported.
             Boolean_to_enable_buttons   = false;
             bit_test_param              = new ObservableCollection<BitsParamModel>();
             default_bit_test_param      = new ObservableCollection<BitsParamModel>();
@@ -437,10 +437,10 @@ namespace ZALVEFEN
                          Lift_test_visibility = Visibility.Visible;
                          Drive_calibration_test_visibility = Visibility.Visible;
                          break;
-                     // Offline only disables the buttons; the visibilities set for the previous
+                     // None only disables the buttons; the visibilities set for the previous
                      // robot stay as they were. Robot types not listed here change nothing apart
                      // from the buttons reloaded above.
-                     case RobotType.Offline:
+                     case RobotType.None:
                          Boolean_to_enable_buttons = false;
                          break;
 

@@ -394,19 +394,19 @@ namespace ZALVEFEN
             Esb_list = new List<RobotEsbModel>();
             Is_mainboard_replacament_process = false;
 
-            // Builds one Esb_list entry per robot type except NO_TYPE, named by the enum's
+            // Builds one Esb_list entry per robot type except None, named by the enum's
             // ToString. The lookups in Handle_server_properties_event and Get_burning_selected_esb
             // depend on these names.
             foreach (GlobalVariables.RobotType robot_type in Enum.GetValues(typeof(GlobalVariables.RobotType)))
             {
-                if (robot_type != GlobalVariables.RobotType.NO_TYPE)
+                if (robot_type != GlobalVariables.RobotType.None)
                 {
                     Esb_list.Add(new RobotEsbModel(robot_type.ToString()));
                     Robot_types.Add(robot_type);
                 }
             }
 
-            // Takes the first non-NO_TYPE enum member. The enum needs at least one such member, or
+            // Takes the first non-None enum member. The enum needs at least one such member, or
             // indexing throws.
             Burning_robot_type = Robot_types[0];
         }
@@ -447,7 +447,7 @@ namespace ZALVEFEN
         private async void Handle_rom_crc_test_event(RomCrcTestEvent rom_crc_test_event)
         {
             // Switches the progress dialog to its completion state before the dialog is closed.
-            Update_process_dialog(GlobalVariables.ProcesState.COMPLETE_PROGRESS_WITH_ERROR_RED, double.NaN, "");
+            Update_process_dialog(GlobalVariables.ProcesState.Finished, double.NaN, "");
 
             await Close_message_dialog("Handle_rom_crc_test_event", 471);
 
@@ -455,7 +455,7 @@ namespace ZALVEFEN
 
             if (rom_crc_test_event.Pass)
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version", "Burn process finished success.", null,
-                                           null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                           null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
             // Runs for both outcomes. The event's message only appears in the failure dialog.
             Finish_burning_process(rom_crc_test_event.Pass, rom_crc_test_event.Message);
@@ -484,7 +484,7 @@ namespace ZALVEFEN
         /// </summary>
         private async void Handle_mainboard_replacement_event(MainboardReplecementEvent mainboard_replacement)
         {
-            Update_process_dialog(GlobalVariables.ProcesState.COMPLETE_PROGRESS_WITH_ERROR_RED, double.NaN, "");
+            Update_process_dialog(GlobalVariables.ProcesState.Finished, double.NaN, "");
 
             // Runs before the first await, so it blocks the thread that raised the event for 1.5
             // s.
@@ -495,18 +495,18 @@ namespace ZALVEFEN
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement",
                     "An error occurred while check for updated software version" + Environment.NewLine +
                     "Error: " + mainboard_replacement.Message,
-                    null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                    null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
             }
             else if (mainboard_replacement.Need_software_update)
             {
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement",
-                    "Please upgrade robot's Software prior updating robot's serial number", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON,
-                    GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                    "Please upgrade robot's Software prior updating robot's serial number", null, null, GlobalVariables.DialogsUserButton.Ok,
+                    GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
             }
             else if (mainboard_replacement.Message != string.Empty)
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement", mainboard_replacement.Message,
-                                           null, null , GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                           null, null , GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
         }
         #endregion
         #region EEPROM STRING
@@ -535,7 +535,7 @@ namespace ZALVEFEN
             // Task, so the outer await waits for the whole sequence.
             await Application.Current.Dispatcher.Invoke(async () =>
             {
-                Update_process_dialog(GlobalVariables.ProcesState.COMPLETE_PROGRESS_WITH_ERROR_RED, double.NaN, "");
+                Update_process_dialog(GlobalVariables.ProcesState.Finished, double.NaN, "");
 
                 Close_message_dialog("Handle_burning_response_event", 522);
 
@@ -545,21 +545,21 @@ namespace ZALVEFEN
                 {
                     switch (Burning_robot_type)
                     {
-                        case GlobalVariables.RobotType.RS_TYPE:
-                        case GlobalVariables.RobotType.RC_TYPE:
+                        case GlobalVariables.RobotType.RS:
+                        case GlobalVariables.RobotType.RC:
                             string go_button_content;
                             // RS robots label the button GO, RC robots OK.
-                            go_button_content = Burning_robot_type == GlobalVariables.RobotType.RS_TYPE ? "GO" : "OK";
+                            go_button_content = Burning_robot_type == GlobalVariables.RobotType.RS ? "GO" : "OK";
 
                             // Server burns go on to a CRC check, whose result arrives later as a
                             // RomCrcTestEvent and finishes the process there.
                             if (!Is_manual_burning_path)
                             {
                                 await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
-                                                           "Press the " + go_button_content + " button for 5 second", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                           "Press the " + go_button_content + " button for 5 second", null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                            () => Manager.Wait_for_robot_response(true), true);
 
-                                Update_process_dialog(GlobalVariables.ProcesState.COMPLETE_PROGRESS_WITH_ERROR_RED, double.NaN, "");
+                                Update_process_dialog(GlobalVariables.ProcesState.Finished, double.NaN, "");
 
                                 Close_message_dialog("Handle_burning_response_event",539);
 
@@ -569,7 +569,7 @@ namespace ZALVEFEN
                                 // Manager.Robot_check_rom_crc runs inside the process dialog.
                                 // Finishing is left to Handle_rom_crc_test_event.
                                 await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
-                                                         "Validate burning...", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                         "Validate burning...", null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                          () => Manager.Robot_check_rom_crc(true), true);
                             }
                             else
@@ -578,7 +578,7 @@ namespace ZALVEFEN
                                 // after the button press.
                                 await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
                                                            "Burn process finished success." + Environment.NewLine + "Press the " + go_button_content + " button for 5 second", null,
-                                                           null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                           null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                            () => Manager.Wait_for_robot_response(true), true);
                                 await Task.Delay(1500);
 
@@ -587,18 +587,18 @@ namespace ZALVEFEN
                             break;
                                                 
                         // RX robots need no button press before validation.
-                        case GlobalVariables.RobotType.RX_TYPE:
+                        case GlobalVariables.RobotType.RX:
                             if (!Is_manual_burning_path)
                             {
                                 await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
-                                                         "Validate burning...", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                         "Validate burning...", null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                          () => Manager.Robot_check_rom_crc(true), true);
                             }
                             else
                             {
                                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version",
-                                                         "Burn process finished Success", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON,
-                                                         GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                         "Burn process finished Success", null, null, GlobalVariables.DialogsUserButton.Ok,
+                                                         GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
                                 await Task.Delay(500);
 
@@ -625,23 +625,23 @@ namespace ZALVEFEN
         {
             switch (selected_robot_change_event.Robot_type)
             {
-                case GlobalVariables.RobotType.RS_TYPE:
+                case GlobalVariables.RobotType.RS:
                     Burning_image_path = "/Pictures/RS burning mode.gif";
                     Selected_baud_rate = "38400";
                     break;
 
-                case GlobalVariables.RobotType.RC_TYPE:
+                case GlobalVariables.RobotType.RC:
                     Burning_image_path = "/Pictures/RC burning mode.gif";
                     Selected_baud_rate = "38400";
                     break;
 
-                case GlobalVariables.RobotType.RX_TYPE:
-                case GlobalVariables.RobotType.RK_TYPE:
+                case GlobalVariables.RobotType.RX:
+                case GlobalVariables.RobotType.RK:
                     Selected_baud_rate = "57600";
                     break;
 
-                // NO_TYPE keeps the previous picture and baud rate.
-                case GlobalVariables.RobotType.NO_TYPE:
+                // None keeps the previous picture and baud rate.
+                case GlobalVariables.RobotType.None:
                     break;
             }
         }
@@ -661,8 +661,8 @@ namespace ZALVEFEN
                 {
                     await Open_message_dialog(GuiVariables.DialogType.Ok, user_message_event.Header,
                                                             user_message_event.Message, null, null,
-                                                            GlobalVariables.DialogsUserButton.OK_BUTTON,
-                                                            GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                            GlobalVariables.DialogsUserButton.Ok,
+                                                            GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 });
             }
             else
@@ -671,8 +671,8 @@ namespace ZALVEFEN
                 {
                     await Open_message_dialog(GuiVariables.DialogType.Yes_no, user_message_event.Header,
                                                         user_message_event.Message, user_message_event.Image_path, null,
-                                                        GlobalVariables.DialogsUserButton.OK_BUTTON,
-                                                        GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                        GlobalVariables.DialogsUserButton.Ok,
+                                                        GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 });
             }
         }
@@ -681,7 +681,7 @@ namespace ZALVEFEN
         /// </summary>
         private void Handle_robot_response_event(RobotResponseEvent robot_response_event)
         {
-            Update_process_dialog(GlobalVariables.ProcesState.COMPLETE_PROGRESS_WITH_ERROR_RED, double.NaN, "");
+            Update_process_dialog(GlobalVariables.ProcesState.Finished, double.NaN, "");
         }
         /// <summary>
         /// Rebuilds Esb_list when the server sends a version table. Entries are filled from
@@ -696,7 +696,7 @@ namespace ZALVEFEN
                 Esb_list = new List<RobotEsbModel>();
                 foreach (GlobalVariables.RobotType robot_type in Enum.GetValues(typeof(GlobalVariables.RobotType)))
                 {
-                    if (robot_type != GlobalVariables.RobotType.NO_TYPE)
+                    if (robot_type != GlobalVariables.RobotType.None)
                     {
                         Esb_list.Add(new RobotEsbModel(robot_type.ToString()));
                         Robot_types.Add(robot_type);
@@ -707,7 +707,7 @@ namespace ZALVEFEN
                 {
                     foreach (string esb in software_version.esb)
                     {
-                        // Each table Robot_type must cast to a non-NO_TYPE enum member. Otherwise
+                        // Each table Robot_type must cast to a non-None enum member. Otherwise
                         // FindIndex returns -1 and the indexer throws.
                         Esb_list[Esb_list.FindIndex(x => x.Robot_name == ((GlobalVariables.RobotType)software_version.Robot_type).
                                                                                                      ToString())].Esb_list_model.Add(new EsbModel(esb));
@@ -728,7 +728,7 @@ namespace ZALVEFEN
             if (Manager.Get_connection_type(GlobalVariables.DeviceType.RC_ROBOT_TYPE) != GlobalVariables.ConnectionType.SERIAL_PORT_CONNECTION)
             {
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version", "Please switch to serial port connection", null, null,
-                                               GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                               GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 return;
             }
 
@@ -744,11 +744,11 @@ namespace ZALVEFEN
             // RS and RC take .mot files, RX takes .hex, and any other type is offered both.
             switch (Connected_robot_type)
             {
-                case GlobalVariables.RobotType.RS_TYPE:
-                case GlobalVariables.RobotType.RC_TYPE:
+                case GlobalVariables.RobotType.RS:
+                case GlobalVariables.RobotType.RC:
                     dialog.Filter = "burning files (*.mot)|*.mot|All files (*.*)|*.*";
                     break;
-                case GlobalVariables.RobotType.RX_TYPE:
+                case GlobalVariables.RobotType.RX:
                     dialog.Filter = "burning files (*.hex)|*.hex|All files (*.*)|*.*";
                     break;
                 default:
@@ -763,9 +763,9 @@ namespace ZALVEFEN
                 defaultPath = System.IO.Path.GetDirectoryName(dialog.FileName);
                 bool verify = false;
                 var result = await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Burning new software version", "Do you want" +
-                    " to add Verification to burning process?", null, null, GlobalVariables.DialogsUserButton.OK_BUTTON,
-                    GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
-                if(result == GlobalVariables.DialogsUserButton.YES_BUTTON)
+                    " to add Verification to burning process?", null, null, GlobalVariables.DialogsUserButton.Ok,
+                    GlobalVariables.DialogsUserButton.Cancel, 15, 15);
+                if(result == GlobalVariables.DialogsUserButton.Yes)
                     verify = true;
                 // Only a Yes adds verification. Any other answer burns without it.
                 await Start_burnning_process(true, false, dialog.FileName, verify);
@@ -786,7 +786,7 @@ namespace ZALVEFEN
             {
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement",
                                             "No robot is connected. Please connect a robot and try again.", null, null,
-                                            GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                            GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 return;
             }
 
@@ -801,13 +801,13 @@ namespace ZALVEFEN
 
             // Development workers may Skip the update, which clears the flag and goes straight to
             // the serial step, or Cancel.
-            if (Software_update_have_update && User_type == GlobalVariables.UserType.DEVELOPMENT_WORKER_TYPE)
+            if (Software_update_have_update && User_type == GlobalVariables.UserType.Dev)
             {
                 var result = await Open_message_dialog(GuiVariables.DialogType.Custom, "Mainboard replacement", "Before replacing the mainboard, please update the software version.", null, null,
-                                                     GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15, null, false, null, null, "", GlobalVariables.DialogsUserButton.SKIP_BUTTON, Visibility.Visible);
-                if (result == GlobalVariables.DialogsUserButton.SKIP_BUTTON)
+                                                     GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15, null, false, null, null, "", GlobalVariables.DialogsUserButton.Skip, Visibility.Visible);
+                if (result == GlobalVariables.DialogsUserButton.Skip)
                     Software_update_have_update = false;
-                else if (result == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                else if (result == GlobalVariables.DialogsUserButton.Cancel)
                     return;
             }
 
@@ -815,9 +815,9 @@ namespace ZALVEFEN
             {
                 // Other users get OK/Cancel. A development worker who pressed OK above reaches
                 // this point without a second prompt.
-                if (User_type != GlobalVariables.UserType.DEVELOPMENT_WORKER_TYPE &&
+                if (User_type != GlobalVariables.UserType.Dev &&
                     await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "Mainboard replacement", "Before replacing the mainboard, please update the software version.", null, null,
-                                            GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15) == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                            GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15) == GlobalVariables.DialogsUserButton.Cancel)
                     return;
 
                 // Makes Finish_burning_process skip the factory default and re-enter this method
@@ -833,7 +833,7 @@ namespace ZALVEFEN
                 if (!Manager.Check_priority_connection())
                 {
                     await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement", "No connection to the remote server, please check the network connection", null,
-                        null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                        null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
                     return;
                 }
@@ -852,20 +852,20 @@ namespace ZALVEFEN
                 if (!Manager.Check_robot_serial_vs_priority(Robot_serial_number) || Robot_serial_number == string.Empty)
                 {
                     await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement", "The typed robot serial number is incorrect. Please type a valid serial number.", null, null,
-                    GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                    GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 }
                 else if (Vlidate_robot_serial_number(Robot_serial_number))
                 {
                     // Manager.Robot_mainboard_replacement runs inside the process dialog. Its
                     // outcome arrives as a MainboardReplecementEvent.
                     await Open_message_dialog(GuiVariables.DialogType.Process, "Mainboard replacement", "Please Wait:",
-                    null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                    null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                     () => Manager.Robot_mainboard_replacement(Robot_serial_number.ToUpper()), true, null, null, "",
-                    GlobalVariables.DialogsUserButton.SKIP_BUTTON, Visibility.Collapsed, 90);
+                    GlobalVariables.DialogsUserButton.Skip, Visibility.Collapsed, 90);
                 }
                 else
                     await Open_message_dialog(GuiVariables.DialogType.Ok, "Mainboard replacement", "Wrong serial number", null, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
             }
         }
@@ -884,7 +884,7 @@ namespace ZALVEFEN
             if (Manager.Get_connection_type(GlobalVariables.DeviceType.RC_ROBOT_TYPE) != GlobalVariables.ConnectionType.SERIAL_PORT_CONNECTION)
             {
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version", "Please switch to serial port connection", null, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 return;
             }
 
@@ -893,7 +893,7 @@ namespace ZALVEFEN
             if (Ports_name.Count == 1)
             {
                 await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version", "There is no available COM Port", null, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                 return;
             }
 
@@ -917,11 +917,11 @@ namespace ZALVEFEN
                 Burning_software_version = "";
                 string selected_esb = null;
                 Burning_path = null;
-                // Comes from the connected robot or a user choice. NO_TYPE means the user
+                // Comes from the connected robot or a user choice. None means the user
                 // cancelled.
                 Burning_robot_type = await Get_burning_robot_type();
 
-                if (Burning_robot_type == GlobalVariables.RobotType.NO_TYPE)
+                if (Burning_robot_type == GlobalVariables.RobotType.None)
                 {
                     Manager.Robot_enable_periodic_communication(true, 0);
                     return;
@@ -964,7 +964,7 @@ namespace ZALVEFEN
                     if (Software_update_fail)
                     {
                         await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version", "Burring Process Failed: " + Software_update_failures,
-                                              null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                              null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
                         Manager.Robot_enable_periodic_communication(true, 0);
                         return;
                     }
@@ -981,7 +981,7 @@ namespace ZALVEFEN
                             user_message += Environment.NewLine + "Pay attention: " + Software_update_failures;
                         }
                         await Open_message_dialog(GuiVariables.DialogType.Ok, "Burning new software version",user_message,
-                                              null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15);
+                                              null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15);
 
                         Manager.Robot_enable_periodic_communication(true, 0);
                         return;
@@ -1003,11 +1003,11 @@ namespace ZALVEFEN
 
                 // Only development workers choose the baud rate. Other users keep the rate set
                 // from the connected robot, or 57600.
-                if (User_type == GlobalVariables.UserType.DEVELOPMENT_WORKER_TYPE)
+                if (User_type == GlobalVariables.UserType.Dev)
                 {
                     if (await Open_message_dialog(GuiVariables.DialogType.Selection, "Burning new software version", "Select Baud Rate", null, null,
-                                                  GlobalVariables.DialogsUserButton.NONE_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
-                                                  null, false, null, Baud_rates) == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                                  GlobalVariables.DialogsUserButton.None, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
+                                                  null, false, null, Baud_rates) == GlobalVariables.DialogsUserButton.Cancel)
                     {
                         Manager.Robot_enable_periodic_communication(true, 0);
                         return;
@@ -1018,15 +1018,15 @@ namespace ZALVEFEN
 
                 // Offered only to other users with a connected robot. Skip goes straight to
                 // burning.
-                if (User_type != GlobalVariables.UserType.DEVELOPMENT_WORKER_TYPE && await Check_robot_connected(false) &&
+                if (User_type != GlobalVariables.UserType.Dev && await Check_robot_connected(false) &&
                     await Open_message_dialog(GuiVariables.DialogType.Custom, "Burning new software version", "Before we continue, it is recommended to save the robot settings",
-                                                        null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.SKIP_BUTTON, 15, 15) ==
-                                                            GlobalVariables.DialogsUserButton.OK_BUTTON)
+                                                        null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Skip, 15, 15) ==
+                                                            GlobalVariables.DialogsUserButton.Ok)
                 {
                     // User_saved_settings is set both when saving succeeded and when it failed and
                     // the user chose to continue.
                     if (!Manager.Save_robot_setting() && await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Burning new software version", "Saving Process falied, do you want to continue?",
-                                            null, null, GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15) == GlobalVariables.DialogsUserButton.NO_BUTTON)
+                                            null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15) == GlobalVariables.DialogsUserButton.No)
                         return;
                     else
                         User_saved_settings = true;
@@ -1035,51 +1035,51 @@ namespace ZALVEFEN
 
             // Button names shown in the prompts: GO/Return on RS robots, OK/Stop on the others.
             string go_button_content;
-            go_button_content = Burning_robot_type == GlobalVariables.RobotType.RS_TYPE ? "GO" : "OK";
+            go_button_content = Burning_robot_type == GlobalVariables.RobotType.RS ? "GO" : "OK";
             string return_button_content;
-            return_button_content = Burning_robot_type == GlobalVariables.RobotType.RS_TYPE ? "Return" : "Stop";
+            return_button_content = Burning_robot_type == GlobalVariables.RobotType.RS ? "Return" : "Stop";
 
             // Every type other than RS gets the RC picture. The RX prompt does not show it.
-            Burning_image_path = Burning_robot_type == GlobalVariables.RobotType.RS_TYPE ? "/Pictures/RS burning mode.gif" : "/Pictures/RC burning mode.gif";
+            Burning_image_path = Burning_robot_type == GlobalVariables.RobotType.RS ? "/Pictures/RS burning mode.gif" : "/Pictures/RC burning mode.gif";
 
             switch (Burning_robot_type)
             {
-                case GlobalVariables.RobotType.RS_TYPE:
+                case GlobalVariables.RobotType.RS:
                     if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "Burning new software version", "Press " + go_button_content + " and " + return_button_content + " for 5 seconds, until the LCD turns blank", Burning_image_path, null,
-                                               GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15)
-                        == GlobalVariables.DialogsUserButton.OK_BUTTON)
+                                               GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15)
+                        == GlobalVariables.DialogsUserButton.Ok)
                     {
                         // Starts the progress dialog at 0 before Robot_burnning runs inside the
                         // process dialog.
-                        Update_process_dialog(GlobalVariables.ProcesState.START_PROGRESS_DIVERT_COLOR,0.0);
+                        Update_process_dialog(GlobalVariables.ProcesState.Processing,0.0);
 
                         await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
                                                "burn a new version: " + burning_software_version, null, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                 () => Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port, verify));
                     }
                     break;
 
-                case GlobalVariables.RobotType.RC_TYPE:
+                case GlobalVariables.RobotType.RC:
                     if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "Burning new software version", "Press " + go_button_content + " and " + return_button_content + " for 5 seconds, until the LCD turns blank", Burning_image_path, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15)
-                        == GlobalVariables.DialogsUserButton.OK_BUTTON)
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15)
+                        == GlobalVariables.DialogsUserButton.Ok)
                     {
-                        Update_process_dialog(GlobalVariables.ProcesState.START_PROGRESS_DIVERT_COLOR, 0.0);
+                        Update_process_dialog(GlobalVariables.ProcesState.Processing, 0.0);
 
                         await Open_message_dialog(GuiVariables.DialogType.Process, "Burning new software version",
                                               "burn a new version: " + burning_software_version, null, null,
-                                                GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
+                                                GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                () => Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port, verify));
                     }
                     break;
 
-                case GlobalVariables.RobotType.RX_TYPE:
+                case GlobalVariables.RobotType.RX:
                     // RX burns start directly, without a process dialog.
                     if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "Burning new software version",
                                                   "Do you want to start programming?", null, null,
-                                                     GlobalVariables.DialogsUserButton.OK_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15)
-                        == GlobalVariables.DialogsUserButton.OK_BUTTON)
+                                                     GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15)
+                        == GlobalVariables.DialogsUserButton.Ok)
                         Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port,verify);
                     break;
             }
@@ -1101,7 +1101,7 @@ namespace ZALVEFEN
                 // Skipped during a mainboard replacement, whose run continues below with the
                 // serial number step.
                 if (!Is_mainboard_replacament_process)
-                    Manager.Robot_factory_default(Server.RobotAPI.FactoryDefaultType.FACTORY_DEFAULT_TYPE__SOFTWARE_UPDATE, true, 2500, true);
+                    Manager.Robot_factory_default(Server.RobotAPI.FactoryDefaultType.Software_Upgrade, true, 2500, true);
 
                 Manager.Clear_notification();
 
@@ -1124,13 +1124,13 @@ namespace ZALVEFEN
                 string error_message = string.Empty;
 
                 // The detailed failure text is shown to development workers only.
-                if (User_type == GlobalVariables.UserType.DEVELOPMENT_WORKER_TYPE && burning_fail_message != string.Empty)
+                if (User_type == GlobalVariables.UserType.Dev && burning_fail_message != string.Empty)
                     error_message += "Error Message: " + burning_fail_message;
 
                 if (await Open_message_dialog(GuiVariables.DialogType.Custom, "Burning new software version", user_message, null,
-                                                     error_message, GlobalVariables.DialogsUserButton.RETRY_BUTTON,
-                                                     GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 12)
-                                                      == GlobalVariables.DialogsUserButton.RETRY_BUTTON)
+                                                     error_message, GlobalVariables.DialogsUserButton.Retry,
+                                                     GlobalVariables.DialogsUserButton.Cancel, 15, 12)
+                                                      == GlobalVariables.DialogsUserButton.Retry)
                 {
                     // A retry passes is_manual_path false and reuses the previous robot type,
                     // port, path and version.
@@ -1148,12 +1148,12 @@ namespace ZALVEFEN
         }
 
         /// <summary>
-        /// Returns the connected robot's type, or the user's choice from three buttons. NO_TYPE
+        /// Returns the connected robot's type, or the user's choice from three buttons. None
         /// means cancelled. RK is not offered.
         /// </summary>
         private async Task<GlobalVariables.RobotType> Get_burning_robot_type()
         {
-            GlobalVariables.RobotType selected_robot = GlobalVariables.RobotType.NO_TYPE;
+            GlobalVariables.RobotType selected_robot = GlobalVariables.RobotType.None;
 
             if (await Check_robot_connected(false))
                 return Connected_robot_type;
@@ -1195,23 +1195,23 @@ namespace ZALVEFEN
             content.Children.Add(rx_robot_btn);
 
             if (await Open_message_dialog(GuiVariables.DialogType.Custom, "Burning new software version", "Select a Robot", null, null,
-                                          GlobalVariables.DialogsUserButton.NONE_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON,15,15, null, false, content)
-                                                == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                          GlobalVariables.DialogsUserButton.None, GlobalVariables.DialogsUserButton.Cancel,15,15, null, false, content)
+                                                == GlobalVariables.DialogsUserButton.Cancel)
             {
                 return selected_robot;
             }
 
-            // Any value not listed leaves NO_TYPE, which stops the burn.
+            // Any value not listed leaves None, which stops the burn.
             switch (CustomDialogViewModel.Instance.Custom_content_selected_item)
             {
                 case "Rs Robot":
-                    selected_robot = GlobalVariables.RobotType.RS_TYPE;
+                    selected_robot = GlobalVariables.RobotType.RS;
                     break;
                 case "Rc Robot":
-                    selected_robot = GlobalVariables.RobotType.RC_TYPE;
+                    selected_robot = GlobalVariables.RobotType.RC;
                     break;
                 case "Rx Robot":
-                    selected_robot = GlobalVariables.RobotType.RX_TYPE;
+                    selected_robot = GlobalVariables.RobotType.RX;
                     break;
             }
 
@@ -1236,8 +1236,8 @@ namespace ZALVEFEN
                 return ports[0];
 
             if (await Open_message_dialog(GuiVariables.DialogType.Selection, "Burning new software version", "Select Com Port", null, null,
-                                          GlobalVariables.DialogsUserButton.NONE_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON,15,15, null, false,null, ports)
-                                                == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                          GlobalVariables.DialogsUserButton.None, GlobalVariables.DialogsUserButton.Cancel,15,15, null, false,null, ports)
+                                                == GlobalVariables.DialogsUserButton.Cancel)
             {
                 return "";
             }
@@ -1255,12 +1255,12 @@ namespace ZALVEFEN
                 return null;
 
             // Find returns null when no entry matches. The constructor adds an entry for every
-            // type except NO_TYPE.
+            // type except None.
             List<string> esbs = Esb_list.Find(esb => esb.Robot_name == Burning_robot_type.ToString()).Esb_list;
 
             if (await Open_message_dialog(GuiVariables.DialogType.Selection, "Burning new software version", "Select Robot ESB", null, null,
-                                          GlobalVariables.DialogsUserButton.NONE_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
-                                          null, false, null, esbs) == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                          GlobalVariables.DialogsUserButton.None, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
+                                          null, false, null, esbs) == GlobalVariables.DialogsUserButton.Cancel)
             {
                 return "";
             }
@@ -1270,8 +1270,8 @@ namespace ZALVEFEN
         private async Task<string> Get_burning_selected_baud_rate()
         {
             if (await Open_message_dialog(GuiVariables.DialogType.Selection, "Burning new software version", "Select Baud Rate", null, null,
-                                          GlobalVariables.DialogsUserButton.NONE_BUTTON, GlobalVariables.DialogsUserButton.CANCEL_BUTTON, 15, 15,
-                                          null, false, null, Baud_rates) == GlobalVariables.DialogsUserButton.CANCEL_BUTTON)
+                                          GlobalVariables.DialogsUserButton.None, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
+                                          null, false, null, Baud_rates) == GlobalVariables.DialogsUserButton.Cancel)
             {
                 // Re-enables periodic communication on cancel, as the burn flow does.
                 Manager.Robot_enable_periodic_communication(true, 0);

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows;
-using Server.Commands;
 using Server;
 
 namespace ZALVEFEN

@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight.Command;
-using ZALVEFEN.Server;
-using ZALVEFEN.Server.Events;
+using Server;
+using Server.Events;
 using System;
 using System.Collections.Generic;
 using System.Linq;

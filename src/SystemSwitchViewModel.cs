@@ -14,7 +14,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 
 namespace ZALVEFEN
 {
@@ -285,9 +285,9 @@ namespace ZALVEFEN
                     Background_image_path = "/SystemView Background/RK System Switch.png";
                     System_switch_reading_visibility = Visibility.Collapsed;
                     break;
-                // Unknown changes nothing, so image and visibility stay as the last known model
+                // None changes nothing, so image and visibility stay as the last known model
                 // left them.
-                case RobotType.Unknown:
+                case RobotType.None:
                     break;
                 
             }

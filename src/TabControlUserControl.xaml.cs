@@ -1,7 +1,6 @@
 using MahApps.Metro.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using ZalveFen;
 
 namespace ZALVEFEN
 {

@@ -1,21 +1,15 @@
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using VideoFeedback;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using Server;
-using Server.Commands;
 using Server.Events;
 using DispatcherTimer = System.Windows.Threading.DispatcherTimer;
 using FontFamily = System.Windows.Media.FontFamily;
 using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight.Messaging;
-using ZalveFen;
-using Server.Helpers;
-using Server.Simulations.Parameters;
-using Server.Database_Connection;
 using Server.Serial_Connection;
 
 namespace ZALVEFEN

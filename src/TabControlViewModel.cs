@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using Server;
 using System.Windows;
 using System.Windows.Controls;
-using ZALVEFEN.Utilities;
 
 namespace ZALVEFEN
 {

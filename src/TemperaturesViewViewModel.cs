@@ -16,7 +16,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Command;
 using Server;
 using Server.Events;
-using Server.GlobalVariables;
+using static Server.GlobalVariables;
 
 namespace ZALVEFEN
 {
@@ -330,7 +330,7 @@ namespace ZALVEFEN
 
         private void Handle_selected_robot_change_event(ConnectedRobotChangeEvent selected_robot_change_event)
         {
-            // There is no Unknown case, so an unmatched type leaves the image and all three row
+            // There is no None case, so an unmatched type leaves the image and all three row
             // visibilities as they were.
             switch (selected_robot_change_event.Robot_type)
             {

@@ -504,7 +504,7 @@ namespace ZALVEFEN
 
         public RelayCommand Drag_and_drop_user_control_released_command { get; set; }
 
-        private static GuiVariables.SystemViewParts selected_system_view = GuiVariables.SystemViewParts.Empty;
+        private static GuiVariables.SystemViewParts selected_system_view = GuiVariables.SystemViewParts.Default;
 
         public GuiVariables.SystemViewParts Selected_system_view
         {
@@ -1131,7 +1131,7 @@ namespace ZALVEFEN
         }
         /// <summary>
         /// Returns true when the charge_voltage telemetry is above the per-type threshold: 19000
-        /// for MINI and RL, 10000 for RX. The optional dialog shows the matching gif. Other robot
+        /// for RS and RC, 10000 for RX. The optional dialog shows the matching gif. Other robot
         /// types always return false.
         /// </summary>
         public async Task<bool> Check_robot_Charging(bool show_message, string header = null, string message = null, string image_path = null)
@@ -1140,7 +1140,7 @@ namespace ZALVEFEN
             {
                 switch (Connected_robot_type)
                 {
-                    case RobotType.MINI:
+                    case RobotType.RS:
                         image_path = "\\Pictures\\RS Remove From BS.gif";
                         if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
                         {
@@ -1149,7 +1149,7 @@ namespace ZALVEFEN
                             return true;
                         }
                         break;
-                    case RobotType.RL:
+                    case RobotType.RC:
                         image_path = "\\Pictures\\RC Remove From BS.gif";
                         if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
                         {
