@@ -16,33 +16,6 @@ namespace ZALVEFEN
 {
     public partial class TabControlViewModel : ViewModelBase
     {
-        #region Singelton
-
-        private static readonly object lockObj = new object();
-        /// <summary>
-        /// Volatile so the double-checked lock cannot publish a partially constructed object.
-        /// </summary>
-        private static volatile TabControlViewModel instance;
-
-        public static TabControlViewModel Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    lock (lockObj)
-                    {
-                        if (instance == null)
-                        {
-                            instance = new TabControlViewModel();
-                        }
-                    }
-                }
-                return instance;
-            }
-        }
-
-        #endregion
         #region Properties
         string tmp_data_hist_message;
         public string Tmp_data_hist_message
@@ -65,14 +38,16 @@ namespace ZALVEFEN
                 }
             }
         }
-		#endregion
 
-		#region Constructors
-
-		private TabControlViewModel()
-		{
-			Publisher.Instance.Raise_custom_event += Process_event_core;
+        /// <summary>
+        /// The running background job: ThreadAbort asks it to stop and ThreadClosing clears it.
+        /// </summary>
+        public class Thread_worker
+        {
+            public bool Stop_request;
         }
+
+        public Thread_worker Current_thread_worker { get; set; }
 		#endregion
 
 		#region Event Handlers
@@ -159,6 +134,27 @@ namespace ZALVEFEN
                 Tmp_data_hist_message += str + "\n";
         }
 
+        #endregion
+
+        #region Layouts
+        /// <summary>
+        /// Called from the thread event handler, off the UI thread, when the job ends.
+        /// </summary>
+        private void Default_mouse_cursor()
+        {
+            Application.Current.Dispatcher.Invoke(() => System.Windows.Input.Mouse.OverrideCursor = null);
+        }
+
+        /// <summary>
+        /// These models' tab layouts: this view model has no visibility of its own for them (their
+        /// panels are switched by SystemViewViewModel), so these change nothing.
+        /// </summary>
+        private void R1000_and_R1200_and_YM801_visibilities() { }
+        private void R1000_buttons_visibilities() { }
+        private void R1200_buttons_visibilities() { }
+        private void YM801_buttons_visibilities() { }
+        private void F15_E_visibilities() { }
+        private void F15_E_buttons_visibilities() { }
         #endregion
     }
 }

@@ -10,7 +10,7 @@ namespace ZALVEFEN
     /// telemetry, analog data and debug streams to match the visible tab, and builds the system
     /// view dropped onto the flyout.
     /// </summary>
-    public class TabControlViewModel : ViewModelBase
+    public partial class TabControlViewModel : ViewModelBase
     {
         /// <summary>
         /// The index of the main tab control
@@ -105,6 +105,7 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Wires the commands and starts with the drag-and-drop hint icon shown and not animated.
+        /// Subscribed once, for the handlers in TabControlViewModel.2.cs.
         /// </summary>
         public TabControlViewModel()
         {
@@ -116,6 +117,8 @@ namespace ZALVEFEN
             Drag_drop_icon_animation = false;
             Drag_drop_icon_visibility = System.Windows.Visibility.Visible;
             Drag_menu_image_path = "/Icons/Drag-Menu.gif";
+
+            Publisher.Instance.Raise_custom_event += Process_event_core;
         }
 
         /// <summary>

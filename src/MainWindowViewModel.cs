@@ -1,0 +1,91 @@
+using Server;
+using Server.Events;
+using System;
+using System.Collections.ObjectModel;
+using System.IO.Ports;
+using static Server.GlobalVariables;
+
+namespace ZALVEFEN
+{
+    /// <summary>
+    /// The main window's view model: its connection bar and flyouts. Made once with the window,
+    /// it sets up the shared dialog and the user tier for every screen.
+    /// </summary>
+    public class MainWindowViewModel : ViewModelBase
+    {
+        private static readonly object lockObj = new object();
+
+        #region Variables
+        private static volatile MainWindowViewModel instance;
+        #endregion
+
+        #region Properties
+        public static MainWindowViewModel Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    lock (lockObj)
+                    {
+                        if (instance == null)
+                        {
+                            instance = new MainWindowViewModel();
+                        }
+                    }
+                }
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// Choosing a port opens the link; Manager then asks the robot who it is and raises
+        /// ConnectedRobotChangeEvent.
+        /// </summary>
+        public new string Selected_port
+        {
+            get { return base.Selected_port; }
+            set
+            {
+                base.Selected_port = value;
+                Manager.Open_com_port(value);
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Init_params runs here, once: it subscribes the base to the server properties and makes
+        /// the dialog every screen opens. The tier was set by App before the window loaded.
+        /// </summary>
+        private MainWindowViewModel()
+        {
+            Init_params();
+            Set_user_type(Manager.User_type);
+            Publisher.Instance.Raise_custom_event += Process_event_core;
+
+            Ports_name = new ObservableCollection<string>(SerialPort.GetPortNames());
+            Connection_types = new ObservableCollection<ConnectionType> { ConnectionType.SERIAL_PORT_CONNECTION };
+            Selected_connection_type = ConnectionType.SERIAL_PORT_CONNECTION;
+
+            // The log analyzer's browse lets the user pick the file here, since Server has no UI.
+            Manager.Browse_debug_file = () => { var d = new Microsoft.Win32.OpenFileDialog(); return d.ShowDialog() == true ? d.FileName : null; };
+        }
+
+        private void Process_event_core(object sender, BaseEventArgs event_to_process)
+        {
+            if (event_to_process is ConnectedRobotChangeEvent)
+            {
+                Handle_connected_robot_change_event(event_to_process as ConnectedRobotChangeEvent);
+            }
+        }
+
+        /// <summary>
+        /// None means the robot was lost. The type is shared by every screen through the base.
+        /// </summary>
+        private void Handle_connected_robot_change_event(ConnectedRobotChangeEvent connected_robot_change_event)
+        {
+            Connected_robot_type = connected_robot_change_event.Robot_type;
+            Robot_connected = connected_robot_change_event.Robot_type != RobotType.None;
+        }
+    }
+}
