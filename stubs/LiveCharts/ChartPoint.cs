@@ -2,9 +2,10 @@
 namespace LiveCharts
 {
     /// <summary>
-    /// A point of a chart's series; Instance is the value the series was given.
+    /// A point of a chart's series; Instance is the value the series was given. An EventArgs, so
+    /// that a chart's DataClick can be carried to a command by an event trigger in XAML.
     /// </summary>
-    public class ChartPoint
+    public class ChartPoint : System.EventArgs
     {
         public object Instance { get; set; }
         public double X { get; set; }
