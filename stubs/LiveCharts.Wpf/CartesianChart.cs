@@ -78,6 +78,11 @@ namespace LiveCharts.Wpf
             Redraw();
         }
 
+        /// <summary>
+        /// The axes, so that a DataContext set on the chart later still reaches their bindings.
+        /// </summary>
+        protected override IEnumerator LogicalChildren => AxisX.Concat(AxisY).GetEnumerator();
+
         private void Content_changed(object sender, NotifyCollectionChangedEventArgs e) => Redraw();
 
         internal void Redraw() => Dispatcher.BeginInvoke(new Action(InvalidateVisual));

@@ -20,23 +20,36 @@ namespace MahApps.Metro.Controls.Dialogs
         }
 
         /// <summary>
-        /// Ends when the dialog leaves the window (at once if it is not in one).
+        /// Set while the dialog is in a window; completed when it is taken out. Its continuations
+        /// run later, not inside the hide.
         /// </summary>
-        public Task WaitUntilUnloadedAsync()
+        private TaskCompletionSource<object> shown;
+
+        /// <summary>
+        /// Ends when the dialog is hidden (at once if it is not shown).
+        /// </summary>
+        public Task WaitUntilUnloadedAsync() => shown?.Task ?? Task.CompletedTask;
+
+        /// <summary>
+        /// A dialog already shown somewhere is hidden there first.
+        /// </summary>
+        internal void Show_in(Grid layer)
         {
-            return Dispatcher.Invoke(() =>
+            Hide();
+            layer.Children.Add(this);
+            layer.Visibility = Visibility.Visible;
+            shown = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+        }
+
+        internal void Hide()
+        {
+            if (Parent is Grid layer)
             {
-                var unloaded = new TaskCompletionSource<object>();
-                if (!IsLoaded)
-                    unloaded.SetResult(null);
-                else
-                {
-                    RoutedEventHandler handler = null;
-                    handler = (s, e) => { Unloaded -= handler; unloaded.TrySetResult(null); };
-                    Unloaded += handler;
-                }
-                return (Task)unloaded.Task;
-            });
+                layer.Children.Remove(this);
+                if (layer.Children.Count == 0)
+                    layer.Visibility = Visibility.Collapsed;
+            }
+            shown?.TrySetResult(null);
         }
     }
 
@@ -68,37 +81,15 @@ namespace MahApps.Metro.Controls.Dialogs
     {
         public static readonly IDialogCoordinator Instance = new DialogCoordinator();
 
-        /// <summary>
-        /// Completes once the dialog is loaded in the window (at once if the window is not shown yet).
-        /// </summary>
         public Task ShowMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null)
         {
-            return On_window(context, window =>
-            {
-                var loaded = new TaskCompletionSource<object>();
-                if (!window.IsLoaded)
-                    loaded.SetResult(null);
-                else
-                {
-                    RoutedEventHandler handler = null;
-                    handler = (s, e) => { dialog.Loaded -= handler; loaded.TrySetResult(null); };
-                    dialog.Loaded += handler;
-                }
-                window.Dialog_layer.Children.Add(dialog);
-                window.Dialog_layer.Visibility = Visibility.Visible;
-                return (Task)loaded.Task;
-            });
+            return On_window(context, window => { dialog.Show_in(window.Dialog_layer); return Task.CompletedTask; });
         }
 
         public Task HideMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null)
         {
-            return On_window(context, window =>
-            {
-                window.Dialog_layer.Children.Remove(dialog);
-                if (window.Dialog_layer.Children.Count == 0)
-                    window.Dialog_layer.Visibility = Visibility.Collapsed;
-                return Task.CompletedTask;
-            });
+            dialog.Dispatcher.Invoke(dialog.Hide);
+            return Task.CompletedTask;
         }
 
         /// <summary>
