@@ -10,7 +10,6 @@ using Server.Events;
 using LiveCharts.Wpf;
 using LiveCharts;
 using LiveCharts.Definitions.Series;
-using LiveCharts.Geared;
 
 namespace ZALVEFEN
 {

@@ -4,7 +4,6 @@ using LiveCharts.Defaults;
 using LiveCharts.Wpf;
 using Server;
 using Server.Events;
-using System.Linq;
 using System.Windows;
 using static Server.GlobalVariables;
 
@@ -59,11 +58,12 @@ namespace ZALVEFEN
             if (graph_type == null)
                 return;
             foreach (GraphType.Graph graph in graph_type.Graphs)
-                Series.Add(new LineSeries
-                {
-                    Title = graph_type.Name,
-                    Values = new ChartValues<DateTimePoint>(graph.Parameters.Select(parameter => new DateTimePoint(parameter.Timestamp, parameter.Value)))
-                });
+            {
+                ChartValues<DateTimePoint> values = new ChartValues<DateTimePoint>();
+                foreach (GraphType.Parameter parameter in graph.Parameters)
+                    values.Add(new DateTimePoint(parameter.Timestamp, parameter.Value));
+                Series.Add(new LineSeries { Title = graph_type.Name, Values = values });
+            }
         }
 
         private void Data_click(ChartPoint chart_point)
