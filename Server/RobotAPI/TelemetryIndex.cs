@@ -40,4 +40,13 @@ namespace Server.RobotAPI
         wire_right_in_out_count, wire_right_linear_amplitude, wire_right_phase_shift, wire_right_relative_amplitude,
         Wire_state
     }
+
+    /// <summary>
+    /// The robot's debug-print kinds, as the debug window names them (spaces become underscores).
+    /// None is 0, so a kind's bit in the robot's debug mask is its value less one.
+    /// </summary>
+    public enum MiscDebugType
+    {
+        None, General, Wire, Drive, Mow, Battery, Charging, Bumper, Lift, Navigation, Gsm
+    }
 }

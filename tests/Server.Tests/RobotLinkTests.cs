@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Server.Events;
 using Server.Serial_Connection;
@@ -49,6 +51,35 @@ namespace Server.Tests
             Assert.Null(Manager.Get_robot_info());
             ConnectedRobotChangeEvent found = fixture.Wait_for<ConnectedRobotChangeEvent>(() => fixture.Robot.Answering = true);
             Assert.Equal(RobotType.RX, found.Robot_type);
+        }
+
+        [Fact]
+        public void A_silent_robot_is_not_lost_while_periodic_communication_is_stopped()
+        {
+            fixture.Connect(RobotType.RS);
+            Manager.Robot_enable_periodic_communication(false, 0);
+            Assert.Null(fixture.Wait_for<ConnectedRobotChangeEvent>(() => fixture.Robot.Answering = false, timeout_ms: 1500));
+            ConnectedRobotChangeEvent lost = fixture.Wait_for<ConnectedRobotChangeEvent>(() => Manager.Robot_enable_periodic_communication(true, 0));
+            Assert.Equal(RobotType.None, lost.Robot_type);
+        }
+
+        [Fact]
+        public void Closing_at_exit_loses_the_robot_and_signals_the_app()
+        {
+            fixture.Connect(RobotType.RS);
+            Manager.Close_app_auto_reset_event.Reset();
+            ConnectedRobotChangeEvent lost = fixture.Wait_for<ConnectedRobotChangeEvent>(() => Manager.Close_com_port(true));
+            Assert.Equal(RobotType.None, lost.Robot_type);
+            Assert.True(Manager.Close_app_auto_reset_event.WaitOne(0));
+        }
+
+        [Fact]
+        public void Exceptions_go_to_the_log_file()
+        {
+            Manager.Catch_exception(new InvalidOperationException("bad state"), "Some_method", 12, "context");
+            string log = File.ReadAllText(Path.Combine(Manager.Data_folder, "ADMT_Gui.log"));
+            Assert.Contains("Some_method:12", log);
+            Assert.Contains("context System.InvalidOperationException: bad state", log);
         }
 
         [Fact]
