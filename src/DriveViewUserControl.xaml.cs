@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using LiveCharts.Configurations;
-using ZALVEFEN.View_Models;
 
 namespace ZALVEFEN
 {
