@@ -1,0 +1,156 @@
+// Stands in for the robot's command handling and its EEPROM: motor, button, clock and
+// miscellaneous commands change the robot's state and its telemetry; the EEPROM keeps what is
+// written until a factory default restores the factory values.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Server.RobotAPI;
+using Server.Serial_Connection;
+
+namespace Robot
+{
+    public partial class RobotStandIn
+    {
+        #region State
+        /// <summary>
+        /// The factory values of the parameters: the robot holds these and only these.
+        /// </summary>
+        public static readonly Dictionary<EepromParameterId, uint> Eeprom_defaults = new Dictionary<EepromParameterId, uint>
+        {
+            { EepromParameterId.API_EEPROM_PARAM_ID_ENABLE_GSM, 1 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID, 2 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_MOW_HEIGHT, 40 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_MOW_MOTOR_PWM, 200 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_DRIVE_SPEED, 35 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_RAIN_SENSOR_ENABLE, 1 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_RAIN_DELAY_MINUTES, 120 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_BUMPER_SENSITIVITY, 5 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_LANGUAGE_ID, 0 }
+        };
+
+        public readonly Dictionary<int, uint> Eeprom_params = new Dictionary<int, uint>();
+
+        /// <summary>
+        /// Serial numbers and the board's name stay through a factory default.
+        /// </summary>
+        public readonly Dictionary<int, string> Eeprom_strings = new Dictionary<int, string>
+        {
+            { (int)EepromStringId.API_EEPROM_STRING_ID_ROBOT_SERIAL_NUMBER, "RB0000001" },
+            { (int)EepromStringId.API_EEPROM_STRING_ID_MAINBOARD_SERIAL_NUMBER, "MB0000001" },
+            { (int)EepromStringId.API_EEPROM_STRING_ID_MAINBOARD_VERSION_NAME, "MB-2" }
+        };
+
+        public bool Final_test_enabled { get; private set; }
+        public FactoryDefaultType Last_factory_default { get; private set; }
+        #endregion
+
+        partial void Register_commands()
+        {
+            Restore_eeprom_defaults();
+            Handlers[ApiMessageId.Eeprom_param] = Eeprom_param;
+            Handlers[ApiMessageId.Eeprom_string] = Eeprom_string;
+            Handlers[ApiMessageId.Factory_default] = payload =>
+            {
+                Last_factory_default = (FactoryDefaultType)payload[0];
+                Restore_eeprom_defaults();
+                return new byte[] { 1 };
+            };
+            Handlers[ApiMessageId.Reset] = payload => { Stop_motors(); return null; };
+            Handlers[ApiMessageId.Final_test_enable] = payload => { Final_test_enabled = true; return null; };
+            Handlers[ApiMessageId.Drive_motors] = payload =>
+            {
+                Set_telemetry("drive_left_direction", payload[0], "drive_right_direction", payload[1], "drive_left_pwm", payload[2], "drive_right_pwm", payload[3]);
+                return null;
+            };
+            Handlers[ApiMessageId.Mow_motors] = payload =>
+            {
+                Set_telemetry("mow_left_pwm", payload[4], "mow_right_pwm", payload[5], "mow_left_direction", payload[6], "mow_right_direction", payload[7]);
+                return null;
+            };
+            Handlers[ApiMessageId.Mow_pwm] = payload => { Set_telemetry("mow_pwm", BitConverter.ToInt32(payload, 0)); return null; };
+            Handlers[ApiMessageId.Fake_button] = payload => { Set_telemetry("robot_buttons", 1 << payload[0]); return null; };
+            Handlers[ApiMessageId.Date_time] = payload =>
+            {
+                Set_telemetry("get_robot_current_date", BitConverter.ToInt32(payload, 0), "get_robot_current_rtc_time", BitConverter.ToInt32(payload, 4));
+                return null;
+            };
+            Handlers[ApiMessageId.Miscellaneous] = Miscellaneous;
+        }
+
+        #region Handlers
+        private void Restore_eeprom_defaults()
+        {
+            lock (Eeprom_params)
+            {
+                foreach (KeyValuePair<EepromParameterId, uint> param in Eeprom_defaults)
+                    Eeprom_params[(int)param.Key] = param.Value;
+            }
+        }
+
+        /// <summary>
+        /// Request: operation byte, index, value. Answer: index, value, default; empty for a
+        /// parameter the robot does not hold.
+        /// </summary>
+        private byte[] Eeprom_param(byte[] payload)
+        {
+            using (BinaryReader reader = Protocol.Reader(payload))
+            {
+                EepromOperation operation = (EepromOperation)reader.ReadByte();
+                int index = reader.ReadInt32();
+                uint value = reader.ReadUInt32();
+                lock (Eeprom_params)
+                {
+                    if (!Eeprom_params.ContainsKey(index))
+                        return new byte[0];
+                    if (operation == EepromOperation.Set)
+                        Eeprom_params[index] = value;
+                    return Protocol.Payload(w => { w.Write(index); w.Write(Eeprom_params[index]); w.Write(Eeprom_defaults[(EepromParameterId)index]); });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Request: operation byte, id, text. Answer: id, text; empty for an unknown id.
+        /// </summary>
+        private byte[] Eeprom_string(byte[] payload)
+        {
+            using (BinaryReader reader = Protocol.Reader(payload))
+            {
+                EepromOperation operation = (EepromOperation)reader.ReadByte();
+                int id = reader.ReadInt32();
+                string value = reader.ReadString();
+                lock (Eeprom_params)
+                {
+                    if (!Eeprom_strings.ContainsKey(id))
+                        return new byte[0];
+                    if (operation == EepromOperation.Set)
+                        Eeprom_strings[id] = value;
+                    return Protocol.Payload(w => { w.Write(id); w.Write(Eeprom_strings[id]); });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Request: a zero byte, the command id, then its values.
+        /// </summary>
+        private byte[] Miscellaneous(byte[] payload)
+        {
+            switch ((MiscellaneousCommand)BitConverter.ToInt32(payload, 1))
+            {
+                case MiscellaneousCommand.MISC_RESET_ODOMETERS:
+                    Set_telemetry("drive_left_odometer_ticks", 0, "drive_right_odometer_ticks", 0, "front_wheel_odometer_ticks", 0);
+                    break;
+                case MiscellaneousCommand.MISC_STOP_MOTORS:
+                    Stop_motors();
+                    break;
+            }
+            return null;
+        }
+
+        private void Stop_motors()
+        {
+            Set_telemetry("drive_left_pwm", 0, "drive_right_pwm", 0, "mow_left_pwm", 0, "mow_right_pwm", 0, "mow_pwm", 0);
+        }
+        #endregion
+    }
+}
