@@ -130,13 +130,7 @@ namespace Server
                 byte[] answer = Send_request(ApiMessageId.Factory_default, new[] { (byte)type }, timeout_ms);
                 success = answer != null && answer.Length > 0 && answer[0] == 1;
                 if (success)
-                {
-                    lock (Eeprom_lock)
-                    {
-                        Eeprom_params.Clear();
-                        Eeprom_strings.Clear();
-                    }
-                }
+                    Clear_eeprom_cache();
             }
             catch (Exception ex)
             {
@@ -298,10 +292,27 @@ namespace Server
             }
         }
 
+        /// <summary>
+        /// Another robot (or none) has another EEPROM, so the cache is dropped when the robot changes.
+        /// </summary>
         static partial void Register_command_handlers()
         {
             Add_message_handler(ApiMessageId.Eeprom_param, answer => Cache_eeprom_param(answer));
             Add_message_handler(ApiMessageId.Eeprom_string, answer => Cache_eeprom_string(answer));
+            Publisher.Instance.Raise_custom_event += (sender, e) =>
+            {
+                if (e is ConnectedRobotChangeEvent)
+                    Clear_eeprom_cache();
+            };
+        }
+
+        private static void Clear_eeprom_cache()
+        {
+            lock (Eeprom_lock)
+            {
+                Eeprom_params.Clear();
+                Eeprom_strings.Clear();
+            }
         }
 
         private static Dictionary<int, string> Enum_names(Type enum_type)

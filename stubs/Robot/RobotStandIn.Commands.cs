@@ -1,9 +1,11 @@
-// Stands in for the robot's command handling and its EEPROM: motor, button, clock and
-// miscellaneous commands change the robot's state and its telemetry; the EEPROM keeps what is
-// written until a factory default restores the factory values.
+// Stands in for the robot's command handling and its EEPROM: motor, button and miscellaneous
+// commands change the robot's state and its telemetry; the EEPROM keeps what is written until a
+// factory default restores the factory values. Its clock is the PC's already, so setting the
+// date and time changes nothing here.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Server.RobotAPI;
 using Server.Serial_Connection;
 
@@ -68,12 +70,7 @@ namespace Robot
                 return null;
             };
             Handlers[ApiMessageId.Mow_pwm] = payload => { Set_telemetry("mow_pwm", BitConverter.ToInt32(payload, 0)); return null; };
-            Handlers[ApiMessageId.Fake_button] = payload => { Set_telemetry("robot_buttons", 1 << payload[0]); return null; };
-            Handlers[ApiMessageId.Date_time] = payload =>
-            {
-                Set_telemetry("get_robot_current_date", BitConverter.ToInt32(payload, 0), "get_robot_current_rtc_time", BitConverter.ToInt32(payload, 4));
-                return null;
-            };
+            Handlers[ApiMessageId.Fake_button] = payload => { Press_button(payload[0]); return null; };
             Handlers[ApiMessageId.Miscellaneous] = Miscellaneous;
         }
 
@@ -147,9 +144,28 @@ namespace Robot
             return null;
         }
 
+        /// <summary>
+        /// The button (a ConnectedRobotButtons value) is held down for 1.5 s: longer than the one
+        /// second the Buttons screen ignores telemetry after a press, so the press still shows there.
+        /// </summary>
+        private void Press_button(byte button)
+        {
+            Telemetry["robot_buttons"] = 1L << button;
+            Task.Delay(1500).ContinueWith(task => Telemetry["robot_buttons"] = 0);
+        }
+
         private void Stop_motors()
         {
             Set_telemetry("drive_left_pwm", 0, "drive_right_pwm", 0, "mow_left_pwm", 0, "mow_right_pwm", 0, "mow_pwm", 0);
+        }
+
+        /// <summary>
+        /// Sets telemetry values given as name, value, name, value...
+        /// </summary>
+        private void Set_telemetry(params object[] names_values)
+        {
+            for (int i = 0; i < names_values.Length; i += 2)
+                Telemetry[(string)names_values[i]] = Convert.ToInt64(names_values[i + 1]);
         }
         #endregion
     }

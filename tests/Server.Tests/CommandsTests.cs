@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Server.Events;
+using Server.RobotAPI;
+using Xunit;
+using static Server.GlobalVariables;
+
+namespace Server.Tests
+{
+    [Collection("Robot")]
+    public class CommandsTests
+    {
+        private const int Mow_height = (int)EepromParameterId.API_EEPROM_PARAM_ID_MOW_HEIGHT;
+        private readonly RobotFixture fixture;
+
+        public CommandsTests(RobotFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Connect(RobotType.RS);
+        }
+
+        [Fact]
+        public void A_written_parameter_reads_back_with_its_default()
+        {
+            Manager.Set_robot_eeprom_param(Mow_height, 55, false, 1000);
+            Assert.Equal(55, Manager.Get_robot_eeprom_parameter_value_by_index(Mow_height, false));
+            Assert.Equal(40, Manager.Get_robot_eeprom_parameter_value_by_index(Mow_height, true));
+            Assert.Equal(55u, fixture.Robot.Eeprom_params[Mow_height]);
+            Assert.Equal(-1, Manager.Get_robot_eeprom_parameter_value_by_index(612, false));
+        }
+
+        [Fact]
+        public void A_string_round_trips_and_getting_the_settings_reports_it()
+        {
+            int serial = (int)EepromStringId.API_EEPROM_STRING_ID_ROBOT_SERIAL_NUMBER;
+            Assert.True(Manager.Set_robot_eeprom_string(serial, "RB777"));
+            Assert.Equal("RB777", fixture.Robot.Eeprom_strings[serial]);
+            List<BaseEventArgs> events = new List<BaseEventArgs>();
+            EepromParametersResponseEvent done = fixture.Wait_for<EepromParametersResponseEvent>(() => Collect(events, Manager.Robot_enable_get_settings));
+            Assert.True(done.All_params_requested && done.All_params_returned.Value);
+            EepromParameterResponseEvent gsm = events.OfType<EepromParameterResponseEvent>().Single(e => e.Param_name == "API_EEPROM_PARAM_ID_ENABLE_GSM");
+            Assert.Equal(1, gsm.Param_value);
+            EepromStringResponseEvent strings = events.OfType<EepromStringResponseEvent>().Single();
+            Assert.Equal("RB777", strings.Response_info[9].api_parameters[strings.Eeprom_string_dictionary["API_EEPROM_STRING_ID_ROBOT_SERIAL_NUMBER"]].parameter_string);
+            Assert.Equal("RB777", Manager.Get_robot_eeprom_string_value_by_id(serial));
+        }
+
+        [Fact]
+        public void A_saved_settings_file_is_listed_and_loading_it_restores_the_robot()
+        {
+            Manager.Set_robot_eeprom_param(Mow_height, 60, false, 1000);
+            Assert.True(Manager.Save_robot_setting());
+            KeyValuePair<string, string> saved = Manager.Get_robot_settings_List(true).First();
+            Assert.True(File.Exists(saved.Value));
+            Assert.True(Manager.Robot_set_gsm_enable_flag(false));
+            Manager.Set_robot_eeprom_param(Mow_height, 30, false, 1000);
+            Assert.True(fixture.Wait_for<LoadSettingsResultEvent>(() => Manager.Load_robot_settings(saved.Value)).Sucess);
+            Assert.Equal(60u, fixture.Robot.Eeprom_params[Mow_height]);
+            Assert.Equal(1u, fixture.Robot.Eeprom_params[(int)EepromParameterId.API_EEPROM_PARAM_ID_ENABLE_GSM]);
+            Manager.Set_robot_eeprom_param(Mow_height, 30, false, 1000);
+            Assert.True(fixture.Wait_for<LoadSettingsResultEvent>(() => Manager.Load_robot_settings()).Sucess);
+            Assert.Equal(60, Manager.Get_robot_eeprom_parameter_value_by_index(Mow_height, false));
+        }
+
+        [Fact]
+        public void A_factory_default_restores_the_defaults()
+        {
+            Manager.Set_robot_eeprom_param(Mow_height, 70, false, 1000);
+            FactoryDefaultEvent done = fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Software, true, 1000, true));
+            Assert.True(done.Success);
+            Assert.Equal(40u, fixture.Robot.Eeprom_params[Mow_height]);
+            Assert.Equal(40, Manager.Get_robot_eeprom_parameter_value_by_index(Mow_height, false));
+        }
+
+        [Fact]
+        public void A_fake_button_press_shows_in_the_telemetry()
+        {
+            byte down = (byte)ConnectedRobotButtons.Robot_down_button;
+            TelemetryResponseEvent telemetry = fixture.Wait_for<TelemetryResponseEvent>(() =>
+            {
+                Manager.Robot_enable_telemetry(true, 50);
+                Manager.Robot_fake_button_press(down);
+            }, e => e.Response_info[1].api_parameters[e.Telemetry_data_dictionary["robot_buttons"]].parameter != 0);
+            Manager.Robot_enable_telemetry(false);
+            Assert.Equal(1L << down, telemetry.Response_info[1].api_parameters[telemetry.Telemetry_data_dictionary["robot_buttons"]].parameter);
+        }
+
+        [Fact]
+        public void Dialog_actions_report_failure_when_the_file_or_the_robot_is_missing()
+        {
+            Assert.False(fixture.Wait_for<LoadSettingsResultEvent>(() => Manager.Load_robot_settings(Path.Combine(fixture.Data_folder, "missing.txt"))).Sucess);
+            fixture.Robot.Answering = false;
+            Assert.False(fixture.Wait_for<EepromParametersResponseEvent>(Manager.Robot_enable_get_settings).All_params_returned.Value);
+            Assert.False(fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Hardware, true, 300, true)).Success);
+            fixture.Robot.Answering = true;
+        }
+
+        /// <summary>
+        /// Runs action and keeps every event it raised.
+        /// </summary>
+        private static void Collect(List<BaseEventArgs> events, System.Action action)
+        {
+            System.EventHandler<BaseEventArgs> handler = (sender, e) => events.Add(e);
+            Publisher.Instance.Raise_custom_event += handler;
+            action();
+            Publisher.Instance.Raise_custom_event -= handler;
+        }
+    }
+}
