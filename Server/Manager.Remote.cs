@@ -7,30 +7,31 @@
  *   telemetry?session=ID and settings?session=ID take name=value lines.
  * While a session is open a worker polls for requests every http_pull_data_interval ms and pushes the
  * latest telemetry (which comes at the Robot_enable_telemetry interval) with the robot's type (lost at
- * the Robot_check_connection interval). On connecting, and on each "get_settings", it reads the robot's
- * EEPROM through Robot_enable_get_settings and sends the values.
+ * the Robot_check_connection interval). get_configuration_waiting_time ms after connecting, and on each
+ * "get_settings", it reads the robot's EEPROM through Robot_enable_get_settings, reporting each
+ * parameter as RemoteAccessEvent progress, and sends the values.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Net.Mail;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Server.Events;
-using Server.RobotAPI;
 
 namespace Server
 {
     public static partial class Manager
     {
         #region Variables
-        private static readonly HttpClient http_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private static readonly object remote_lock = new object();
         /// <summary>Set when the open session ends; each session has its own, so an ending worker never waits for a lock.</summary>
         private static ManualResetEvent remote_stop;
-        private static readonly AutoResetEvent remote_settings_returned = new AutoResetEvent(false);
+        /// <summary>The parameters read for the remote side, kept only on the session's worker while it reads them.</summary>
+        [ThreadStatic] private static List<string> remote_settings;
+        [ThreadStatic] private static bool remote_settings_returned;
         private static string remote_session_id, remote_serial_number, remote_station_name;
         private static volatile string remote_telemetry;
         private static int http_server_type = 2, get_configuration_waiting_time = 150, http_pull_data_interval = 100;
@@ -52,7 +53,7 @@ namespace Server
                     mail.Headers.Add("X-Feedback-Type", feedback_type);
                     if (send_logs)
                     {
-                        foreach (string log in Directory.GetFiles(Data_folder, "*.log", SearchOption.AllDirectories))
+                        foreach (string log in Directory.GetFiles(Data_folder, "ADMT_Gui*.log"))
                         {
                             // The log may be open for writing: copy it while sharing it.
                             MemoryStream copy = new MemoryStream();
@@ -85,8 +86,8 @@ namespace Server
 
         #region Remote access
         /// <summary>
-        /// http_server_type goes to the server with each poll; get_configuration_waiting_time is how many
-        /// poll intervals the robot's settings may take (150 x 100 ms: the 15 s the screens' dialogs wait).
+        /// http_server_type goes to the server with each poll; get_configuration_waiting_time (ms) lets the
+        /// screen open its waiting dialog before the settings' progress comes.
         /// </summary>
         public static void Set_incoming_timer_interval(int http_server_type, int get_configuration_waiting_time, int http_pull_data_interval)
         {
@@ -110,8 +111,7 @@ namespace Server
                 }
                 try
                 {
-                    remote_session_id = Http_request(Remote_url("open", null) + "serial=" + Uri.EscapeDataString(robot_serial_number ?? "")
-                                                     + "&station=" + Uri.EscapeDataString(station_name ?? ""));
+                    remote_session_id = Remote_request("open?serial=" + Uri.EscapeDataString(robot_serial_number ?? "") + "&station=" + Uri.EscapeDataString(station_name ?? ""));
                 }
                 catch (Exception ex)
                 {
@@ -144,7 +144,7 @@ namespace Server
             Publisher.Instance.Raise_custom_event -= Remote_event_handler;
             try
             {
-                Http_request(Remote_url("close", session_id), "");
+                Remote_request("close?session=" + session_id, "");
             }
             catch (Exception ex)
             {
@@ -158,18 +158,21 @@ namespace Server
         {
             try
             {
-                Remote_send_settings(session_id, stop);
+                if (!stop.WaitOne(get_configuration_waiting_time))
+                {
+                    Remote_send_settings(session_id);
+                }
                 while (!stop.WaitOne(http_pull_data_interval))
                 {
                     string telemetry = remote_telemetry;
                     if (telemetry != null)
                     {
                         remote_telemetry = null;
-                        Http_request(Remote_url("telemetry", session_id), "Robot_type=" + Connected_robot_type + "\n" + telemetry);
+                        Remote_request("telemetry?session=" + session_id, "Robot_type=" + Connected_robot_type + "\n" + telemetry);
                     }
-                    if (Http_request(Remote_url("request", session_id) + "type=" + http_server_type) == "get_settings")
+                    if (Remote_request("request?session=" + session_id + "&type=" + http_server_type) == "get_settings")
                     {
-                        Remote_send_settings(session_id, stop);
+                        Remote_send_settings(session_id);
                     }
                 }
             }
@@ -191,51 +194,48 @@ namespace Server
         }
 
         /// <summary>Reads the robot's EEPROM parameters and sends them as name=value lines.</summary>
-        private static void Remote_send_settings(string session_id, ManualResetEvent stop)
+        private static void Remote_send_settings(string session_id)
         {
-            remote_settings_returned.Reset();
-            Robot_enable_get_settings();
-            if (WaitHandle.WaitAny(new WaitHandle[] { remote_settings_returned, stop }, get_configuration_waiting_time * http_pull_data_interval) != 0)
+            remote_settings = new List<string>();
+            Robot_enable_get_settings();   // raises its events on this thread, to Remote_event_handler
+            string settings = string.Join("\n", remote_settings);
+            remote_settings = null;
+            if (remote_settings_returned)
             {
-                return;
+                Remote_request("settings?session=" + session_id, settings);
             }
-            Http_request(Remote_url("settings", session_id), string.Join("\n", Get_robot_eeprom_param_names()
-                .Select(param => param.Value + "=" + Get_robot_eeprom_parameter_value_by_index((short)param.Key, false))));
         }
 
         /// <summary>
-        /// Runs on the raising thread (the robot link's), so it only keeps what the worker sends: the
-        /// latest telemetry, and whether the settings came back.
+        /// Telemetry comes on the robot link's thread, so it is only kept for the worker to send;
+        /// the settings' events come on the worker's own thread while it reads them.
         /// </summary>
         private static void Remote_event_handler(object sender, BaseEventArgs event_to_process)
         {
             if (event_to_process is TelemetryResponseEvent telemetry)
             {
-                remote_telemetry = string.Join("\n", telemetry.Telemetry_data_dictionary.Select(value => value.Key + "="
-                    + telemetry.Response_info[(int)ApiMessageId.Telemetry].api_parameters[value.Value].parameter));
+                remote_telemetry = string.Join("\n", telemetry.Telemetry_data_dictionary.Select(value => value.Key + "=" + Get_robot_telemetry_by_index(value.Value)));
             }
             else if (event_to_process is ConnectedRobotChangeEvent)
             {
                 remote_telemetry = remote_telemetry ?? "";
             }
-            else if (event_to_process is EepromParametersResponseEvent settings && settings.All_params_requested && settings.All_params_returned == true)
+            else if (remote_settings != null && event_to_process is EepromParameterResponseEvent param)
             {
-                remote_settings_returned.Set();
+                remote_settings.Add(param.Param_name + "=" + param.Param_value);
+                Publisher.Instance.Publish_event(new RemoteAccessEvent { Is_update_setting_process = true, Recived_eeprom_index = remote_settings.Count,
+                                                                         Eeprom_count = Get_robot_eeprom_param_names().Count, User_message = param.Param_name });
+            }
+            else if (remote_settings != null && event_to_process is EepromParametersResponseEvent settings)
+            {
+                remote_settings_returned = settings.All_params_returned == true;
             }
         }
 
-        private static string Remote_url(string command, string session_id)
+        /// <summary>A GET (no body) or POST of text to the remote-access server; a failure status throws.</summary>
+        private static string Remote_request(string command, string body = null)
         {
-            return Get_setting("Remote_access_server") + command + "?" + (session_id == null ? "" : "session=" + session_id + "&");
-        }
-
-        /// <summary>GET (no body) or POST of text to a server; a failure status throws.</summary>
-        internal static string Http_request(string url, string body = null)
-        {
-            using (HttpResponseMessage response = (body == null ? http_client.GetAsync(url) : http_client.PostAsync(url, new StringContent(body, Encoding.UTF8))).GetAwaiter().GetResult())
-            {
-                return response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().GetAwaiter().GetResult();
-            }
+            return Encoding.UTF8.GetString(Http_request(Get_setting("Remote_access_server") + command, body == null ? null : Encoding.UTF8.GetBytes(body)));
         }
         #endregion
     }

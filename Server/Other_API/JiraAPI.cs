@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Json;
-using System.Text;
 
 namespace Server.Other_API
 {
@@ -30,7 +29,7 @@ namespace Server.Other_API
         {
             try
             {
-                byte[] json = Encoding.UTF8.GetBytes(Manager.Http_request(Manager.Get_setting("Jira_server") + name));
+                byte[] json = Manager.Http_request(Manager.Get_setting("Jira_server") + name);
                 return (List<string>)new DataContractJsonSerializer(typeof(List<string>)).ReadObject(new MemoryStream(json));
             }
             catch (Exception ex)
