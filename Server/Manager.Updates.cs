@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -108,8 +109,9 @@ namespace Server
                     return result;
                 }
                 result.Version_name = update_version.Software_release_id + "." + update_version.Software_test_id;
-                // TODO robot's version from the identity
-                result.Have_update = esb != null || update_version.Software_release_id > 0;
+                RobotInfo robot = robot_info;
+                result.Have_update = esb != null || robot == null || update_version.Software_release_id > robot.Software_release_id ||
+                                     update_version.Software_release_id == robot.Software_release_id && update_version.Software_test_id > robot.Software_test_id;
             }
             catch (Exception ex)
             {
@@ -148,47 +150,70 @@ namespace Server
                 }
                 byte[] image = File.ReadAllBytes(file_path);
                 burned_file = file_path;
-                // TODO port and baud rate
-                int percent_shown = -1;
-                for (int offset = 0; offset < image.Length; offset += Firmware_block_size)
+                if (serial_port?.PortName != port && !Open_com_port(port))
                 {
-                    int count = Math.Min(Firmware_block_size, image.Length - offset);
-                    byte[] block = Protocol.Payload(w => { w.Write(offset); w.Write(image.Length); w.Write(count); w.Write(image, offset, count); });
-                    byte[] answer = Send_request(ApiMessageId.Firmware_block, block, Robot_timeout_ms);
-                    // A robot not yet in its burning mode does not answer: the user is told how to put it there.
-                    for (int attempt = 1; answer == null && offset == 0 && attempt < Robot_wake_attempts; attempt++)
-                    {
-                        if (attempt == 1)
-                        {
-                            Publisher.Instance.Publish_event(new UserMessageEvent
-                            {
-                                Header = "Burning new software version",
-                                Message = robot_type == RobotType.RS ? "Press GO and Return for 5 seconds, until the LCD turns blank"
-                                        : robot_type == RobotType.RC ? "Press OK and Stop for 5 seconds, until the LCD turns blank"
-                                        : "The robot does not answer: check that it is on and its cable is connected"
-                            });
-                        }
-                        answer = Send_request(ApiMessageId.Firmware_block, block, Robot_timeout_ms);
-                    }
-                    if (answer == null || Protocol.Reader(answer).ReadInt32() != offset + count)
-                    {
-                        return new BurningResponseEvent { Message = $"The robot did not take the block at byte {offset} of {image.Length}" };
-                    }
-                    int percent = (int)(100L * (offset + count) / image.Length);
-                    if (percent != percent_shown)
-                    {
-                        percent_shown = percent;
-                        Burn_progress(percent, $"{offset + count} of {image.Length} bytes");
-                    }
+                    return new BurningResponseEvent { Message = "The port " + port + " cannot be opened" };
                 }
-                string crc_error = verify ? Rom_crc_error(image, 1) : null;
-                return new BurningResponseEvent { Success = crc_error == null, Message = crc_error ?? string.Empty };
+                SerialPort link = serial_port;
+                int link_baud_rate = link.BaudRate;
+                link.BaudRate = int.Parse(baud_rate);
+                try
+                {
+                    return Send_firmware(robot_type, image, verify);
+                }
+                finally
+                {
+                    // The robot runs its new firmware at its usual speed.
+                    link.BaudRate = link_baud_rate;
+                }
             }
             catch (Exception ex)
             {
                 Catch_exception(ex, "Robot_burnning");
                 return new BurningResponseEvent { Message = ex.Message };
             }
+        }
+
+        /// <summary>
+        /// Firmware_block request: int offset, int total length, int count, the bytes; the robot
+        /// answers with the length of the image it holds so far.
+        /// </summary>
+        private static BurningResponseEvent Send_firmware(RobotType robot_type, byte[] image, bool verify)
+        {
+            int percent_shown = -1;
+            for (int offset = 0; offset < image.Length; offset += Firmware_block_size)
+            {
+                int count = Math.Min(Firmware_block_size, image.Length - offset);
+                byte[] block = Protocol.Payload(w => { w.Write(offset); w.Write(image.Length); w.Write(count); w.Write(image, offset, count); });
+                byte[] answer = Send_request(ApiMessageId.Firmware_block, block, Robot_timeout_ms);
+                // A robot not yet in its burning mode does not answer: the user is told how to put it there.
+                for (int attempt = 1; answer == null && offset == 0 && attempt < Robot_wake_attempts; attempt++)
+                {
+                    if (attempt == 1)
+                    {
+                        Publisher.Instance.Publish_event(new UserMessageEvent
+                        {
+                            Header = "Burning new software version",
+                            Message = robot_type == RobotType.RS ? "Press GO and Return for 5 seconds, until the LCD turns blank"
+                                    : robot_type == RobotType.RC ? "Press OK and Stop for 5 seconds, until the LCD turns blank"
+                                    : "The robot does not answer: check that it is on and its cable is connected"
+                        });
+                    }
+                    answer = Send_request(ApiMessageId.Firmware_block, block, Robot_timeout_ms);
+                }
+                if (answer == null || Protocol.Reader(answer).ReadInt32() != offset + count)
+                {
+                    return new BurningResponseEvent { Message = $"The robot did not take the block at byte {offset} of {image.Length}" };
+                }
+                int percent = (int)(100L * (offset + count) / image.Length);
+                if (percent != percent_shown)
+                {
+                    percent_shown = percent;
+                    Burn_progress(percent, $"{offset + count} of {image.Length} bytes");
+                }
+            }
+            string crc_error = verify ? Rom_crc_error(image, 1) : null;
+            return new BurningResponseEvent { Success = crc_error == null, Message = crc_error ?? string.Empty };
         }
 
         private static void Burn_progress(double percent, string message)
@@ -204,9 +229,15 @@ namespace Server
         {
             try
             {
-                // TODO re-read the identity
-                for (int attempt = 0; attempt < (wait ? Robot_wake_attempts : 1) && Send_request(ApiMessageId.Identity, null, Robot_timeout_ms) == null; attempt++)
+                RobotInfo info = null;
+                for (int attempt = 0; attempt < (wait ? Robot_wake_attempts : 1) && info == null; attempt++)
                 {
+                    info = Ask_identity();
+                }
+                // The robot is announced again: its software version changed.
+                if (info != null)
+                {
+                    Robot_found(info);
                 }
             }
             catch (Exception ex)
@@ -300,8 +331,9 @@ namespace Server
                 }
                 else
                 {
-                    // TODO Set_robot_eeprom_string
-                    result.Message = "The robot serial number " + robot_serial_number + " is written and registered";
+                    result.Message = Send_request(ApiMessageId.Eeprom_string, Protocol.Payload(w => { w.Write((byte)1); w.Write(0); w.Write(robot_serial_number); }), Robot_timeout_ms) == null
+                        ? "The robot did not take the serial number " + robot_serial_number
+                        : "The robot serial number " + robot_serial_number + " is written and registered";
                 }
             }
             catch (Exception ex)

@@ -72,7 +72,8 @@ namespace Robot
             Match version = Regex.Match(image, @"VERSION=(\d+)\.(\d+)");
             if (version.Success)
             {
-                // TODO identity
+                Software_release_id = int.Parse(version.Groups[1].Value);
+                Software_test_id = int.Parse(version.Groups[2].Value);
             }
         }
         #endregion

@@ -24,6 +24,8 @@ namespace Server.Tests
         private Process socat;
 
         public RobotStandIn Robot { get; private set; }
+        /// <summary>The program's end of the line, the port the screens burn through.</summary>
+        public string Program_port { get; private set; }
         public string Data_folder { get; } = Path.Combine(Path.GetTempPath(), "admt_tests_" + Guid.NewGuid().ToString("N"));
 
         public RobotFixture()
@@ -39,10 +41,11 @@ namespace Server.Tests
         {
             Close();
             socat = Process.Start(new ProcessStartInfo("socat", "-d -d pty,raw,echo=0 pty,raw,echo=0") { RedirectStandardError = true });
-            string robot_port = Read_pty_name(), program_port = Read_pty_name();
+            string robot_port = Read_pty_name();
+            Program_port = Read_pty_name();
             Robot = new RobotStandIn(robot_port, robot_type);
             Robot.Start();
-            ConnectedRobotChangeEvent connected = Wait_for<ConnectedRobotChangeEvent>(() => Assert.True(Manager.Open_com_port(program_port)));
+            ConnectedRobotChangeEvent connected = Wait_for<ConnectedRobotChangeEvent>(() => Assert.True(Manager.Open_com_port(Program_port)));
             Assert.Equal(robot_type, connected?.Robot_type);
         }
 
