@@ -109,7 +109,8 @@ namespace Server
                     return result;
                 }
                 result.Version_name = update_version.Software_release_id + "." + update_version.Software_test_id;
-                RobotInfo robot = robot_info;
+                // Asked afresh: a robot that has just been burned runs its new release before the keep-alive notices.
+                RobotInfo robot = esb == null ? Ask_identity() ?? robot_info : null;
                 result.Have_update = esb != null || robot == null || update_version.Software_release_id > robot.Software_release_id ||
                                      update_version.Software_release_id == robot.Software_release_id && update_version.Software_test_id > robot.Software_test_id;
             }
