@@ -75,11 +75,19 @@ namespace Server
         }
 
         /// <summary>
-        /// The screen picks the command by its name from Get_robot_miscellaneous_names.
+        /// The screen picks the command by its name from Get_robot_miscellaneous_names; with none
+        /// picked, nothing is sent.
         /// </summary>
         public static void Robot_miscellaneous(string misc_name, List<byte> misc_params)
         {
-            Robot_api_message(ApiMessageId.Miscellaneous.ToString(), misc_params.ConvertAll(p => (uint)p), (int)Enum.Parse(typeof(MiscellaneousCommand), misc_name), 0);
+            try
+            {
+                Robot_api_message(ApiMessageId.Miscellaneous.ToString(), misc_params.ConvertAll(p => (uint)p), (int)Enum.Parse(typeof(MiscellaneousCommand), misc_name), 0);
+            }
+            catch (Exception ex)
+            {
+                Catch_exception(ex, "Robot_miscellaneous");
+            }
         }
 
         /// <summary>
