@@ -41,9 +41,10 @@ namespace Server
         #region Tests table
         /// <summary>
         /// The table is one XmlSerializer List&lt;TestType&gt;, each field an attribute so that a
-        /// row reads on one line.
+        /// row reads on one line. The serializer is built once: one built with overrides is not
+        /// cached by the framework, and the table is read on every connect.
         /// </summary>
-        static partial void Load_tests_table()
+        private static readonly Lazy<XmlSerializer> tests_serializer = new Lazy<XmlSerializer>(() =>
         {
             XmlAttributeOverrides overrides = new XmlAttributeOverrides();
             foreach (Type type in new[] { typeof(TestType), typeof(TestCommandType) })
@@ -53,9 +54,14 @@ namespace Server
                     overrides.Add(type, field.Name, new XmlAttributes { XmlAttribute = new XmlAttributeAttribute() });
                 }
             }
+            return new XmlSerializer(typeof(List<TestType>), overrides);
+        });
+
+        static partial void Load_tests_table()
+        {
             using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", Tests_file)))
             {
-                Tests_table = (List<TestType>)new XmlSerializer(typeof(List<TestType>), overrides).Deserialize(file);
+                Tests_table = (List<TestType>)tests_serializer.Value.Deserialize(file);
             }
         }
 
@@ -86,7 +92,7 @@ namespace Server
         {
             CancellationTokenSource cancel = new CancellationTokenSource();
             Interlocked.Exchange(ref running_test, cancel)?.Cancel();
-            TestType row = Tests_table.Find(test_row => test_row.Test_id == test_id);
+            TestType row = Tests_table?.Find(test_row => test_row.Test_id == test_id);
             TestType test = row ?? new TestType { Test_id = test_id, Button_text = "Test " + test_id };
             string fail_reason = "The test is not in the tests table";
             TestState state = TestState.Failed;
@@ -134,7 +140,7 @@ namespace Server
                 {
                     return TestState.Canceled;
                 }
-                byte[] answer = Send_request(ApiMessageId.Test_command, Protocol.Payload(w => w.Write(command.Api_message_type)), int.Parse(Get_setting("Robot_timeout_ms")));
+                byte[] answer = Send_request(ApiMessageId.Test_command, Protocol.Payload(w => w.Write(command.Api_message_type)), Robot_timeout_ms);
                 if (answer == null)
                 {
                     fail_reason = command.Command_name + ": the robot does not answer";
@@ -245,7 +251,7 @@ namespace Server
                     w.Write(input.Key);
                     w.Write(double.Parse(input.Value));
                 }
-            }), int.Parse(Get_setting("Robot_timeout_ms")));
+            }), Robot_timeout_ms);
             if (answer == null)
             {
                 results.Errors_messages.Add("The robot does not answer");
@@ -284,8 +290,15 @@ namespace Server
             return Bit_errors(Bit_tests(robot_type).FirstOrDefault(bit => bit.Button_text == test_type), failure_value);
         }
 
+        /// <summary>
+        /// The error parser works with no robot too, before any connect has read the table.
+        /// </summary>
         private static IEnumerable<TestType> Bit_tests(RobotType robot_type)
         {
+            if (Tests_table == null)
+            {
+                Load_tests_table();
+            }
             return Tests_table.Where(row => row.Robot_type == (int)robot_type && (row.Show_in_bit_test || row.Show_in_bit_calibration));
         }
 

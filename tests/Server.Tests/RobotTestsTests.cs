@@ -95,7 +95,6 @@ namespace Server.Tests
         [Fact]
         public void A_robot_that_does_not_answer_fails_the_test()
         {
-            Manager.Settings["Robot_timeout_ms"] = "300";
             fixture.Robot.Answering = false;
 
             Assert.Equal(TestState.Failed, Run_test(101).Test.Test_state);
