@@ -117,7 +117,8 @@ namespace Server
                 }
                 else
                 {
-                    // The calibration screen shows as the fail reason the last result that is not "Test Pass".
+                    // The result row (command 0: the table's commands count from 1); the calibration screen
+                    // shows as fail reason a last result other than "Test Pass".
                     Publish_test_tree(test, new TestCommandType { Command_id = 0, Command_name = "Result", Result_name = "Result" },
                         state == TestState.Passed ? "Test Pass\r\n" : fail_reason + "\r\n");
                 }

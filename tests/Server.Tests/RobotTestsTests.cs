@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Server;
+using System.Threading.Tasks;
 using Server.Events;
 using Xunit;
 using static Server.GlobalVariables;
@@ -54,14 +54,14 @@ namespace Server.Tests
         private TestResultEvent Run_test(int test_id)
         {
             Manager.Cancel_diagnostic_process(false);
-            Manager.Start_test(test_id);
+            Assert.True(Task.Run(() => Manager.Start_test(test_id)).Wait(5000), "the test did not end");
             return Events<TestResultEvent>().Last();
         }
 
         [Fact]
         public void A_test_with_a_user_step_passes_on_Ok()
         {
-            TestResultEvent result = Run_test(102);
+            Run_test(102);
 
             Assert.Equal(new[] { TestState.Diagnostic, TestState.Passed }, Events<TestResultEvent>().Select(e => e.Test.Test_state));
             Assert.Equal(new[] { "1", "2", "0" }, Events<UpdateTestTreeEvent>().Select(e => e.Test_tree.Command_id.ToString()));
