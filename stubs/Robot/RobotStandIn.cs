@@ -134,10 +134,17 @@ namespace Robot
             {
                 if (Answering && Handlers.TryGetValue(frame.Key, out Func<byte[], byte[]> handler))
                 {
-                    byte[] answer = handler(frame.Value);
-                    if (answer != null)
+                    try
                     {
-                        Send(frame.Key, answer);
+                        byte[] answer = handler(frame.Value);
+                        if (answer != null)
+                        {
+                            Send(frame.Key, answer);
+                        }
+                    }
+                    catch (System.IO.EndOfStreamException)
+                    {
+                        // A frame too short for its message is ignored, as the device does.
                     }
                 }
             });
