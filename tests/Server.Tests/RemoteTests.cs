@@ -134,12 +134,9 @@ namespace Server.Tests
 
             lock (fixture.Robot.Eeprom_params) fixture.Robot.Eeprom_params[(int)EepromParameterId.API_EEPROM_PARAM_ID_MOW_HEIGHT] = 47;
             Assert.True(servers.Post_remote_request(opened.Session_id, "get_settings"));
-            Wait_for(() => Received("*.settings").Length == 2);
-            Assert.Contains("API_EEPROM_PARAM_ID_MOW_HEIGHT=47", File.ReadAllText(Received("*.settings")[1]));
-
+            Wait_for(() => Received("*.settings").Length == 2 && File.ReadAllText(Received("*.settings")[1]).Contains("API_EEPROM_PARAM_ID_MOW_HEIGHT=47\n"));
             string telemetry = Path.Combine(folder, "Received", opened.Session_id + ".telemetry");
-            Wait_for(() => File.Exists(telemetry));
-            Assert.StartsWith("Robot_type=RS", File.ReadAllText(telemetry));
+            Wait_for(() => File.Exists(telemetry) && File.ReadAllText(telemetry).StartsWith("Robot_type=RS\n"));
 
             Manager.Remote_access(false, "SN123", "Station 7");
             Manager.Robot_enable_telemetry(false);
