@@ -1,7 +1,7 @@
 /*
  * Holds the robot's recent operations table together with the display settings bound to it.
- * Import_data_command only calls Manager.Last_robot_operation_get_tables and sets no property
- * itself. The table and settings are public properties that raise change notifications when
+ * Import_data_command sets only the table, to what Manager.Last_robot_operation_get_tables
+ * returns. The table and settings are public properties that raise change notifications when
  * assigned, and one lazily created instance is shared through Instance.
  */
 using System.Data;
@@ -134,8 +134,8 @@ namespace ZALVEFEN
         /// </summary>
         private void Import_data()
         {
-            // Returns as soon as Manager returns; no result is read here.
-            Manager.Last_robot_operation_get_tables();
+            // A null table (no answer) is ignored by the setter, so the last table stays.
+            Last_robot_operation_table = Manager.Last_robot_operation_get_tables();
         }
 
         #endregion
