@@ -350,7 +350,7 @@ namespace Server
         #region Data files
         private static string Shipped_file(string file_name)
         {
-            return Path.Combine(AppContext.BaseDirectory, "Data", file_name);
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file_name);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Server;
 using Server.Events;
 using Xunit;
@@ -24,52 +23,28 @@ namespace Server.Tests
             this.robot = robot;
         }
 
-        /// <summary>
-        /// Runs the call and returns the first event of type T it raises (null after the wait).
-        /// </summary>
-        private static T Wait_event<T>(Action call, int wait_ms = 10000) where T : BaseEventArgs
-        {
-            T raised = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
-            {
-                EventHandler<BaseEventArgs> handler = (sender, e) =>
-                {
-                    if (e is T && raised == null)
-                    {
-                        raised = (T)e;
-                        done.Set();
-                    }
-                };
-                Publisher.Instance.Raise_custom_event += handler;
-                call();
-                done.Wait(wait_ms);
-                Publisher.Instance.Raise_custom_event -= handler;
-            }
-            return raised;
-        }
-
         #region SD card
         [Fact]
         public void Sd_card_files_are_listed_read_and_deleted()
         {
             robot.Connect(RobotType.RX);
-            SdCardEvent listed = Wait_event<SdCardEvent>(Manager.Get_sd_card_files_name);
+            SdCardEvent listed = robot.Wait_for<SdCardEvent>(Manager.Get_sd_card_files_name);
             Assert.Equal(SdCardCommand.Get_files_name, listed.Sd_card_command);
             Assert.Equal(25, listed.Files_count);
             Assert.Equal(25, listed.Sd_files.Count);
 
             string name = listed.Sd_files[1].Name;
-            string content = Wait_event<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name })).File_content;
+            string content = robot.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name })).File_content;
             Assert.True(content.Length > 4096);
             Assert.Equal(200, content.Split('\n').Length);
 
-            SdCardEvent deleted = Wait_event<SdCardEvent>(() => Manager.Delete_sd_card_files(new List<string> { name }));
+            SdCardEvent deleted = robot.Wait_for<SdCardEvent>(() => Manager.Delete_sd_card_files(new List<string> { name }));
             Assert.Equal(SdCardCommand.Delete_file, deleted.Sd_card_command);
             Assert.Equal(name, deleted.File_name);
             Assert.DoesNotContain(deleted.Sd_files, file => file.Name == name);
             Assert.Equal(24, deleted.Files_count);
 
-            SdCardEvent read_deleted = Wait_event<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name }));
+            SdCardEvent read_deleted = robot.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name }));
             Assert.Equal(SdCardCommand.Read_less, read_deleted.Sd_card_command);
             Assert.Equal(name + " is not on the SD card", read_deleted.File_content);
             Manager.Robot_enable_periodic_communication(true, 0);
@@ -81,26 +56,26 @@ namespace Server.Tests
         public void Operation_logs_arrive_as_tables_and_are_empty_after_an_erase()
         {
             robot.Connect(RobotType.RX);
-            OperationLogResponseEvent logs = Wait_event<OperationLogResponseEvent>(Manager.Get_operation_log_data);
+            OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
             Assert.Equal(10, logs.Operation_events_log_table.Rows.Count);
             Assert.Equal(typeof(DateTime), logs.Battery_run_time_log_table.Columns[0].DataType);
             Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
 
             Manager.Erase_operation_log_data();
-            logs = Wait_event<OperationLogResponseEvent>(Manager.Get_operation_log_data);
+            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
             Assert.Empty(logs.Operation_events_log_table.Rows);
             Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
 
             Manager.Erase_battery_run_time_log_data();
-            Assert.Empty(Wait_event<OperationLogResponseEvent>(Manager.Get_operation_log_data).Battery_run_time_log_table.Rows);
+            Assert.Empty(robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data).Battery_run_time_log_table.Rows);
         }
 
         [Fact]
         public void A_silent_robot_gives_no_log_tables()
         {
             robot.Connect(RobotType.RX);
-            robot.Stand_in.Answering = false;
-            OperationLogResponseEvent logs = Wait_event<OperationLogResponseEvent>(Manager.Get_operation_log_data);
+            robot.Robot.Answering = false;
+            OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
             Assert.Null(logs.Operation_events_log_table);
             Assert.Null(logs.Battery_run_time_log_table);
             Assert.Null(Manager.Last_robot_operation_get_tables());
@@ -120,7 +95,7 @@ namespace Server.Tests
         [Fact]
         public void A_debug_log_yields_its_records_and_undefined_lines()
         {
-            DebugFileAnalizeEvent analysis = Wait_event<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, Sample_log));
+            DebugFileAnalizeEvent analysis = robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, Sample_log));
             Assert.Equal(new[] { "BATTERY", "MOTORS", "BLADE" }, analysis.Standard_debug_file_data.Select(debug => debug.Debug_name));
             Assert.Equal(new[] { "Fixed debugs:", "BATTERY", "MOTORS" }, analysis.Fixed_debugs);
             Assert.Equal(new[] { "Unfixed debugs:", "BLADE" }, analysis.Unfixed_debugs);
@@ -140,7 +115,7 @@ namespace Server.Tests
         [Fact]
         public void The_robot_type_chooses_the_fixed_records()
         {
-            DebugFileAnalizeEvent analysis = Wait_event<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RS, Sample_log));
+            DebugFileAnalizeEvent analysis = robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RS, Sample_log));
             Assert.Equal(new[] { "Fixed debugs:", "BATTERY", "MOTORS", "GPS" }, analysis.Fixed_debugs);
         }
 
@@ -150,9 +125,9 @@ namespace Server.Tests
             try
             {
                 Manager.Browse_debug_file = () => null;
-                Assert.Null(Wait_event<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null), 0));
+                Assert.Null(robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null), null, 0));
                 Manager.Browse_debug_file = () => Sample_log;
-                Assert.Equal(3, Wait_event<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null)).Standard_debug_file_data.Count);
+                Assert.Equal(3, robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null)).Standard_debug_file_data.Count);
             }
             finally
             {
@@ -165,25 +140,14 @@ namespace Server.Tests
         [Fact]
         public void An_added_language_key_is_in_the_table_after_saving_and_loading()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "logs_tests_" + Guid.NewGuid().ToString("N"));
-            string data_folder = Manager.Settings["Data_folder"];
-            try
-            {
-                Manager.Settings["Data_folder"] = folder;
-                Manager.Load_default_app_translations();
-                Manager.Add_language_key(new TranslationRowType("Start\ttest\nnow", "Start_button", 120, "Bold", "Segoe UI", "Normal", "Normal", 14.5, -1, false));
-                Manager.Add_language_key(new TranslationRowType("Start\ttest\nnow", "Start_button", 130, "Bold", "Segoe UI", "Normal", "Normal", 14.5, -1, true));
-                Manager.Release_excel_file();
-                Manager.Load_default_app_translations();
+            Manager.Load_default_app_translations();
+            Manager.Add_language_key(new TranslationRowType("Start\ttest\nnow", "Start_button", 120, "Bold", "Segoe UI", "Normal", "Normal", 14.5, -1, false));
+            Manager.Add_language_key(new TranslationRowType("Start\ttest\nnow", "Start_button", 130, "Bold", "Segoe UI", "Normal", "Normal", 14.5, -1, true));
+            Manager.Release_excel_file();
+            Manager.Load_default_app_translations();
 
-                TranslationRowType key = Languages_dictionary.Keys.Single(row => row.Source_string == "Start\ttest\nnow");
-                Assert.Equal(("Start_button", 130.0, 14.5, ""), (key.Controller_name, key.Max_witdh, key.Font_size, Languages_dictionary[key]));
-            }
-            finally
-            {
-                Manager.Settings["Data_folder"] = data_folder;
-                Directory.Delete(folder, true);
-            }
+            TranslationRowType key = Languages_dictionary.Keys.Single(row => row.Source_string == "Start\ttest\nnow");
+            Assert.Equal(("Start_button", 130.0, 14.5, ""), (key.Controller_name, key.Max_witdh, key.Font_size, Languages_dictionary[key]));
         }
         #endregion
     }
