@@ -332,7 +332,7 @@ namespace Server
                 }
                 else
                 {
-                    result.Message = Send_request(ApiMessageId.Eeprom_string, Protocol.Payload(w => { w.Write((byte)1); w.Write(0); w.Write(robot_serial_number); }), Robot_timeout_ms) == null
+                    result.Message = !Set_robot_eeprom_string((int)EepromStringId.API_EEPROM_STRING_ID_ROBOT_SERIAL_NUMBER, robot_serial_number)
                         ? "The robot did not take the serial number " + robot_serial_number
                         : "The robot serial number " + robot_serial_number + " is written and registered";
                 }

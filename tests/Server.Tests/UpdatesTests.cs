@@ -131,6 +131,7 @@ namespace Server.Tests
 
             MainboardReplecementEvent replaced = fixture.Wait_for<MainboardReplecementEvent>(() => Manager.Robot_mainboard_replacement("RC0000042"));
             Assert.Contains("written", replaced.Message);
+            Assert.Equal("RC0000042", fixture.Robot.Eeprom_strings[(int)RobotAPI.EepromStringId.API_EEPROM_STRING_ID_ROBOT_SERIAL_NUMBER]);
             Assert.Contains("RC0000042", File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "Received")).Single()));
 
             fixture.Connect(RobotType.RS);
