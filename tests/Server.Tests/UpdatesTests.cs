@@ -33,6 +33,8 @@ namespace Server.Tests
                 "# robot type;release id;test id;file name;ESBs\nRS;60100;0;rs_60100.mot;RS-ESB-1\nRS;60200;3;rs_60200.mot;RS-ESB-1,RS-ESB-2\nRC;60100;0;rc_60100.mot;RC-ESB-1\n");
             File.WriteAllBytes(Path.Combine(folder, "updates", "rs_60200.mot"), firmware);
             File.WriteAllText(Path.Combine(folder, "priority", "serials.txt"), "RC0000042\n");
+            Directory.CreateDirectory(Path.Combine(folder, "updates", "notifications"));
+            File.WriteAllText(Path.Combine(folder, "updates", "notifications", "RS.txt"), "Blades due\n\nRain sensor off\n");
             servers = new ServersStandIn(folder, Free_port(), Free_port());
             servers.Start();
             Manager.Settings["Update_server"] = $"http://localhost:{servers.Http_port}/updates/";
@@ -105,6 +107,9 @@ namespace Server.Tests
             Assert.False(Check_for_update().Have_update);
             RomCrcTestEvent crc = fixture.Wait_for<RomCrcTestEvent>(() => Manager.Robot_check_rom_crc(true));
             Assert.True(crc.Pass, crc.Message);
+            Manager.Clear_notification();
+            Manager.Check_for_notifications();
+            Assert.Equal(new[] { "Blades due", "Rain sensor off" }, Manager.Robot_notifications);
         }
 
         [Fact]
