@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Server;
 using Server.Events;
@@ -27,7 +25,7 @@ namespace Server.Tests
         public RemoteTests(RobotFixture fixture)
         {
             this.fixture = fixture;
-            servers = new ServersStandIn(folder, Free_port(), Free_port());
+            servers = new ServersStandIn(folder, RobotFixture.Free_port(), RobotFixture.Free_port());
             servers.Start();
             Manager.Settings["Jira_server"] = $"http://localhost:{servers.Http_port}/jira/";
             Manager.Settings["Remote_access_server"] = $"http://localhost:{servers.Http_port}/remote/";
@@ -51,15 +49,6 @@ namespace Server.Tests
         private List<T> Events<T>()
         {
             lock (events) return events.OfType<T>().ToList();
-        }
-
-        private static int Free_port()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private string[] Received(string pattern) =>
@@ -86,7 +75,7 @@ namespace Server.Tests
         [Fact]
         public void Refused_feedback_reports_failure()
         {
-            Manager.Settings["Smtp_port"] = Free_port().ToString();
+            Manager.Settings["Smtp_port"] = RobotFixture.Free_port().ToString();
             Manager.Send_Feedback("ZalveFen Automatic Comments", "Feedback: B", false, "Comments");
 
             SendFeedbackResponseEvent response = Events<SendFeedbackResponseEvent>().Single();
@@ -147,7 +136,7 @@ namespace Server.Tests
         [Fact]
         public void Unreachable_remote_server_reports_not_connected()
         {
-            Manager.Settings["Remote_access_server"] = $"http://localhost:{Free_port()}/remote/";
+            Manager.Settings["Remote_access_server"] = $"http://localhost:{RobotFixture.Free_port()}/remote/";
             Manager.Remote_access(true, "SN123", "Station 7");
 
             RemoteAccessEvent answer = Events<RemoteAccessEvent>().Single();

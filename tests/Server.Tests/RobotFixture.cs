@@ -28,6 +28,16 @@ namespace Server.Tests
         public string Program_port { get; private set; }
         public string Data_folder { get; } = Path.Combine(Path.GetTempPath(), "admt_tests_" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>A free localhost port for a server stand-in.</summary>
+        public static int Free_port()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public RobotFixture()
         {
             Manager.Settings["Data_folder"] = Data_folder;

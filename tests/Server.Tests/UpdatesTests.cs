@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Server.Events;
 using Servers;
@@ -35,7 +33,7 @@ namespace Server.Tests
             File.WriteAllText(Path.Combine(folder, "priority", "serials.txt"), "RC0000042\n");
             Directory.CreateDirectory(Path.Combine(folder, "updates", "notifications"));
             File.WriteAllText(Path.Combine(folder, "updates", "notifications", "RS.txt"), "Blades due\n\nRain sensor off\n");
-            servers = new ServersStandIn(folder, Free_port(), Free_port());
+            servers = new ServersStandIn(folder, RobotFixture.Free_port(), RobotFixture.Free_port());
             servers.Start();
             Manager.Settings["Update_server"] = $"http://localhost:{servers.Http_port}/updates/";
             Manager.Settings["Priority_server"] = $"http://localhost:{servers.Http_port}/priority/";
@@ -45,15 +43,6 @@ namespace Server.Tests
         {
             servers.Stop();
             Directory.Delete(folder, true);
-        }
-
-        private static int Free_port()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private SoftwareUpdatesEvent Check_for_update(string esb = null)
