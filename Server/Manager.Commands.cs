@@ -160,9 +160,10 @@ namespace Server
         /// <summary>
         /// Reads every parameter and string into the cache. It runs as a dialog's action, so
         /// EepromParametersResponseEvent ends it on every path; a robot that stops answering ends
-        /// the reading at once with All_params_returned false.
+        /// the reading at once with All_params_returned false. get_settings_init marks the read made
+        /// on connecting, which the remote screen tells apart from one it asked for.
         /// </summary>
-        public static void Robot_enable_get_settings()
+        public static void Robot_enable_get_settings(bool get_settings_init = false)
         {
             bool all_returned = false;
             try
@@ -197,7 +198,7 @@ namespace Server
             }
             finally
             {
-                Publisher.Instance.Publish_event(new EepromParametersResponseEvent { All_params_requested = true, All_params_returned = all_returned });
+                Publisher.Instance.Publish_event(new EepromParametersResponseEvent { All_params_requested = true, All_params_returned = all_returned, Get_settings_init = get_settings_init });
             }
         }
 

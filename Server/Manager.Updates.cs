@@ -127,11 +127,17 @@ namespace Server
         /// <summary>
         /// Burns firmware into the robot: the release the last update check found when file_path is
         /// null, or else the given file. It returns at once (RX burns are started on the UI thread) and
-        /// works on a thread of its own, which ends with BurningResponseEvent on every path.
+        /// works on a thread of its own, which ends with BurningResponseEvent on every path. The screen
+        /// stopped the periodic communication before burning; it goes on again once the burn ends.
         /// </summary>
         public static void Robot_burnning(RobotType robot_type, string baud_rate, string file_path, string port, bool verify)
         {
-            new Thread(() => Publisher.Instance.Publish_event(Burn(robot_type, baud_rate, file_path, port, verify))) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                BurningResponseEvent result = Burn(robot_type, baud_rate, file_path, port, verify);
+                Robot_enable_periodic_communication(true, 0);
+                Publisher.Instance.Publish_event(result);
+            }) { IsBackground = true }.Start();
         }
 
         private static BurningResponseEvent Burn(RobotType robot_type, string baud_rate, string file_path, string port, bool verify)

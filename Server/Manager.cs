@@ -178,9 +178,14 @@ namespace Server
         /// <summary>
         /// Opens the port the main window chose and starts the link threads. The keep-alive asks the
         /// robot who it is at once; its answer raises ConnectedRobotChangeEvent. False when the port cannot open.
+        /// "Auto" tries each port in turn and keeps the first whose robot answers.
         /// </summary>
         public static bool Open_com_port(string port_name)
         {
+            if (port_name == "Auto")
+            {
+                return SerialPort.GetPortNames().Any(port => Open_com_port(port) && Ask_identity() != null);
+            }
             Close_com_port(false);
             try
             {
@@ -405,8 +410,9 @@ namespace Server
         }
 
         /// <summary>
-        /// The tables come first and ConnectedRobotChangeEvent last, so a screen that reacts to the
-        /// robot change already holds the tables and configuration.
+        /// The tables come first and ConnectedRobotChangeEvent after them, so a screen that reacts to
+        /// the robot change already holds the tables and configuration; the robot's settings are
+        /// read last, for the screens that wait for them (operation log, serial numbers).
         /// </summary>
         private static void Robot_found(RobotInfo info)
         {
@@ -421,6 +427,7 @@ namespace Server
             Publisher.Instance.Publish_event(new ServerPropertiesEvent { Tests_type_table = Tests_table, Software_verions_table = Software_versions });
             Publisher.Instance.Publish_event(new RobotConfigurationEvent { Robot_type = info.Robot_type, Robot_configuration = info.Robot_configuration });
             Publisher.Instance.Publish_event(new ConnectedRobotChangeEvent { Robot_type = info.Robot_type });
+            Robot_enable_get_settings(true);
         }
 
         private static void Robot_lost()

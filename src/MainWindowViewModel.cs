@@ -2,6 +2,7 @@ using Server;
 using Server.Events;
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.IO.Ports;
 using static Server.GlobalVariables;
 
@@ -39,8 +40,8 @@ namespace ZALVEFEN
         }
 
         /// <summary>
-        /// Choosing a port opens the link; Manager then asks the robot who it is and raises
-        /// ConnectedRobotChangeEvent.
+        /// Choosing a port opens the link off the UI thread ("Auto" waits for each port's robot in
+        /// turn); Manager then asks the robot who it is and raises ConnectedRobotChangeEvent.
         /// </summary>
         public new string Selected_port
         {
@@ -48,7 +49,7 @@ namespace ZALVEFEN
             set
             {
                 base.Selected_port = value;
-                Manager.Open_com_port(value);
+                new System.Threading.Thread(() => Manager.Open_com_port(value)) { IsBackground = true }.Start();
             }
         }
         #endregion
@@ -63,7 +64,8 @@ namespace ZALVEFEN
             Set_user_type(Manager.User_type);
             Publisher.Instance.Raise_custom_event += Process_event_core;
 
-            Ports_name = new ObservableCollection<string>(SerialPort.GetPortNames());
+            // "Auto" stands first, as the burning screen expects of the list.
+            Ports_name = new ObservableCollection<string>(new[] { "Auto" }.Concat(SerialPort.GetPortNames()));
             Connection_types = new ObservableCollection<ConnectionType> { ConnectionType.SERIAL_PORT_CONNECTION };
             Selected_connection_type = ConnectionType.SERIAL_PORT_CONNECTION;
 
@@ -77,15 +79,23 @@ namespace ZALVEFEN
             {
                 Handle_connected_robot_change_event(event_to_process as ConnectedRobotChangeEvent);
             }
+            else if (event_to_process is EepromParametersResponseEvent)
+            {
+                All_settings_recived_background = (event_to_process as EepromParametersResponseEvent).All_params_returned == true ? "#FF008F4A" : "";
+            }
         }
 
         /// <summary>
-        /// None means the robot was lost. The type is shared by every screen through the base.
+        /// None means the robot was lost. The type is shared by every screen through the base. The
+        /// tabs' streams depend on the connection, so they are chosen again.
         /// </summary>
         private void Handle_connected_robot_change_event(ConnectedRobotChangeEvent connected_robot_change_event)
         {
             Connected_robot_type = connected_robot_change_event.Robot_type;
             Robot_connected = connected_robot_change_event.Robot_type != RobotType.None;
+            Robot_connection_background = Robot_connected ? "#FF008F4A" : "";
+            All_settings_recived_background = "";
+            TabControlViewModel.Instance.Tab_control_selection_change();
         }
     }
 }

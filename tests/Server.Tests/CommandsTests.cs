@@ -37,7 +37,7 @@ namespace Server.Tests
             Assert.True(Manager.Set_robot_eeprom_string(serial, "RB777"));
             Assert.Equal("RB777", fixture.Robot.Eeprom_strings[serial]);
             List<BaseEventArgs> events = new List<BaseEventArgs>();
-            EepromParametersResponseEvent done = fixture.Wait_for<EepromParametersResponseEvent>(() => Collect(events, Manager.Robot_enable_get_settings));
+            EepromParametersResponseEvent done = fixture.Wait_for<EepromParametersResponseEvent>(() => Collect(events, () => Manager.Robot_enable_get_settings()));
             Assert.True(done.All_params_requested && done.All_params_returned.Value);
             EepromParameterResponseEvent gsm = events.OfType<EepromParameterResponseEvent>().Single(e => e.Param_name == "API_EEPROM_PARAM_ID_ENABLE_GSM");
             Assert.Equal(1, gsm.Param_value);
@@ -91,7 +91,7 @@ namespace Server.Tests
         {
             Assert.False(fixture.Wait_for<LoadSettingsResultEvent>(() => Manager.Load_robot_settings(Path.Combine(fixture.Data_folder, "missing.txt"))).Sucess);
             fixture.Robot.Answering = false;
-            Assert.False(fixture.Wait_for<EepromParametersResponseEvent>(Manager.Robot_enable_get_settings).All_params_returned.Value);
+            Assert.False(fixture.Wait_for<EepromParametersResponseEvent>(() => Manager.Robot_enable_get_settings()).All_params_returned.Value);
             Assert.False(fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Hardware, true, 300, true)).Success);
             fixture.Robot.Answering = true;
         }

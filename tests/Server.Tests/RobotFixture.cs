@@ -45,7 +45,8 @@ namespace Server.Tests
         }
 
         /// <summary>
-        /// A fresh line and a fresh stand-in of that type; returns once Manager reported the robot.
+        /// A fresh line and a fresh stand-in of that type; returns once Manager reported the robot
+        /// and read its settings.
         /// </summary>
         public void Connect(GlobalVariables.RobotType robot_type)
         {
@@ -55,7 +56,10 @@ namespace Server.Tests
             Program_port = Read_pty_name();
             Robot = new RobotStandIn(robot_port, robot_type);
             Robot.Start();
-            ConnectedRobotChangeEvent connected = Wait_for<ConnectedRobotChangeEvent>(() => Assert.True(Manager.Open_com_port(Program_port)));
+            // Connecting ends with the robot's settings read; a test starts after it.
+            ConnectedRobotChangeEvent connected = null;
+            Assert.NotNull(Wait_for<EepromParametersResponseEvent>(
+                () => connected = Wait_for<ConnectedRobotChangeEvent>(() => Assert.True(Manager.Open_com_port(Program_port))), e => e.Get_settings_init));
             Assert.Equal(robot_type, connected?.Robot_type);
         }
 
