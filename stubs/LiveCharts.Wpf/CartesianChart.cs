@@ -1,5 +1,5 @@
 // Stand-in for LiveCharts.Wpf: a chart that draws each line series plainly as a polyline, with the
-// axes' labels, and raises DataClick with the point clicked.
+// axes' labels, and runs DataClickCommand with the point clicked.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +51,8 @@ namespace LiveCharts.Wpf
         public AxesCollection AxisX { get; } = new AxesCollection();
         public AxesCollection AxisY { get; } = new AxesCollection();
 
-        public event EventHandler<ChartPoint> DataClick;
+        public static readonly DependencyProperty DataClickCommandProperty = DependencyProperty.Register(nameof(DataClickCommand), typeof(System.Windows.Input.ICommand), typeof(CartesianChart));
+        public System.Windows.Input.ICommand DataClickCommand { get => (System.Windows.Input.ICommand)GetValue(DataClickCommandProperty); set => SetValue(DataClickCommandProperty, value); }
 
         public CartesianChart()
         {
@@ -185,7 +186,7 @@ namespace LiveCharts.Wpf
         }
 
         /// <summary>
-        /// A click within 10 pixels of a drawn point raises DataClick with the nearest one.
+        /// A click within 10 pixels of a drawn point runs DataClickCommand with the nearest one.
         /// </summary>
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
@@ -193,7 +194,7 @@ namespace LiveCharts.Wpf
             Point click = e.GetPosition(this);
             var nearest = drawn.OrderBy(d => (d.at - click).Length).FirstOrDefault();
             if (nearest.point != null && (nearest.at - click).Length <= 10)
-                DataClick?.Invoke(this, nearest.point);
+                DataClickCommand?.Execute(nearest.point);
         }
     }
 }

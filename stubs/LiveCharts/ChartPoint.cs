@@ -2,10 +2,9 @@
 namespace LiveCharts
 {
     /// <summary>
-    /// A point of a chart's series; Instance is the value the series was given. An EventArgs, so
-    /// that a chart's DataClick can be carried to a command by an event trigger in XAML.
+    /// A point of a chart's series; Instance is the value the series was given.
     /// </summary>
-    public class ChartPoint : System.EventArgs
+    public class ChartPoint
     {
         public object Instance { get; set; }
         public double X { get; set; }
