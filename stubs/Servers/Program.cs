@@ -1,3 +1,4 @@
+// Stands in for the outside servers the program talks to: runs ServersStandIn from the command line.
 using System;
 
 namespace Servers
