@@ -348,11 +348,6 @@ namespace Server
         #endregion
 
         #region Data files
-        private static string Shipped_file(string file_name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file_name);
-        }
-
         /// <summary>
         /// The rows of a tab-separated table file, after its title line.
         /// </summary>

@@ -59,7 +59,7 @@ namespace Server
 
         static partial void Load_tests_table()
         {
-            using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", Tests_file)))
+            using (FileStream file = File.OpenRead(Shipped_file(Tests_file)))
             {
                 Tests_table = (List<TestType>)tests_serializer.Value.Deserialize(file);
             }

@@ -88,7 +88,7 @@ namespace Server
                     {
                         if (settings == null)
                         {
-                            settings = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Settings.txt"))
+                            settings = File.ReadAllLines(Shipped_file("Settings.txt"))
                                 .Where(line => line.Contains("=") && !line.StartsWith("#"))
                                 .ToDictionary(line => line.Substring(0, line.IndexOf('=')).Trim(), line => line.Substring(line.IndexOf('=') + 1).Trim());
                         }
@@ -141,6 +141,14 @@ namespace Server
         #endregion
 
         #region Settings, log file
+        /// <summary>
+        /// A data file shipped with the library, in Data beside the program.
+        /// </summary>
+        internal static string Shipped_file(string file_name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file_name);
+        }
+
         internal static string Get_setting(string key)
         {
             return Settings.TryGetValue(key, out string value) ? value : null;
