@@ -187,7 +187,7 @@ namespace Server
                 Publisher.Instance.Publish_event(new EepromStringResponseEvent
                 {
                     Eeprom_string_dictionary = Get_robot_eeprom_string_names().ToDictionary(p => p.Value, p => p.Key),
-                    Response_info = Enum.GetValues(typeof(ApiMessageId)).Cast<ApiMessageId>().Select(m => m == ApiMessageId.Eeprom_string ? strings : new ResponseInfoType()).ToList(),
+                    Response_info = Response_info_of(ApiMessageId.Eeprom_string, strings),
                     All_strings_returned = true
                 });
                 all_returned = true;

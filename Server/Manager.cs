@@ -566,10 +566,17 @@ namespace Server
                 values[i] = reader.ReadInt64();
             }
             telemetry_values = values;
-            List<GlobalVariables.ResponseInfoType> response_info = Enum.GetValues(typeof(ApiMessageId)).Cast<int>()
-                .Select(id => new GlobalVariables.ResponseInfoType()).ToList();
-            response_info[(int)ApiMessageId.Telemetry].api_parameters = values.Select(value => new GlobalVariables.ApiParameterType { parameter = value }).ToList();
-            Publisher.Instance.Publish_event(new TelemetryResponseEvent { Response_info = response_info, Telemetry_data_dictionary = telemetry_data_dictionary });
+            GlobalVariables.ResponseInfoType telemetry = new GlobalVariables.ResponseInfoType();
+            telemetry.api_parameters = values.Select(value => new GlobalVariables.ApiParameterType { parameter = value }).ToList();
+            Publisher.Instance.Publish_event(new TelemetryResponseEvent { Response_info = Response_info_of(ApiMessageId.Telemetry, telemetry), Telemetry_data_dictionary = telemetry_data_dictionary });
+        }
+
+        /// <summary>
+        /// A response list indexed by message id, where only the given message's entry holds values.
+        /// </summary>
+        internal static List<GlobalVariables.ResponseInfoType> Response_info_of(ApiMessageId message_id, GlobalVariables.ResponseInfoType info)
+        {
+            return Enum.GetValues(typeof(ApiMessageId)).Cast<ApiMessageId>().Select(id => id == message_id ? info : new GlobalVariables.ResponseInfoType()).ToList();
         }
 
         /// <summary>
