@@ -47,7 +47,7 @@ namespace Server
         /// </summary>
         public static void Robot_drive_motors_enable(byte direction_left, byte direction_right, byte pwm_left, byte pwm_right)
         {
-            Send_message(ApiMessageId.Drive_motors, new[] { direction_left, direction_right, pwm_left, pwm_right });
+            Send_message(ApiMessageId.drive_motor, new[] { direction_left, direction_right, pwm_left, pwm_right });
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Server
         /// </summary>
         public static void Robot_mow_motors_enable(int mow_value, byte pwm_left, byte pwm_right, byte direction_left, byte direction_right)
         {
-            Send_message(ApiMessageId.Mow_motors, Protocol.Payload(w => { w.Write(mow_value); w.Write(pwm_left); w.Write(pwm_right); w.Write(direction_left); w.Write(direction_right); }));
+            Send_message(ApiMessageId.Mow_motor, Protocol.Payload(w => { w.Write(mow_value); w.Write(pwm_left); w.Write(pwm_right); w.Write(direction_left); w.Write(direction_right); }));
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Server
         /// </summary>
         public static void Robot_fake_button_press(byte button)
         {
-            Send_message(ApiMessageId.Fake_button, new[] { button });
+            Send_message(ApiMessageId.Fake_button_press, new[] { button });
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Server
                 Publisher.Instance.Publish_event(new EepromStringResponseEvent
                 {
                     Eeprom_string_dictionary = Get_robot_eeprom_string_names().ToDictionary(p => p.Value, p => p.Key),
-                    Response_info = Response_info_of(ApiMessageId.Eeprom_string, strings),
+                    Response_info = Response_info_of(ApiMessageId.Eeprom_string_get, strings),
                     All_strings_returned = true
                 });
                 all_returned = true;
@@ -251,12 +251,12 @@ namespace Server
         /// </summary>
         private static long[] Request_eeprom_param(EepromOperation operation, int index, uint value, int timeout_ms = 1000)
         {
-            return Cache_eeprom_param(Send_request(ApiMessageId.Eeprom_param, Api_payload((byte)operation, index, new[] { value }), timeout_ms));
+            return Cache_eeprom_param(Send_request(ApiMessageId.Eeprom_param_get, Api_payload((byte)operation, index, new[] { value }), timeout_ms));
         }
 
         private static string Request_eeprom_string(EepromOperation operation, int id, string value = "")
         {
-            return Cache_eeprom_string(Send_request(ApiMessageId.Eeprom_string, Protocol.Payload(w => { w.Write((byte)operation); w.Write(id); w.Write(value); })));
+            return Cache_eeprom_string(Send_request(ApiMessageId.Eeprom_string_get, Protocol.Payload(w => { w.Write((byte)operation); w.Write(id); w.Write(value); })));
         }
 
         /// <summary>
@@ -306,8 +306,8 @@ namespace Server
         /// </summary>
         static partial void Register_command_handlers()
         {
-            Add_message_handler(ApiMessageId.Eeprom_param, answer => Cache_eeprom_param(answer));
-            Add_message_handler(ApiMessageId.Eeprom_string, answer => Cache_eeprom_string(answer));
+            Add_message_handler(ApiMessageId.Eeprom_param_get, answer => Cache_eeprom_param(answer));
+            Add_message_handler(ApiMessageId.Eeprom_string_get, answer => Cache_eeprom_string(answer));
             Publisher.Instance.Raise_custom_event += (sender, e) =>
             {
                 if (e is ConnectedRobotChangeEvent)

@@ -217,7 +217,7 @@ namespace Server
         #endregion
 
         #region Built-in tests
-        // A Bit_test request starts with the BitCommand byte, then the int BIT id:
+        // A Bit request starts with the BitCommand byte, then the int BIT id:
         //   Get_inputs                                   -> int n, n x (string input name, double default)
         //   Run, int repeats, int n, n x (int input, double value changed from its default)
         //                                                -> int failure bits, int n, n x (string output name, double value)
@@ -225,7 +225,7 @@ namespace Server
         public static void Get_bit_test_input_params(int test_id)
         {
             BitTestInputsEvent inputs = new BitTestInputsEvent { Input_names = new List<string>(), Input_values = new List<string>() };
-            byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w => { w.Write((byte)BitCommand.Get_inputs); w.Write(test_id); }));
+            byte[] answer = Send_request(ApiMessageId.Bit, Protocol.Payload(w => { w.Write((byte)BitCommand.Get_inputs); w.Write(test_id); }));
             if (answer != null)
             {
                 Read_named_values(Protocol.Reader(answer), inputs.Input_names, inputs.Input_values);
@@ -241,7 +241,7 @@ namespace Server
         {
             changed_params = changed_params ?? new Dictionary<int, string>();
             BitTestResultsEvent results = new BitTestResultsEvent { Output_names = new List<string>(), Output_values = new List<string>(), Errors_messages = new List<string>() };
-            byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w =>
+            byte[] answer = Send_request(ApiMessageId.Bit, Protocol.Payload(w =>
             {
                 w.Write((byte)BitCommand.Run);
                 w.Write(test_id);

@@ -281,7 +281,7 @@ namespace Server
             byte[] answer = null;
             for (int attempt = 0; attempt < attempts && answer == null; attempt++)
             {
-                answer = Send_request(ApiMessageId.Rom_crc, null, Robot_timeout_ms);
+                answer = Send_request(ApiMessageId.rom_memory_test, null, Robot_timeout_ms);
             }
             if (answer == null)
             {

@@ -12,7 +12,7 @@ using Server.Serial_Connection;
 namespace Server
 {
     /// <summary>
-    /// Who the connected robot is, as its Identity answer tells.
+    /// Who the connected robot is, as its Robot_configuration answer tells.
     /// </summary>
     public class RobotInfo
     {
@@ -120,7 +120,7 @@ namespace Server
             main_thread_id = Thread.CurrentThread.ManagedThreadId;
             Add_message_handler(ApiMessageId.Telemetry, Handle_telemetry);
             Add_message_handler(ApiMessageId.Debug_print, payload => Add_history_line(Protocol.Reader(payload).ReadString()));
-            Add_message_handler(ApiMessageId.Analog_data, Handle_analog_data);
+            Add_message_handler(ApiMessageId.A2d, Handle_analog_data);
             Register_command_handlers();
             Register_test_handlers();
             Register_log_handlers();
@@ -400,7 +400,7 @@ namespace Server
 
         private static RobotInfo Ask_identity()
         {
-            byte[] answer = Send_request(ApiMessageId.Identity, null, Robot_timeout_ms);
+            byte[] answer = Send_request(ApiMessageId.Robot_configuration, null, Robot_timeout_ms);
             if (answer == null)
             {
                 return null;
@@ -586,7 +586,7 @@ namespace Server
         {
             BinaryReader reader = Protocol.Reader(payload);
             int count = reader.ReadInt32();
-            Add_history_line("Analog_data: " + string.Join(" ", Enumerable.Range(0, count).Select(i => reader.ReadInt32())));
+            Add_history_line("A2d: " + string.Join(" ", Enumerable.Range(0, count).Select(i => reader.ReadInt32())));
         }
 
         private static void Add_history_line(string line)
@@ -597,7 +597,7 @@ namespace Server
 
         public static void Robot_enable_analog_data(bool enable)
         {
-            Send_message(ApiMessageId.Analog_data, Protocol.Payload(writer => writer.Write(enable)));
+            Send_message(ApiMessageId.A2d, Protocol.Payload(writer => writer.Write(enable)));
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 namespace Server.RobotAPI
 {
     /// <summary>
-    /// The first byte of a Bit_test request: what is asked of the built-in test.
+    /// The first byte of a Bit request: what is asked of the built-in test.
     /// </summary>
     public enum BitCommand : byte { Get_inputs, Run }
 }

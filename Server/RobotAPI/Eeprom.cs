@@ -38,7 +38,7 @@ namespace Server.RobotAPI
     }
 
     /// <summary>
-    /// The operation byte of the Eeprom_param and Eeprom_string requests.
+    /// The operation byte of the Eeprom_param_get and Eeprom_string_get requests.
     /// </summary>
     public enum EepromOperation : byte { Get = 0, Set = 1 }
 }

@@ -49,8 +49,8 @@ namespace Robot
         partial void Register_commands()
         {
             Restore_eeprom_defaults();
-            Handlers[ApiMessageId.Eeprom_param] = Eeprom_param;
-            Handlers[ApiMessageId.Eeprom_string] = Eeprom_string;
+            Handlers[ApiMessageId.Eeprom_param_get] = Eeprom_param;
+            Handlers[ApiMessageId.Eeprom_string_get] = Eeprom_string;
             Handlers[ApiMessageId.Factory_default] = payload =>
             {
                 Last_factory_default = (FactoryDefaultType)payload[0];
@@ -59,18 +59,18 @@ namespace Robot
             };
             Handlers[ApiMessageId.Reset] = payload => { Stop_motors(); return null; };
             Handlers[ApiMessageId.Final_test_enable] = payload => { Final_test_enabled = true; return null; };
-            Handlers[ApiMessageId.Drive_motors] = payload =>
+            Handlers[ApiMessageId.drive_motor] = payload =>
             {
                 Set_telemetry("drive_left_direction", payload[0], "drive_right_direction", payload[1], "drive_left_pwm", payload[2], "drive_right_pwm", payload[3]);
                 return null;
             };
-            Handlers[ApiMessageId.Mow_motors] = payload =>
+            Handlers[ApiMessageId.Mow_motor] = payload =>
             {
                 Set_telemetry("mow_left_pwm", payload[4], "mow_right_pwm", payload[5], "mow_left_direction", payload[6], "mow_right_direction", payload[7]);
                 return null;
             };
             Handlers[ApiMessageId.Mow_pwm] = payload => { Set_telemetry("mow_pwm", BitConverter.ToInt32(payload, 0)); return null; };
-            Handlers[ApiMessageId.Fake_button] = payload => { Press_button(payload[0]); return null; };
+            Handlers[ApiMessageId.Fake_button_press] = payload => { Press_button(payload[0]); return null; };
             Handlers[ApiMessageId.Miscellaneous] = Miscellaneous;
         }
 

@@ -43,7 +43,7 @@ namespace Robot
             Telemetry["drive_left_current"] = Telemetry["drive_right_current"] = 600;
             Handlers[ApiMessageId.Test_command] = request => Protocol.Payload(w => w.Write(Telemetry[test_readings[BitConverter.ToInt32(request, 0)]]));
             Handlers[ApiMessageId.Calibration_state] = request => Protocol.Payload(w => w.Write(Calibration_flags));
-            Handlers[ApiMessageId.Bit_test] = Bit_test_request;
+            Handlers[ApiMessageId.Bit] = Bit_test_request;
         }
 
         private byte[] Bit_test_request(byte[] request)

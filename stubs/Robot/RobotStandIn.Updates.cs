@@ -30,7 +30,7 @@ namespace Robot
         /// <summary>
         /// Firmware_block: int offset, int total length, int count, the bytes; a block at offset 0
         /// starts a new image. The answer is the length of the image held so far.
-        /// Rom_crc: the answer is the image's CRC-32 (uint) and its length (int).
+        /// rom_memory_test: the answer is the image's CRC-32 (uint) and its length (int).
         /// </summary>
         partial void Register_updates()
         {
@@ -60,7 +60,7 @@ namespace Robot
                     return Protocol.Payload(w => w.Write((int)firmware.Length));
                 }
             };
-            Handlers[ApiMessageId.Rom_crc] = request =>
+            Handlers[ApiMessageId.rom_memory_test] = request =>
             {
                 byte[] image = Firmware;
                 return Protocol.Payload(w => { w.Write(Protocol.Crc32(image)); w.Write(image.Length); });

@@ -54,7 +54,7 @@ namespace Robot
             Telemetry["charge_voltage"] = 300;
             Telemetry["battery_capacity_max"] = 5000;
             Telemetry["battery_capacity"] = 4000;
-            Handlers[ApiMessageId.Identity] = request => Protocol.Payload(writer =>
+            Handlers[ApiMessageId.Robot_configuration] = request => Protocol.Payload(writer =>
             {
                 writer.Write((int)Robot_type);
                 writer.Write(Robot_configuration);
@@ -74,7 +74,7 @@ namespace Robot
                 return null;
             };
             Handlers[ApiMessageId.Debug_print] = request => { debug_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
-            Handlers[ApiMessageId.Analog_data] = request => { analog_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
+            Handlers[ApiMessageId.A2d] = request => { analog_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
             Register_commands();
             Register_tests();
             Register_logs();
@@ -199,7 +199,7 @@ namespace Robot
                     }
                     if (analog_enabled)
                     {
-                        Send(ApiMessageId.Analog_data, Protocol.Payload(writer =>
+                        Send(ApiMessageId.A2d, Protocol.Payload(writer =>
                         {
                             writer.Write(2);
                             writer.Write((int)Telemetry["battery_voltage"]);

@@ -94,7 +94,7 @@ namespace Server.Tests
         [Fact]
         public void A_corrupt_frame_is_refused_and_the_next_one_read()
         {
-            byte[] good = Protocol.Build_frame(RobotAPI.ApiMessageId.Identity, new byte[] { 1, 2 });
+            byte[] good = Protocol.Build_frame(RobotAPI.ApiMessageId.Robot_configuration, new byte[] { 1, 2 });
             byte[] bad = (byte[])good.Clone();
             bad[4] ^= 0xFF;
             var frames = new Protocol.Frame_reader().Add(bad.Concat(good).ToArray(), bad.Length + good.Length);
