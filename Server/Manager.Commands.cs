@@ -26,6 +26,31 @@ namespace Server
         private static readonly Dictionary<int, string> Eeprom_strings = new Dictionary<int, string>();
 
         private static string Settings_folder { get { return Path.Combine(Data_folder, "Settings"); } }
+
+        /// <summary>
+        /// The inputs a message sent by name carries, in this order in its payload.
+        /// </summary>
+        [Flags]
+        private enum ApiMessageInputs { None = 0, Bitmap = 1, Id = 2, Params = 4 }
+
+        /// <summary>
+        /// The inputs of each message as the Extra functions screen asks them for it
+        /// (Api_messages_listbox_select); a message not listed takes none and goes with an empty
+        /// payload, so a bare Telemetry asks for one answer and leaves the stream as it is.
+        /// </summary>
+        private static readonly Dictionary<ApiMessageId, ApiMessageInputs> Api_message_inputs = new Dictionary<ApiMessageId, ApiMessageInputs>
+        {
+            [ApiMessageId.Bit] = ApiMessageInputs.Params,
+            [ApiMessageId.Factory_default] = ApiMessageInputs.Params,
+            [ApiMessageId.Fake_button_press] = ApiMessageInputs.Params,
+            [ApiMessageId.Mow_motor] = ApiMessageInputs.Params,
+            [ApiMessageId.drive_motor] = ApiMessageInputs.Params,
+            [ApiMessageId.Eeprom_param_get] = ApiMessageInputs.Bitmap | ApiMessageInputs.Id,
+            [ApiMessageId.Eeprom_string_get] = ApiMessageInputs.Bitmap | ApiMessageInputs.Id,
+            [ApiMessageId.Eeprom_param_set] = ApiMessageInputs.Bitmap | ApiMessageInputs.Id | ApiMessageInputs.Params,
+            [ApiMessageId.eeprom_string_set] = ApiMessageInputs.Bitmap | ApiMessageInputs.Id | ApiMessageInputs.Params,
+            [ApiMessageId.Miscellaneous] = ApiMessageInputs.Id | ApiMessageInputs.Params
+        };
         #endregion
 
         #region Commands
@@ -91,15 +116,15 @@ namespace Server
         }
 
         /// <summary>
-        /// Sends a message picked by name, with the layout every parameterised request uses: the
-        /// bitmap byte, the id, then the values. Returns the frame sent, for the screen to show.
+        /// Sends a message picked by name with the inputs the screen asks for it (Api_payload).
+        /// Returns the frame sent, for the screen to show.
         /// </summary>
         public static byte[] Robot_api_message(string message_name, List<uint> message_params, int param_id, byte bitmap)
         {
             try
             {
                 ApiMessageId message_id = (ApiMessageId)Enum.Parse(typeof(ApiMessageId), message_name);
-                byte[] payload = Api_payload(bitmap, param_id, message_params);
+                byte[] payload = Api_payload(message_id, bitmap, param_id, message_params);
                 Send_message(message_id, payload);
                 return Protocol.Build_frame(message_id, payload);
             }
@@ -170,7 +195,7 @@ namespace Server
             {
                 foreach (EepromParameterId id in Enum.GetValues(typeof(EepromParameterId)))
                 {
-                    long[] param = Request_eeprom_param(EepromOperation.Get, (int)id, 0);
+                    long[] param = Request_eeprom_param(ApiMessageId.Eeprom_param_get, (int)id, 0);
                     if (param == null)
                         return;
                     Publisher.Instance.Publish_event(new EepromParameterResponseEvent { Param_name = id.ToString(), Param_value = param[0] });
@@ -178,7 +203,7 @@ namespace Server
                 ResponseInfoType strings = new ResponseInfoType();
                 foreach (EepromStringId id in Enum.GetValues(typeof(EepromStringId)))
                 {
-                    string value = Request_eeprom_string(EepromOperation.Get, (int)id);
+                    string value = Request_eeprom_string(ApiMessageId.Eeprom_string_get, (int)id);
                     if (value == null)
                         return;
                     strings.api_parameters.Add(new ApiParameterType { parameter = (int)id, parameter_string = value });
@@ -208,7 +233,7 @@ namespace Server
         /// </summary>
         public static long Get_robot_eeprom_parameter_value_by_index(short index, bool get_default)
         {
-            long[] param = Cached(Eeprom_params, index) ?? Request_eeprom_param(EepromOperation.Get, index, 0);
+            long[] param = Cached(Eeprom_params, index) ?? Request_eeprom_param(ApiMessageId.Eeprom_param_get, index, 0);
             return param == null ? -1 : param[get_default ? 1 : 0];
         }
 
@@ -223,40 +248,56 @@ namespace Server
 
         public static string Get_robot_eeprom_string_value_by_id(int id)
         {
-            return Cached(Eeprom_strings, id) ?? Request_eeprom_string(EepromOperation.Get, id) ?? string.Empty;
+            return Cached(Eeprom_strings, id) ?? Request_eeprom_string(ApiMessageId.Eeprom_string_get, id) ?? string.Empty;
         }
 
         public static bool Set_robot_eeprom_string(int id, string value)
         {
-            return Request_eeprom_string(EepromOperation.Set, id, value) == value;
+            return Request_eeprom_string(ApiMessageId.eeprom_string_set, id, value) == value;
         }
 
         /// <summary>
-        /// The payload of every parameterised request: bitmap (or operation) byte, id, values.
+        /// The payload of a message sent by name, and of the EEPROM and miscellaneous requests:
+        /// of the bitmap byte, the int id and the uint values, those its Api_message_inputs name.
         /// </summary>
-        private static byte[] Api_payload(byte bitmap, int id, IEnumerable<uint> values)
+        private static byte[] Api_payload(ApiMessageId message_id, byte bitmap, int id, IEnumerable<uint> values)
         {
-            return Protocol.Payload(w => { w.Write(bitmap); w.Write(id); foreach (uint value in values) w.Write(value); });
+            ApiMessageInputs inputs;
+            Api_message_inputs.TryGetValue(message_id, out inputs);
+            return Protocol.Payload(w =>
+            {
+                if (inputs.HasFlag(ApiMessageInputs.Bitmap))
+                    w.Write(bitmap);
+                if (inputs.HasFlag(ApiMessageInputs.Id))
+                    w.Write(id);
+                if (inputs.HasFlag(ApiMessageInputs.Params))
+                    foreach (uint value in values)
+                        w.Write(value);
+            });
         }
 
         private static bool Write_eeprom_param(int index, uint value, int timeout_ms)
         {
-            long[] param = Request_eeprom_param(EepromOperation.Set, index, value, timeout_ms);
+            long[] param = Request_eeprom_param(ApiMessageId.Eeprom_param_set, index, value, timeout_ms);
             return param != null && param[0] == value;
         }
 
         /// <summary>
         /// The robot answers with the parameter as it now holds it: index, value, default; or
-        /// with nothing when it holds no such parameter. Null when it does not answer.
+        /// with nothing when it holds no such parameter. Null when it does not answer. A get
+        /// carries no value (Api_payload drops it); the bitmap is 0.
         /// </summary>
-        private static long[] Request_eeprom_param(EepromOperation operation, int index, uint value, int timeout_ms = 1000)
+        private static long[] Request_eeprom_param(ApiMessageId message_id, int index, uint value, int timeout_ms = 1000)
         {
-            return Cache_eeprom_param(Send_request(ApiMessageId.Eeprom_param_get, Api_payload((byte)operation, index, new[] { value }), timeout_ms));
+            return Cache_eeprom_param(Send_request(message_id, Api_payload(message_id, 0, index, new[] { value }), timeout_ms));
         }
 
-        private static string Request_eeprom_string(EepromOperation operation, int id, string value = "")
+        /// <summary>
+        /// A string goes as the values of its set request, one character a value.
+        /// </summary>
+        private static string Request_eeprom_string(ApiMessageId message_id, int id, string value = "")
         {
-            return Cache_eeprom_string(Send_request(ApiMessageId.Eeprom_string_get, Protocol.Payload(w => { w.Write((byte)operation); w.Write(id); w.Write(value); })));
+            return Cache_eeprom_string(Send_request(message_id, Api_payload(message_id, 0, id, value.Select(c => (uint)c))));
         }
 
         /// <summary>
@@ -307,7 +348,9 @@ namespace Server
         static partial void Register_command_handlers()
         {
             Add_message_handler(ApiMessageId.Eeprom_param_get, answer => Cache_eeprom_param(answer));
+            Add_message_handler(ApiMessageId.Eeprom_param_set, answer => Cache_eeprom_param(answer));
             Add_message_handler(ApiMessageId.Eeprom_string_get, answer => Cache_eeprom_string(answer));
+            Add_message_handler(ApiMessageId.eeprom_string_set, answer => Cache_eeprom_string(answer));
             Publisher.Instance.Raise_custom_event += (sender, e) =>
             {
                 if (e is ConnectedRobotChangeEvent)

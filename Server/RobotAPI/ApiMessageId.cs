@@ -29,7 +29,9 @@ namespace Server.RobotAPI
         Operation_log = 19,
         Last_operation = 20,
         Firmware_block = 21,
-        rom_memory_test = 22
+        rom_memory_test = 22,
+        Eeprom_param_set = 23,
+        eeprom_string_set = 24
     }
 
     /// <summary>

@@ -36,9 +36,4 @@ namespace Server.RobotAPI
         MISC_RESET_ODOMETERS = 0,
         MISC_STOP_MOTORS = 1
     }
-
-    /// <summary>
-    /// The operation byte of the Eeprom_param_get and Eeprom_string_get requests.
-    /// </summary>
-    public enum EepromOperation : byte { Get = 0, Set = 1 }
 }

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Server.RobotAPI;
 using Server.Serial_Connection;
@@ -49,8 +50,10 @@ namespace Robot
         partial void Register_commands()
         {
             Restore_eeprom_defaults();
-            Handlers[ApiMessageId.Eeprom_param_get] = Eeprom_param;
-            Handlers[ApiMessageId.Eeprom_string_get] = Eeprom_string;
+            Handlers[ApiMessageId.Eeprom_param_get] = payload => Eeprom_param(payload, false);
+            Handlers[ApiMessageId.Eeprom_param_set] = payload => Eeprom_param(payload, true);
+            Handlers[ApiMessageId.Eeprom_string_get] = payload => Eeprom_string(payload, false);
+            Handlers[ApiMessageId.eeprom_string_set] = payload => Eeprom_string(payload, true);
             Handlers[ApiMessageId.Factory_default] = payload =>
             {
                 Last_factory_default = (FactoryDefaultType)payload[0];
@@ -85,21 +88,21 @@ namespace Robot
         }
 
         /// <summary>
-        /// Request: operation byte, index, value. Answer: index, value, default; empty for a
-        /// parameter the robot does not hold.
+        /// Request: bitmap byte (unused here: the stand-in keeps whole values), index, and for a
+        /// set the value. Answer: index, value, default; empty for a parameter the robot does not hold.
         /// </summary>
-        private byte[] Eeprom_param(byte[] payload)
+        private byte[] Eeprom_param(byte[] payload, bool set)
         {
             using (BinaryReader reader = Protocol.Reader(payload))
             {
-                EepromOperation operation = (EepromOperation)reader.ReadByte();
+                reader.ReadByte();
                 int index = reader.ReadInt32();
-                uint value = reader.ReadUInt32();
+                uint value = set ? reader.ReadUInt32() : 0;
                 lock (Eeprom_params)
                 {
                     if (!Eeprom_params.ContainsKey(index))
                         return new byte[0];
-                    if (operation == EepromOperation.Set)
+                    if (set)
                         Eeprom_params[index] = value;
                     return Protocol.Payload(w => { w.Write(index); w.Write(Eeprom_params[index]); w.Write(Eeprom_defaults[(EepromParameterId)index]); });
                 }
@@ -107,20 +110,21 @@ namespace Robot
         }
 
         /// <summary>
-        /// Request: operation byte, id, text. Answer: id, text; empty for an unknown id.
+        /// Request: bitmap byte (unused here), id, and for a set the text, one uint a character.
+        /// Answer: id, text; empty for an unknown id.
         /// </summary>
-        private byte[] Eeprom_string(byte[] payload)
+        private byte[] Eeprom_string(byte[] payload, bool set)
         {
             using (BinaryReader reader = Protocol.Reader(payload))
             {
-                EepromOperation operation = (EepromOperation)reader.ReadByte();
+                reader.ReadByte();
                 int id = reader.ReadInt32();
-                string value = reader.ReadString();
+                string value = string.Concat(Enumerable.Range(0, (payload.Length - 5) / 4).Select(i => (char)reader.ReadUInt32()));
                 lock (Eeprom_params)
                 {
                     if (!Eeprom_strings.ContainsKey(id))
                         return new byte[0];
-                    if (operation == EepromOperation.Set)
+                    if (set)
                         Eeprom_strings[id] = value;
                     return Protocol.Payload(w => { w.Write(id); w.Write(Eeprom_strings[id]); });
                 }
@@ -128,11 +132,11 @@ namespace Robot
         }
 
         /// <summary>
-        /// Request: a zero byte, the command id, then its values.
+        /// Request: the command id, then its values.
         /// </summary>
         private byte[] Miscellaneous(byte[] payload)
         {
-            switch ((MiscellaneousCommand)BitConverter.ToInt32(payload, 1))
+            switch ((MiscellaneousCommand)BitConverter.ToInt32(payload, 0))
             {
                 case MiscellaneousCommand.MISC_RESET_ODOMETERS:
                     Set_telemetry("drive_left_odometer_ticks", 0, "drive_right_odometer_ticks", 0, "front_wheel_odometer_ticks", 0);

@@ -74,7 +74,16 @@ namespace Robot
                 return null;
             };
             Handlers[ApiMessageId.Debug_print] = request => { debug_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
-            Handlers[ApiMessageId.A2d] = request => { analog_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
+            // Empty: one analog-data answer; a bool: the stream on or off, no answer.
+            Handlers[ApiMessageId.A2d] = request =>
+            {
+                if (request.Length == 0)
+                {
+                    return Analog_payload();
+                }
+                analog_enabled = Protocol.Reader(request).ReadBoolean();
+                return null;
+            };
             Register_commands();
             Register_tests();
             Register_logs();
@@ -142,9 +151,9 @@ namespace Robot
                             Send(frame.Key, answer);
                         }
                     }
-                    catch (System.IO.EndOfStreamException)
+                    catch (Exception ex) when (ex is System.IO.EndOfStreamException || ex is IndexOutOfRangeException || ex is ArgumentException)
                     {
-                        // A frame too short for its message is ignored, as the device does.
+                        // A frame too short for its message (an empty one too) is ignored, as the device does.
                     }
                 }
             });
@@ -168,6 +177,19 @@ namespace Robot
                 {
                     writer.Write(Telemetry[name]);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Analog data: int count, then the values as ints.
+        /// </summary>
+        private byte[] Analog_payload()
+        {
+            return Protocol.Payload(writer =>
+            {
+                writer.Write(2);
+                writer.Write((int)Telemetry["battery_voltage"]);
+                writer.Write((int)Telemetry["charge_voltage"]);
             });
         }
 
@@ -199,12 +221,7 @@ namespace Robot
                     }
                     if (analog_enabled)
                     {
-                        Send(ApiMessageId.A2d, Protocol.Payload(writer =>
-                        {
-                            writer.Write(2);
-                            writer.Write((int)Telemetry["battery_voltage"]);
-                            writer.Write((int)Telemetry["charge_voltage"]);
-                        }));
+                        Send(ApiMessageId.A2d, Analog_payload());
                     }
                 }
             }

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Server.Events;
 using Server.RobotAPI;
+using Server.Serial_Connection;
 using Xunit;
 using static Server.GlobalVariables;
 
@@ -81,9 +83,32 @@ namespace Server.Tests
             {
                 Manager.Robot_enable_telemetry(true, 50);
                 Manager.Robot_fake_button_press(down);
-            }, e => e.Response_info[1].api_parameters[e.Telemetry_data_dictionary["robot_buttons"]].parameter != 0);
+            }, e => Telemetry_value(e, "robot_buttons") != 0);
             Manager.Robot_enable_telemetry(false);
-            Assert.Equal(1L << down, telemetry.Response_info[1].api_parameters[telemetry.Telemetry_data_dictionary["robot_buttons"]].parameter);
+            Assert.Equal(1L << down, Telemetry_value(telemetry, "robot_buttons"));
+        }
+
+        [Fact]
+        public void A_raw_eeprom_param_set_and_a_miscellaneous_command_reach_the_robot()
+        {
+            Manager.Robot_api_message("Eeprom_param_set", new List<uint> { 66 }, Mow_height, 7);
+            Assert.True(SpinWait.SpinUntil(() => fixture.Robot.Eeprom_params[Mow_height] == 66, 2000));
+            fixture.Robot.Telemetry["drive_left_odometer_ticks"] = 500;
+            Manager.Robot_miscellaneous("MISC_RESET_ODOMETERS", new List<byte>());
+            Assert.True(SpinWait.SpinUntil(() => fixture.Robot.Telemetry["drive_left_odometer_ticks"] == 0, 2000));
+        }
+
+        [Fact]
+        public void A_raw_telemetry_goes_empty_and_leaves_the_stream_running()
+        {
+            Manager.Robot_enable_telemetry(true, 50);
+            Assert.Equal(Protocol.Build_frame(ApiMessageId.Telemetry, new byte[0]), Manager.Robot_api_message("Telemetry", new List<uint>(), 0, 0));
+            // The robot has answered the bare request by now; a later value comes only from the stream.
+            Thread.Sleep(300);
+            fixture.Robot.Telemetry["mow_pwm"] = 88;
+            TelemetryResponseEvent streamed = fixture.Wait_for<TelemetryResponseEvent>(() => { }, e => Telemetry_value(e, "mow_pwm") == 88);
+            Manager.Robot_enable_telemetry(false);
+            Assert.NotNull(streamed);
         }
 
         [Fact]
@@ -94,6 +119,11 @@ namespace Server.Tests
             Assert.False(fixture.Wait_for<EepromParametersResponseEvent>(() => Manager.Robot_enable_get_settings()).All_params_returned.Value);
             Assert.False(fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Hardware, true, 300, true)).Success);
             fixture.Robot.Answering = true;
+        }
+
+        private static long Telemetry_value(TelemetryResponseEvent telemetry, string name)
+        {
+            return telemetry.Response_info[(int)ApiMessageId.Telemetry].api_parameters[telemetry.Telemetry_data_dictionary[name]].parameter;
         }
 
         /// <summary>
