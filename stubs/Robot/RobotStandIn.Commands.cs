@@ -1,7 +1,7 @@
 // Stands in for the robot's command handling and its EEPROM: motor, button and miscellaneous
 // commands change the robot's state and its telemetry; the EEPROM keeps what is written until a
-// factory default restores the factory values. Its clock is the PC's already, so setting the
-// date and time changes nothing here.
+// factory default restores the factory values. Its clock keeps the date and time the program
+// sets and runs on from them, as its telemetry reports.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +43,11 @@ namespace Robot
             { (int)EepromStringId.API_EEPROM_STRING_ID_MAINBOARD_VERSION_NAME, "MB-2" }
         };
 
+        /// <summary>
+        /// How far the robot's clock is from the PC's: it runs on from the time last set.
+        /// </summary>
+        public TimeSpan Clock_offset { get; set; }
+
         public bool Final_test_enabled { get; private set; }
         public FactoryDefaultType Last_factory_default { get; private set; }
         #endregion
@@ -75,6 +80,13 @@ namespace Robot
             Handlers[ApiMessageId.Mow_pwm] = payload => { Set_telemetry("mow_pwm", BitConverter.ToInt32(payload, 0)); return null; };
             Handlers[ApiMessageId.Fake_button_press] = payload => { Press_button(payload[0]); return null; };
             Handlers[ApiMessageId.Miscellaneous] = Miscellaneous;
+            // Days since 2000-01-01 and seconds of the day, as the telemetry reports them.
+            Handlers[ApiMessageId.Date_time] = payload =>
+            {
+                BinaryReader reader = Protocol.Reader(payload);
+                Clock_offset = new DateTime(2000, 1, 1).AddDays(reader.ReadInt32()).AddSeconds(reader.ReadInt32()) - DateTime.Now;
+                return null;
+            };
         }
 
         #region Handlers

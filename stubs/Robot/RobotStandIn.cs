@@ -165,7 +165,7 @@ namespace Robot
         /// </summary>
         private byte[] Telemetry_payload()
         {
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.Now + Clock_offset;
             Telemetry["get_robot_current_date"] = (long)(now.Date - new DateTime(2000, 1, 1)).TotalDays;
             Telemetry["get_robot_current_rtc_time"] = (long)now.TimeOfDay.TotalSeconds;
             Telemetry["battery_voltage"] += Telemetry["charge_voltage"] > 10000 ? 1 : -1;

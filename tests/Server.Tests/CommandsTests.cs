@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -86,6 +87,19 @@ namespace Server.Tests
             }, e => Telemetry_value(e, "robot_buttons") != 0);
             Manager.Robot_enable_telemetry(false);
             Assert.Equal(1L << down, Telemetry_value(telemetry, "robot_buttons"));
+        }
+
+        [Fact]
+        public void The_clock_set_reads_back_from_the_telemetry()
+        {
+            fixture.Robot.Clock_offset = TimeSpan.FromDays(-3);
+            TelemetryResponseEvent telemetry = fixture.Wait_for<TelemetryResponseEvent>(() =>
+            {
+                Manager.Set_robot_date_time();
+                Manager.Robot_enable_telemetry(true, 50);
+            }, e => Math.Abs((new DateTime(2000, 1, 1).AddDays(Telemetry_value(e, "get_robot_current_date")).AddSeconds(Telemetry_value(e, "get_robot_current_rtc_time")) - DateTime.Now).TotalSeconds) < 5);
+            Manager.Robot_enable_telemetry(false);
+            Assert.NotNull(telemetry);
         }
 
         [Fact]
