@@ -82,6 +82,8 @@ namespace Server
         #region Tests and calibrations
         // A Test_command request is the int test-command code (the command's Api_message_type);
         // the robot answers with the long reading.
+        // A Calibration_state request is empty, or the int Indication_id of a calibration that has
+        // just passed, which the robot then keeps as done; the robot answers with its int flags.
 
         /// <summary>
         /// Runs the commands of a test or calibration in turn; it stops at the first reading out of
@@ -155,6 +157,12 @@ namespace Server
                     return TestState.Failed;
                 }
             }
+            // The robot keeps the calibration flags, but only the program judges the readings.
+            if (test.Show_in_calibrations && !Request_calibration_flags(Protocol.Payload(w => w.Write(test.Indication_id))))
+            {
+                fail_reason = test.Button_text + ": the robot does not answer";
+                return TestState.Failed;
+            }
             return TestState.Passed;
         }
 
@@ -206,13 +214,27 @@ namespace Server
             });
         }
 
-        public static void Robot_check_calibration_state()
+        /// <summary>
+        /// Asks the robot for its calibration flags. The Robot defaults screen keeps the answer as
+        /// Calibrations_state: each Indication_id's calibration done or not, its button green or red.
+        /// </summary>
+        public static Dictionary<int, bool> Robot_check_calibration_state()
         {
-            byte[] answer = Send_request(ApiMessageId.Calibration_state, null);
+            Request_calibration_flags(null);
+            return Enumerable.Range(0, 32).ToDictionary(bit => bit, bit => (Calibration_flags >> bit & 1) != 0);
+        }
+
+        /// <summary>
+        /// False when the robot does not answer; the flags then stay as last reported.
+        /// </summary>
+        private static bool Request_calibration_flags(byte[] payload)
+        {
+            byte[] answer = Send_request(ApiMessageId.Calibration_state, payload);
             if (answer != null)
             {
                 Calibration_flags = Protocol.Reader(answer).ReadInt32();
             }
+            return answer != null;
         }
         #endregion
 

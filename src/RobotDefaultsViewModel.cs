@@ -297,7 +297,7 @@ namespace ZALVEFEN
 
                 // Runs after every successful reset whatever the load outcome; the failure path
                 // below only rechecks calibration.
-                Manager.Robot_check_calibration_state();
+                Check_calibration_state();
                 Manager.Robot_enable_get_settings();
             }
             else
@@ -305,7 +305,7 @@ namespace ZALVEFEN
                 // Otherwise Prompt the info to the user.
                 await Open_message_dialog(DialogType.Ok, "Factory default", factory_default_event.Message, null, null, DialogsUserButton.Ok, DialogsUserButton.Cancel, 15, 15, null, false);
 
-                Manager.Robot_check_calibration_state();
+                Check_calibration_state();
             }
         }
 
@@ -349,7 +349,7 @@ namespace ZALVEFEN
 
                     // Runs for every final result, including a canceled test, which skips the
                     // result dialog.
-                    Manager.Robot_check_calibration_state();
+                    Check_calibration_state();
                 }
                 // In case the result is an immadiate response of request, update the dialog view model and show it to the user.
                 else
@@ -370,6 +370,9 @@ namespace ZALVEFEN
             // objects, which belong to the thread that creates them. Invoke with an async lambda
             // returns that lambda's Task, so the await waits on it; the lambda has no await of its
             // own and finishes inside Invoke.
+            // The calibration flags are read first, here on the publisher's thread, so the
+            // buttons are built with them.
+            Calibrations_state = Manager.Robot_check_calibration_state();
             await Application.Current.Dispatcher.Invoke(async () =>
             {
                 Load_tests_button(selected_robot_change_event.Robot_type);
@@ -530,6 +533,16 @@ namespace ZALVEFEN
                 // Proccess factory default type.
                 Manager.Robot_factory_default(factory_default_type, true, 1000, true);
             }
+        }
+
+        /// <summary>
+        /// Keeps the robot's calibration flags and rebuilds the calibration buttons, which show
+        /// each calibration red or green by them.
+        /// </summary>
+        private void Check_calibration_state()
+        {
+            Calibrations_state = Manager.Robot_check_calibration_state();
+            Load_tests_button(Connected_robot_type);
         }
 
         /// <summary>

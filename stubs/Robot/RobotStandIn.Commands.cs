@@ -1,7 +1,7 @@
 // Stands in for the robot's command handling and its EEPROM: motor, button and miscellaneous
 // commands change the robot's state and its telemetry; the EEPROM keeps what is written until a
-// factory default restores the factory values. Its clock keeps the date and time the program
-// sets and runs on from them, as its telemetry reports.
+// factory default restores the factory values (an Unknown one is refused). Its clock keeps the
+// date and time the program sets and runs on from them, as its telemetry reports.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,10 +59,15 @@ namespace Robot
             Handlers[ApiMessageId.Eeprom_param_set] = payload => Eeprom_param(payload, true);
             Handlers[ApiMessageId.Eeprom_string_get] = payload => Eeprom_string(payload, false);
             Handlers[ApiMessageId.eeprom_string_set] = payload => Eeprom_string(payload, true);
+            // Answer 1 when done; an Unknown type is refused (0). A Hardware default clears the calibrations.
             Handlers[ApiMessageId.Factory_default] = payload =>
             {
+                if ((FactoryDefaultType)payload[0] == FactoryDefaultType.Unknown)
+                    return new byte[] { 0 };
                 Last_factory_default = (FactoryDefaultType)payload[0];
                 Restore_eeprom_defaults();
+                if (Last_factory_default == FactoryDefaultType.Hardware)
+                    Calibration_flags = 0;
                 return new byte[] { 1 };
             };
             Handlers[ApiMessageId.Reset] = payload => { Stop_motors(); return null; };

@@ -1,6 +1,7 @@
 // Stands in for the robot's test commands, its built-in tests (BIT) and its calibration flags. Each
 // answer is read from the stand-in's telemetry, so a test that sets a telemetry value can make a
-// step or a BIT fail.
+// step or a BIT fail. A calibration's flag is set when the program reports it passed (the program
+// judges the readings), and a Hardware factory default clears them all.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +43,15 @@ namespace Robot
             // What the wheels draw while a test turns them.
             Telemetry["drive_left_current"] = Telemetry["drive_right_current"] = 600;
             Handlers[ApiMessageId.Test_command] = request => Protocol.Payload(w => w.Write(Telemetry[test_readings[BitConverter.ToInt32(request, 0)]]));
-            Handlers[ApiMessageId.Calibration_state] = request => Protocol.Payload(w => w.Write(Calibration_flags));
+            // Empty: the flags; an int: the Indication_id of a calibration that passed.
+            Handlers[ApiMessageId.Calibration_state] = request =>
+            {
+                if (request.Length > 0)
+                {
+                    Calibration_flags |= 1 << BitConverter.ToInt32(request, 0);
+                }
+                return Protocol.Payload(w => w.Write(Calibration_flags));
+            };
             Handlers[ApiMessageId.Bit] = Bit_test_request;
         }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Server.Events;
+using Server.RobotAPI;
 using Xunit;
 using static Server.GlobalVariables;
 
@@ -90,6 +91,21 @@ namespace Server.Tests
             Assert.True(reason.Is_calibration);
             Assert.Contains("500 is out of -100..100", reason.Test_tree.Result_value);
             Assert.Equal(2, Events<UpdateTestTreeEvent>().Count);
+        }
+
+        [Fact]
+        public void A_passed_calibration_sets_its_flag_which_a_hardware_default_clears_and_an_unknown_default_is_refused()
+        {
+            Assert.True(fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Hardware, true, 1000, true)).Success);
+            Assert.False(Manager.Robot_check_calibration_state()[0]);
+            fixture.Robot.Telemetry["accelerometer_x_reading"] = 500;
+            Assert.Equal(TestState.Failed, Run_test(103).Test.Test_state);
+            Assert.False(Manager.Robot_check_calibration_state()[0]);
+            fixture.Robot.Telemetry["accelerometer_x_reading"] = 0;
+            Assert.Equal(TestState.Passed, Run_test(103).Test.Test_state);
+            Assert.True(Manager.Robot_check_calibration_state()[0]);
+            Assert.False(fixture.Wait_for<FactoryDefaultEvent>(() => Manager.Robot_factory_default(FactoryDefaultType.Unknown, true, 1000, true)).Success);
+            Assert.True(Manager.Robot_check_calibration_state()[0]);
         }
 
         [Fact]
