@@ -257,8 +257,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The payload of a message sent by name, and of the EEPROM and miscellaneous requests:
-        /// of the bitmap byte, the int id and the uint values, those its Api_message_inputs name.
+        /// The payload of a message sent by name, and of the EEPROM and miscellaneous requests: the
+        /// bitmap byte, the int id and the uint values, each only if its Api_message_inputs has it.
         /// </summary>
         private static byte[] Api_payload(ApiMessageId message_id, byte bitmap, int id, IEnumerable<uint> values)
         {

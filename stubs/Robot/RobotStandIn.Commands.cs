@@ -105,8 +105,8 @@ namespace Robot
         }
 
         /// <summary>
-        /// Request: bitmap byte (unused here: the stand-in keeps whole values), index, and for a
-        /// set the value. Answer: index, value, default; empty for a parameter the robot does not hold.
+        /// Request: bitmap byte (the stand-in does not use it), index, and for a set the value.
+        /// Answer: index, value, default; empty for a parameter the robot does not hold.
         /// </summary>
         private byte[] Eeprom_param(byte[] payload, bool set)
         {
