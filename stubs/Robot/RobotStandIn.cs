@@ -54,7 +54,7 @@ namespace Robot
             Telemetry["charge_voltage"] = 300;
             Telemetry["battery_capacity_max"] = 5000;
             Telemetry["battery_capacity"] = 4000;
-            Handlers[ApiMessageId.Identity] = request => Protocol.Payload(writer =>
+            Handlers[ApiMessageId.Robot_configuration] = request => Protocol.Payload(writer =>
             {
                 writer.Write((int)Robot_type);
                 writer.Write(Robot_configuration);
@@ -74,7 +74,16 @@ namespace Robot
                 return null;
             };
             Handlers[ApiMessageId.Debug_print] = request => { debug_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
-            Handlers[ApiMessageId.Analog_data] = request => { analog_enabled = Protocol.Reader(request).ReadBoolean(); return null; };
+            // Empty: one analog-data answer; a bool: the stream on or off, no answer.
+            Handlers[ApiMessageId.A2d] = request =>
+            {
+                if (request.Length == 0)
+                {
+                    return Analog_payload();
+                }
+                analog_enabled = Protocol.Reader(request).ReadBoolean();
+                return null;
+            };
             Register_commands();
             Register_tests();
             Register_logs();
@@ -142,9 +151,9 @@ namespace Robot
                             Send(frame.Key, answer);
                         }
                     }
-                    catch (System.IO.EndOfStreamException)
+                    catch (Exception ex) when (ex is System.IO.EndOfStreamException || ex is IndexOutOfRangeException || ex is ArgumentException)
                     {
-                        // A frame too short for its message is ignored, as the device does.
+                        // A frame too short for its message (an empty one too) is ignored, as the device does.
                     }
                 }
             });
@@ -156,7 +165,7 @@ namespace Robot
         /// </summary>
         private byte[] Telemetry_payload()
         {
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.Now + Clock_offset;
             Telemetry["get_robot_current_date"] = (long)(now.Date - new DateTime(2000, 1, 1)).TotalDays;
             Telemetry["get_robot_current_rtc_time"] = (long)now.TimeOfDay.TotalSeconds;
             Telemetry["battery_voltage"] += Telemetry["charge_voltage"] > 10000 ? 1 : -1;
@@ -168,6 +177,19 @@ namespace Robot
                 {
                     writer.Write(Telemetry[name]);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Analog data: int count, then the values as ints.
+        /// </summary>
+        private byte[] Analog_payload()
+        {
+            return Protocol.Payload(writer =>
+            {
+                writer.Write(2);
+                writer.Write((int)Telemetry["battery_voltage"]);
+                writer.Write((int)Telemetry["charge_voltage"]);
             });
         }
 
@@ -199,12 +221,7 @@ namespace Robot
                     }
                     if (analog_enabled)
                     {
-                        Send(ApiMessageId.Analog_data, Protocol.Payload(writer =>
-                        {
-                            writer.Write(2);
-                            writer.Write((int)Telemetry["battery_voltage"]);
-                            writer.Write((int)Telemetry["charge_voltage"]);
-                        }));
+                        Send(ApiMessageId.A2d, Analog_payload());
                     }
                 }
             }
