@@ -53,8 +53,9 @@ namespace ZALVEFEN
         public RelayCommand Skip_button_command { get; set; }
 
         /// <summary>
-        /// Set as the Command of the buttons a caller puts in Dialog_custom_content; the parameter
-        /// is the choice the caller reads back from Custom_content_selected_item.
+        /// Set as the Command of the buttons a caller puts in Dialog_custom_content, and run by a pick
+        /// in the selection list; the parameter is the choice the caller reads back from
+        /// Custom_content_selected_item.
         /// </summary>
         public ICommand Custom_content_handler_command { get; set; }
 
@@ -109,10 +110,15 @@ namespace ZALVEFEN
 
         /// <summary>
         /// The choice is stored before the dialog closes, and reported as Ok so that the opener
-        /// does not take it for a Cancel.
+        /// does not take it for a Cancel. The selection list also reports the empty selection a new
+        /// list brings, which is no choice.
         /// </summary>
         private void Custom_content_handler(string selected_item)
         {
+            if (string.IsNullOrEmpty(selected_item))
+            {
+                return;
+            }
             Custom_content_selected_item = selected_item;
             Button_press(DialogsUserButton.Ok.ToString());
         }
