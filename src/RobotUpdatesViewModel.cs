@@ -941,7 +941,7 @@ namespace ZALVEFEN
                     Burning_path = selected_burning_path;
                     // Drops the last four characters, meaning a dot and a three-letter extension:
                     // "rel_12.mot" becomes "rel_12".
-                    burning_software_version = System.IO.Path.GetFileName(selected_burning_path).Remove(System.IO.Path.GetFileName(selected_burning_path).Length - 4);
+                    Burning_software_version = System.IO.Path.GetFileName(selected_burning_path).Remove(System.IO.Path.GetFileName(selected_burning_path).Length - 4);
                 }
                 else
                 {
@@ -997,7 +997,7 @@ namespace ZALVEFEN
 
                     // Replace turns every 'v' in the second string into 't', marking it as the
                     // test version.
-                    burning_software_version = GlobalFunctions.Convert_robot_software_release_id_to_string(version_long, "v") +
+                    Burning_software_version = GlobalFunctions.Convert_robot_software_release_id_to_string(version_long, "v") +
                         " , " + GlobalFunctions.Convert_robot_software_release_id_to_string(test_version_long, "v").Replace('v', 't');
                 }
 
