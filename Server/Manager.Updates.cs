@@ -157,7 +157,8 @@ namespace Server
                 }
                 byte[] image = File.ReadAllBytes(file_path);
                 burned_file = file_path;
-                if (serial_port?.PortName != port && !Open_com_port(port))
+                // "Auto" burns over the connected robot's link; without one it opens the port a robot answers on.
+                if (serial_port?.PortName != port && !(port == "Auto" && robot_info != null) && !Open_com_port(port))
                 {
                     return new BurningResponseEvent { Message = "The port " + port + " cannot be opened" };
                 }
@@ -376,7 +377,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Reads the connected robot's notifications (notifications/TYPE.txt on the update server, one a line).
+        /// Reads the connected robot's notifications (notifications/TYPE.txt on the update server, one a line)
+        /// and shows them, when there are any, as a UserMessageEvent.
         /// </summary>
         public static void Check_for_notifications()
         {
@@ -384,6 +386,10 @@ namespace Server
             {
                 Robot_notifications = Encoding.UTF8.GetString(Http_request(Get_setting("Update_server") + "notifications/" + Connected_robot_type + ".txt"))
                                               .Split('\n').Select(line => line.Trim()).Where(line => line != string.Empty).ToList();
+                if (Robot_notifications.Count > 0)
+                {
+                    Publisher.Instance.Publish_event(new UserMessageEvent { Header = "Robot notifications", Message = string.Join(Environment.NewLine, Robot_notifications) });
+                }
             }
             catch (Exception ex)
             {

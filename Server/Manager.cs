@@ -134,7 +134,7 @@ namespace Server
         static partial void Register_update_handlers();
         static partial void Register_remote_handlers();
         /// <summary>
-        /// Fill Tests_table and Software_versions on each connect, before ServerPropertiesEvent carries them.
+        /// Fill Tests_table and Software_versions, before ServerPropertiesEvent carries them.
         /// </summary>
         static partial void Load_tests_table();
         static partial void Load_software_versions();
@@ -418,6 +418,18 @@ namespace Server
         }
 
         /// <summary>
+        /// Loads the tests and versions tables and hands them to the screens. The program calls it
+        /// once at its start, so that a robot that is not connected can be burned from the
+        /// versions table; each connect reloads them.
+        /// </summary>
+        public static void Load_server_properties()
+        {
+            Load_tests_table();
+            Load_software_versions();
+            Publisher.Instance.Publish_event(new ServerPropertiesEvent { Tests_type_table = Tests_table, Software_verions_table = Software_versions });
+        }
+
+        /// <summary>
         /// The tables come first and ConnectedRobotChangeEvent after them, so a screen that reacts to
         /// the robot change already holds the tables and configuration; the robot's settings are
         /// read last, for the screens that wait for them (operation log, serial numbers).
@@ -426,13 +438,11 @@ namespace Server
         {
             robot_info = info;
             Connected_robot_type = info.Robot_type;
-            Load_tests_table();
-            Load_software_versions();
+            Load_server_properties();
             if (telemetry_interval_ms > 0)
             {
                 Robot_enable_telemetry(true, telemetry_interval_ms);
             }
-            Publisher.Instance.Publish_event(new ServerPropertiesEvent { Tests_type_table = Tests_table, Software_verions_table = Software_versions });
             Publisher.Instance.Publish_event(new RobotConfigurationEvent { Robot_type = info.Robot_type, Robot_configuration = info.Robot_configuration });
             Publisher.Instance.Publish_event(new ConnectedRobotChangeEvent { Robot_type = info.Robot_type });
             Robot_enable_get_settings(true);

@@ -77,19 +77,30 @@ namespace Server.Tests
             Assert.True(fixture.Wait_for<MainboardReplecementEvent>(() => Manager.Robot_mainboard_replacement("RC0000042")).Software_update_fail);
         }
 
+        /// <summary>
+        /// The burning screen's server burn (no file, no verification) through port, which ends with the
+        /// robot running the new release.
+        /// </summary>
+        private void Burn_the_update(string port)
+        {
+            BurningResponseEvent burn = fixture.Wait_for<BurningResponseEvent>(() => Manager.Robot_burnning(RobotType.RS, "38400", null, port, false), null, 20000);
+            Assert.True(burn.Success, burn.Message);
+            Assert.Equal(firmware, fixture.Robot.Firmware);
+            Assert.Equal((60200, 3), (fixture.Robot.Software_release_id, fixture.Robot.Software_test_id));
+        }
+
         [Fact]
-        public void A_server_burn_reaches_the_robot_whole_and_passes_the_crc()
+        public void A_server_burn_over_Auto_reaches_the_connected_robot_whole_passes_the_crc_and_shows_its_notifications()
         {
             fixture.Connect(RobotType.RS);
+            Manager.Robot_enable_periodic_communication(false, 0);
             Assert.True(Check_for_update().Have_update);
             List<double> progress = new List<double>();
             EventHandler<BaseEventArgs> on_progress = (sender, e) => { if (e is UpdateProgressBarEvent bar) lock (progress) progress.Add(bar.Status_bar_percent); };
             Publisher.Instance.Raise_custom_event += on_progress;
-            BurningResponseEvent burn = fixture.Wait_for<BurningResponseEvent>(() => Manager.Robot_burnning(RobotType.RS, "38400", null, fixture.Program_port, false), null, 20000);
+            Burn_the_update("Auto");
             Publisher.Instance.Raise_custom_event -= on_progress;
 
-            Assert.True(burn.Success, burn.Message);
-            Assert.Equal(firmware, fixture.Robot.Firmware);
             Assert.True(progress.Count > 3);
             Assert.Equal(100, progress.Last());
             Assert.NotNull(fixture.Wait_for<RobotResponseEvent>(() => Manager.Wait_for_robot_response(true)));
@@ -97,8 +108,25 @@ namespace Server.Tests
             RomCrcTestEvent crc = fixture.Wait_for<RomCrcTestEvent>(() => Manager.Robot_check_rom_crc(true));
             Assert.True(crc.Pass, crc.Message);
             Manager.Clear_notification();
-            Manager.Check_for_notifications();
-            Assert.Equal(new[] { "Blades due", "Rain sensor off" }, Manager.Robot_notifications);
+            UserMessageEvent notifications = fixture.Wait_for<UserMessageEvent>(Manager.Check_for_notifications, null, 0);
+            Assert.Equal("Blades due" + Environment.NewLine + "Rain sensor off", notifications?.Message);
+            File.WriteAllText(Path.Combine(folder, "updates", "notifications", "RS.txt"), "\n");
+            Assert.Null(fixture.Wait_for<UserMessageEvent>(Manager.Check_for_notifications, null, 0));
+        }
+
+        [Fact]
+        public void A_server_burn_reaches_a_robot_that_is_not_connected_through_the_esb_of_the_table_loaded_at_start()
+        {
+            fixture.Connect(RobotType.RS);
+            Manager.Close_com_port(false);
+            ServerPropertiesEvent start = fixture.Wait_for<ServerPropertiesEvent>(Manager.Load_server_properties, null, 0);
+            Assert.NotEmpty(start.Tests_type_table);
+            Assert.Contains(start.Software_verions_table, version => version.Robot_type == (int)RobotType.RS && version.esb.Contains("rs-esb-2"));
+
+            Manager.Robot_enable_periodic_communication(false, 0);
+            Manager.Set_robot_params(RobotType.RS, fixture.Program_port);
+            Assert.True(Check_for_update("rs-esb-2").Have_update);
+            Burn_the_update(fixture.Program_port);
         }
 
         [Fact]
