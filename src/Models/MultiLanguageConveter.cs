@@ -250,11 +250,11 @@ namespace ZALVEFEN.Models
             }
             else
             {
-                // For an unknown pair, reuse the entry of another control with the same text and
-                // the same width.
+                // For an unknown pair, reuse the non-empty entry of another control with the same
+                // text and the same width.
                 GlobalVariables.TranslationRowType similar_key = GlobalVariables.Languages_dictionary.Keys.FirstOrDefault(key =>
                 (key.Source_string == source_string && key.Controller_name != controller_name && key.Max_witdh == max_width));
-                if (similar_key != null)
+                if (similar_key != null && GlobalVariables.Languages_dictionary[similar_key] != null && GlobalVariables.Languages_dictionary[similar_key] != string.Empty)
                 {
                     _Translated_text = GlobalVariables.Languages_dictionary[similar_key];
                 }
