@@ -58,10 +58,15 @@ namespace Server
         }
 
         /// <summary>
-        /// One event per file: the screen selects the file after the one named.
+        /// One event per file: the screen selects the file after the one named. With no file chosen
+        /// nothing is sent and no event follows to resume it, so periodic communication is not stopped.
         /// </summary>
         public static void Delete_sd_card_files(List<string> file_names)
         {
+            if (file_names.Count == 0)
+            {
+                return;
+            }
             Run_sd_card_command(() =>
             {
                 foreach (string name in file_names)
@@ -161,14 +166,22 @@ namespace Server
             });
         }
 
+        /// <summary>
+        /// The screen is then given both logs as the robot now holds them, as on connect.
+        /// </summary>
         public static void Erase_operation_log_data()
         {
             Request_table(ApiMessageId.Operation_log, (byte)OperationLogCommand.Erase_events);
+            Get_operation_log_data();
         }
 
+        /// <summary>
+        /// Followed by both logs, as the operation events' erase.
+        /// </summary>
         public static void Erase_battery_run_time_log_data()
         {
             Request_table(ApiMessageId.Operation_log, (byte)OperationLogCommand.Erase_battery_run_time);
+            Get_operation_log_data();
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Server;
 using Server.Events;
 using Xunit;
@@ -49,11 +50,31 @@ namespace Server.Tests
             Assert.Equal(name + " is not on the SD card", read_deleted.File_content);
             Manager.Robot_enable_periodic_communication(true, 0);
         }
+
+        [Fact]
+        public void A_delete_with_no_file_chosen_leaves_telemetry_and_the_keep_alive_running()
+        {
+            robot.Connect(RobotType.RX);
+            Manager.Robot_enable_telemetry(true, 50);
+            try
+            {
+                Manager.Delete_sd_card_files(new List<string>());
+                // Frames already on their way when the stream would have stopped.
+                Thread.Sleep(300);
+                Assert.NotNull(robot.Wait_for<TelemetryResponseEvent>(() => { }, null, 1000));
+                Assert.Equal(RobotType.None, robot.Wait_for<ConnectedRobotChangeEvent>(() => robot.Robot.Answering = false)?.Robot_type);
+            }
+            finally
+            {
+                Manager.Robot_enable_telemetry(false);
+                Manager.Robot_enable_periodic_communication(true, 0);
+            }
+        }
         #endregion
 
         #region Operation logs
         [Fact]
-        public void Operation_logs_arrive_as_tables_and_are_empty_after_an_erase()
+        public void Operation_logs_arrive_as_tables_and_an_erase_raises_them_as_the_robot_now_holds_them()
         {
             robot.Connect(RobotType.RX);
             OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
@@ -61,13 +82,13 @@ namespace Server.Tests
             Assert.Equal(typeof(DateTime), logs.Battery_run_time_log_table.Columns[0].DataType);
             Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
 
-            Manager.Erase_operation_log_data();
-            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
-            Assert.Empty(logs.Operation_events_log_table.Rows);
-            Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
+            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_battery_run_time_log_data);
+            Assert.Empty(logs.Battery_run_time_log_table.Rows);
+            Assert.Equal(10, logs.Operation_events_log_table.Rows.Count);
 
-            Manager.Erase_battery_run_time_log_data();
-            Assert.Empty(robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data).Battery_run_time_log_table.Rows);
+            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_operation_log_data);
+            Assert.Empty(logs.Operation_events_log_table.Rows);
+            Assert.Empty(logs.Battery_run_time_log_table.Rows);
         }
 
         [Fact]
