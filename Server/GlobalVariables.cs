@@ -63,7 +63,10 @@ namespace Server
 
         public enum SdCardCommand { Get_files_name, Read_less, Delete_file }
 
-        public enum LanguagesType { Blank }
+        /// <summary>
+        /// Blank shows the controls' own texts; the other language is the translations table's.
+        /// </summary>
+        public enum LanguagesType { Blank, German }
         #endregion
 
         #region Classes

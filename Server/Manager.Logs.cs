@@ -27,6 +27,7 @@ namespace Server
         public static Func<string> Browse_debug_file;
 
         private const string Translations_file = "Translations.txt";
+        private const string Language_file = "Language.txt";
         private const string Translations_header = "Source\tControl\tMax width\tFont weight\tFont family\tFont style\tFont stretch\tFont size\tTranslation";
         private const string Debug_records_file = "Debug_records.txt";
         #endregion
@@ -303,7 +304,8 @@ namespace Server
         // Translations_header. Tabs, line ends and backslashes in a text are written \t, \n, \r, \\.
 
         /// <summary>
-        /// The copy saved in the data folder wins over the table shipped with the program.
+        /// The copy saved in the data folder wins over the table shipped with the program. The language
+        /// chosen in the last run is taken before any label is made: a label is translated only once.
         /// </summary>
         public static void Load_default_app_translations()
         {
@@ -315,6 +317,10 @@ namespace Server
                 {
                     Languages_dictionary.Add(new TranslationRowType(cells[0], cells[1], double.Parse(cells[2], CultureInfo.InvariantCulture), cells[3], cells[4],
                         cells[5], cells[6], double.Parse(cells[7], CultureInfo.InvariantCulture), Languages_dictionary.Count, true), cells[8]);
+                }
+                if (File.Exists(Path.Combine(Data_folder, Language_file)))
+                {
+                    Selected_language = (LanguagesType)Enum.Parse(typeof(LanguagesType), File.ReadAllText(Path.Combine(Data_folder, Language_file)));
                 }
             }
             catch (Exception ex)
@@ -342,12 +348,14 @@ namespace Server
         }
 
         /// <summary>
-        /// Saves the table at exit to the data folder, so the shipped table need not be writable.
+        /// Saves the table and the chosen language at exit to the data folder, so the shipped table need
+        /// not be writable.
         /// </summary>
         public static void Release_excel_file()
         {
             try
             {
+                File.WriteAllText(Path.Combine(Data_folder, Language_file), Selected_language.ToString());
                 File.WriteAllLines(Path.Combine(Data_folder, Translations_file), new[] { Translations_header }.Concat(Languages_dictionary.OrderBy(pair => pair.Key.Row_index)
                     .Select(pair => string.Join("\t", new[] { pair.Key.Source_string, pair.Key.Controller_name, pair.Key.Max_witdh.ToString("R", CultureInfo.InvariantCulture),
                         pair.Key.Font_weight, pair.Key.Font_family, pair.Key.Font_style, pair.Key.Font_stretch, pair.Key.Font_size.ToString("R", CultureInfo.InvariantCulture), pair.Value }

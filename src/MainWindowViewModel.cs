@@ -1,6 +1,7 @@
 using Server;
 using Server.Events;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.IO.Ports;
@@ -52,6 +53,20 @@ namespace ZALVEFEN
                 new System.Threading.Thread(() => Manager.Open_com_port(value)) { IsBackground = true }.Start();
             }
         }
+
+        /// <summary>
+        /// The converter writes a label's translation over its own text once, when the label is made,
+        /// so a new choice shows from the next start: Manager keeps it at exit.
+        /// </summary>
+        public new KeyValuePair<string, string> Selected_languages
+        {
+            get { return base.Selected_languages; }
+            set
+            {
+                base.Selected_languages = value;
+                Selected_language = (LanguagesType)Enum.Parse(typeof(LanguagesType), value.Key);
+            }
+        }
         #endregion
 
         /// <summary>
@@ -68,6 +83,9 @@ namespace ZALVEFEN
             Ports_name = new ObservableCollection<string>(new[] { "Auto" }.Concat(SerialPort.GetPortNames()));
             Connection_types = new ObservableCollection<ConnectionType> { ConnectionType.SERIAL_PORT_CONNECTION };
             Selected_connection_type = ConnectionType.SERIAL_PORT_CONNECTION;
+            // Blank is the labels' own English; the list shows the language kept from the last run.
+            All_languages = new Dictionary<string, string> { { nameof(LanguagesType.Blank), "English" }, { nameof(LanguagesType.German), "Deutsch" } };
+            Selected_languages = All_languages.First(language => language.Key == Selected_language.ToString());
 
             // The log analyzer's browse lets the user pick the file here, since Server has no UI.
             Manager.Browse_debug_file = () => { var d = new Microsoft.Win32.OpenFileDialog(); return d.ShowDialog() == true ? d.FileName : null; };

@@ -170,6 +170,29 @@ namespace Server.Tests
             TranslationRowType key = Languages_dictionary.Keys.Single(row => row.Source_string == "Start\ttest\nnow");
             Assert.Equal(("Start_button", 130.0, 14.5, ""), (key.Controller_name, key.Max_witdh, key.Font_size, Languages_dictionary[key]));
         }
+
+        [Fact]
+        public void The_shipped_translations_load_whole_and_the_chosen_language_is_kept()
+        {
+            File.Delete(Path.Combine(Manager.Data_folder, "Translations.txt"));
+            Manager.Load_default_app_translations();
+            Assert.Equal(File.ReadLines(Manager.Shipped_file("Translations.txt")).Count() - 1, Languages_dictionary.Count);
+            Assert.DoesNotContain(string.Empty, Languages_dictionary.Values);
+            Assert.Equal("Größe", Languages_dictionary.Single(pair => pair.Key.Controller_name == "SizeTextBlock").Value);
+            try
+            {
+                Selected_language = LanguagesType.German;
+                Manager.Release_excel_file();
+                Selected_language = LanguagesType.Blank;
+                Manager.Load_default_app_translations();
+                Assert.Equal(LanguagesType.German, Selected_language);
+            }
+            finally
+            {
+                Selected_language = LanguagesType.Blank;
+                Manager.Release_excel_file();
+            }
+        }
         #endregion
     }
 }
