@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Server;
 using Server.Events;
 using Xunit;
@@ -49,11 +50,31 @@ namespace Server.Tests
             Assert.Equal(name + " is not on the SD card", read_deleted.File_content);
             Manager.Robot_enable_periodic_communication(true, 0);
         }
+
+        [Fact]
+        public void A_delete_with_no_file_chosen_leaves_telemetry_and_the_keep_alive_running()
+        {
+            robot.Connect(RobotType.RX);
+            Manager.Robot_enable_telemetry(true, 50);
+            try
+            {
+                Manager.Delete_sd_card_files(new List<string>());
+                // Frames already on their way when the stream would have stopped.
+                Thread.Sleep(300);
+                Assert.NotNull(robot.Wait_for<TelemetryResponseEvent>(() => { }, null, 1000));
+                Assert.Equal(RobotType.None, robot.Wait_for<ConnectedRobotChangeEvent>(() => robot.Robot.Answering = false)?.Robot_type);
+            }
+            finally
+            {
+                Manager.Robot_enable_telemetry(false);
+                Manager.Robot_enable_periodic_communication(true, 0);
+            }
+        }
         #endregion
 
         #region Operation logs
         [Fact]
-        public void Operation_logs_arrive_as_tables_and_are_empty_after_an_erase()
+        public void Operation_logs_arrive_as_tables_and_an_erase_raises_them_as_the_robot_now_holds_them()
         {
             robot.Connect(RobotType.RX);
             OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
@@ -61,13 +82,13 @@ namespace Server.Tests
             Assert.Equal(typeof(DateTime), logs.Battery_run_time_log_table.Columns[0].DataType);
             Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
 
-            Manager.Erase_operation_log_data();
-            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
-            Assert.Empty(logs.Operation_events_log_table.Rows);
-            Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
+            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_battery_run_time_log_data);
+            Assert.Empty(logs.Battery_run_time_log_table.Rows);
+            Assert.Equal(10, logs.Operation_events_log_table.Rows.Count);
 
-            Manager.Erase_battery_run_time_log_data();
-            Assert.Empty(robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data).Battery_run_time_log_table.Rows);
+            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_operation_log_data);
+            Assert.Empty(logs.Operation_events_log_table.Rows);
+            Assert.Empty(logs.Battery_run_time_log_table.Rows);
         }
 
         [Fact]
@@ -148,6 +169,29 @@ namespace Server.Tests
 
             TranslationRowType key = Languages_dictionary.Keys.Single(row => row.Source_string == "Start\ttest\nnow");
             Assert.Equal(("Start_button", 130.0, 14.5, ""), (key.Controller_name, key.Max_witdh, key.Font_size, Languages_dictionary[key]));
+        }
+
+        [Fact]
+        public void The_shipped_translations_load_whole_and_the_chosen_language_is_kept()
+        {
+            File.Delete(Path.Combine(Manager.Data_folder, "Translations.txt"));
+            Manager.Load_default_app_translations();
+            Assert.Equal(File.ReadLines(Manager.Shipped_file("Translations.txt")).Count() - 1, Languages_dictionary.Count);
+            Assert.DoesNotContain(string.Empty, Languages_dictionary.Values);
+            Assert.Equal("Größe", Languages_dictionary.Single(pair => pair.Key.Controller_name == "SizeTextBlock").Value);
+            try
+            {
+                Selected_language = LanguagesType.German;
+                Manager.Release_excel_file();
+                Selected_language = LanguagesType.Blank;
+                Manager.Load_default_app_translations();
+                Assert.Equal(LanguagesType.German, Selected_language);
+            }
+            finally
+            {
+                Selected_language = LanguagesType.Blank;
+                Manager.Release_excel_file();
+            }
         }
         #endregion
     }
