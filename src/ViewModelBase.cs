@@ -408,6 +408,9 @@ namespace ZALVEFEN
                 On_property_changed();
             }
         }
+        /// <summary>
+        /// Set by the remote-access screen; the main window's indicator shows it too.
+        /// </summary>
         public bool Remote_access_mode
         {
             get { return remote_access_mode; }
@@ -415,6 +418,7 @@ namespace ZALVEFEN
             {
                 remote_access_mode = value;
                 On_property_changed();
+                MainWindowViewModel.Instance.On_property_changed();
             }
         }
         #endregion
@@ -462,6 +466,7 @@ namespace ZALVEFEN
             {
                 ftp_Connection_background = value;
                 On_property_changed();
+                MainWindowViewModel.Instance.On_property_changed();
             }
         }
         
