@@ -833,6 +833,9 @@ namespace ZALVEFEN
         }
 
         private static bool is_debug_window_popup_enable = false;
+        /// <summary>
+        /// The open popup keeps the robot's debug stream on, so the streams are chosen again.
+        /// </summary>
         public bool Is_debug_window_popup_enable
         {
             get { return is_debug_window_popup_enable; }
@@ -840,6 +843,7 @@ namespace ZALVEFEN
             {
                 is_debug_window_popup_enable = value;
                 On_property_changed();
+                TabControlViewModel.Instance.Tab_control_selection_change();
             }
         }
         #endregion
