@@ -281,6 +281,9 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Only the names in the list are renotified. The slider's own name is not among them.
+        /// The main window's bar and the tab headers are told here, not in
+        /// Publish_property_change_to_all_views: Init_params calls that while MainWindowViewModel
+        /// is being made, so listing it there would make it again.
         /// </summary>
         public int Slider_size_added_value
         {
@@ -292,7 +295,9 @@ namespace ZALVEFEN
             set
             {
                 slider_size_added_value = value;
-                Publish_property_change_to_all_views(new List<string> { "Text_boxes_min_width", "Text_boxes_min_height", "Text_boxes_font_size", "Label_font_size", "Text_block_font_size" });
+                List<string> sizes = new List<string> { "Text_boxes_min_width", "Text_boxes_min_height", "Text_boxes_font_size", "Label_font_size", "Text_block_font_size" };
+                Publish_property_change_to_all_views(sizes);
+                sizes.ForEach(size => { MainWindowViewModel.Instance.On_property_changed(size); TabControlViewModel.Instance.On_property_changed(size); });
             }
         }
         #endregion
