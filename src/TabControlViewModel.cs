@@ -400,6 +400,10 @@ namespace ZALVEFEN
                         // ContentControl, because the as-cast gives null otherwise and setting
                         // Content throws.
                         case "DebugTextBox":
+                            // An element stands in one place only: the debug window's scroll
+                            // viewer lets go of it first.
+                            if (Drag_and_drop_text_block_instance.Parent is ContentControl host)
+                                host.Content = null;
                             (x as System.Windows.Controls.ContentControl).Content = Drag_and_drop_text_block_instance;
                             break;
                         default:
