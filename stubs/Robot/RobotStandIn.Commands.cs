@@ -20,7 +20,7 @@ namespace Robot
         public static readonly Dictionary<EepromParameterId, uint> Eeprom_defaults = new Dictionary<EepromParameterId, uint>
         {
             { EepromParameterId.API_EEPROM_PARAM_ID_ENABLE_GSM, 1 },
-            { EepromParameterId.API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID, 2 },
+            { EepromParameterId.API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID, 0 },
             { EepromParameterId.API_EEPROM_PARAM_ID_MOW_HEIGHT, 40 },
             { EepromParameterId.API_EEPROM_PARAM_ID_MOW_MOTOR_PWM, 200 },
             { EepromParameterId.API_EEPROM_PARAM_ID_DRIVE_SPEED, 35 },
@@ -145,12 +145,18 @@ namespace Robot
         }
 
         /// <summary>
+        /// The RS panel's bits for go, cancel, up and down (ConnectedRobotButtons order); the
+        /// other panels read each button at bit 1 &lt;&lt; button.
+        /// </summary>
+        private static readonly long[] Rs_button_bits = { 1, 8, 4, 2 };
+
+        /// <summary>
         /// The button (a ConnectedRobotButtons value) is held down for 1.5 s: longer than the one
         /// second the Buttons screen ignores telemetry after a press, so the press still shows there.
         /// </summary>
         private void Press_button(byte button)
         {
-            Telemetry["robot_buttons"] = 1L << button;
+            Telemetry["robot_buttons"] = Robot_type == Server.GlobalVariables.RobotType.RS && button < Rs_button_bits.Length ? Rs_button_bits[button] : 1L << button;
             Task.Delay(1500).ContinueWith(task => Telemetry["robot_buttons"] = 0);
         }
 

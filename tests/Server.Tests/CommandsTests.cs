@@ -73,17 +73,19 @@ namespace Server.Tests
             Assert.Equal(40, Manager.Get_robot_eeprom_parameter_value_by_index(Mow_height, false));
         }
 
+        /// <summary>
+        /// The RS panel reads go 1, down 2, up 4 and cancel 8, not the button's own bit (1 &lt;&lt; 1).
+        /// </summary>
         [Fact]
-        public void A_fake_button_press_shows_in_the_telemetry()
+        public void A_fake_cancel_press_shows_as_the_RS_cancel_bit()
         {
-            byte down = (byte)ConnectedRobotButtons.Robot_down_button;
             TelemetryResponseEvent telemetry = fixture.Wait_for<TelemetryResponseEvent>(() =>
             {
                 Manager.Robot_enable_telemetry(true, 50);
-                Manager.Robot_fake_button_press(down);
+                Manager.Robot_fake_button_press((byte)ConnectedRobotButtons.Robot_cancel_button);
             }, e => e.Response_info[1].api_parameters[e.Telemetry_data_dictionary["robot_buttons"]].parameter != 0);
             Manager.Robot_enable_telemetry(false);
-            Assert.Equal(1L << down, telemetry.Response_info[1].api_parameters[telemetry.Telemetry_data_dictionary["robot_buttons"]].parameter);
+            Assert.Equal(8L, telemetry.Response_info[1].api_parameters[telemetry.Telemetry_data_dictionary["robot_buttons"]].parameter);
         }
 
         [Fact]
