@@ -1,9 +1,11 @@
 // Stands in for the remote-access server: it opens and closes the program's sessions, hands a session
-// the requests posted for it (by a test here, by a remote technician in truth), and records what the
-// program pushes (Received/NNNN_<session>.session and .settings, and the latest Received/<session>.telemetry).
+// the requests posted for it (by a test or a line typed on the console here, by a remote technician in
+// truth), and records what the program pushes (Received/NNNN_<session>.session and .settings, and the
+// latest Received/<session>.telemetry).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace Servers
@@ -22,6 +24,12 @@ namespace Servers
             }
             requests.Enqueue(request);
             return true;
+        }
+
+        /// <summary>Queues a request for every open session, as a person at the console names none; how many took it.</summary>
+        public int Post_remote_request(string request)
+        {
+            return remote_sessions.Keys.Count(session_id => Post_remote_request(session_id, request));
         }
 
         /// <summary>

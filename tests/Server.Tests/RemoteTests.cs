@@ -2,6 +2,7 @@
 // the servers' stand-in on free localhost ports.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -21,6 +22,8 @@ namespace Server.Tests
         private readonly string folder = Directory.CreateTempSubdirectory("servers").FullName;
         private readonly ServersStandIn servers;
         private readonly List<BaseEventArgs> events = new List<BaseEventArgs>();
+        /// <summary>The servers' program run as the README says, on this test's folder; its console is the test's.</summary>
+        private Process servers_program;
 
         public RemoteTests(RobotFixture fixture)
         {
@@ -37,6 +40,11 @@ namespace Server.Tests
         public void Dispose()
         {
             Publisher.Instance.Raise_custom_event -= Keep;
+            if (servers_program?.HasExited == false)
+            {
+                servers_program.Kill();
+                servers_program.WaitForExit();
+            }
             servers.Stop();
             Directory.Delete(folder, true);
         }
@@ -53,6 +61,13 @@ namespace Server.Tests
 
         private string[] Received(string pattern) =>
             Directory.Exists(Path.Combine(folder, "Received")) ? Directory.GetFiles(Path.Combine(folder, "Received"), pattern).OrderBy(f => f).ToArray() : new string[0];
+
+        /// <summary>Types a line on the servers' program console and returns its answer.</summary>
+        private string Type_on_servers_console(string line)
+        {
+            servers_program.StandardInput.WriteLine(line);
+            return servers_program.StandardOutput.ReadLine();
+        }
 
         private static void Wait_for(Func<bool> condition)
         {
@@ -105,10 +120,19 @@ namespace Server.Tests
             Assert.Equal(new[] { "R&D", "Service" }, JiraAPI.Get_department_list());
         }
 
+        /// <summary>
+        /// The request is typed on the console of the servers' program, and Enter on an empty line
+        /// stops it.
+        /// </summary>
         [Fact]
-        public void Remote_session_opens_answers_a_settings_request_and_closes()
+        public void Remote_session_opens_answers_a_settings_request_typed_on_the_servers_console_and_closes()
         {
             fixture.Connect(GlobalVariables.RobotType.RS);
+            int http_port = RobotFixture.Free_port();
+            servers_program = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Servers.dll"), folder, http_port.ToString(), RobotFixture.Free_port().ToString() })
+                                            { RedirectStandardInput = true, RedirectStandardOutput = true });
+            Assert.StartsWith("Serving", servers_program.StandardOutput.ReadLine());
+            Manager.Settings["Remote_access_server"] = $"http://localhost:{http_port}/remote/";
             Manager.Set_incoming_timer_interval(2, 50, 50);
             Manager.Robot_enable_telemetry(true, 100);
             Manager.Remote_access(true, "SN123", "Station 7");
@@ -122,7 +146,7 @@ namespace Server.Tests
             Assert.Equal(progress.Eeprom_count, progress.Recived_eeprom_index);
 
             lock (fixture.Robot.Eeprom_params) fixture.Robot.Eeprom_params[(int)EepromParameterId.API_EEPROM_PARAM_ID_MOW_HEIGHT] = 47;
-            Assert.True(servers.Post_remote_request(opened.Session_id, "get_settings"));
+            Assert.EndsWith("posted to 1 open session(s)", Type_on_servers_console("get_settings"));
             Wait_for(() => Received("*.settings").Length == 2 && File.ReadAllText(Received("*.settings")[1]).Contains("API_EEPROM_PARAM_ID_MOW_HEIGHT=47\n"));
             string telemetry = Path.Combine(folder, "Received", opened.Session_id + ".telemetry");
             Wait_for(() => File.Exists(telemetry) && File.ReadAllText(telemetry).StartsWith("Robot_type=RS\n"));
@@ -130,7 +154,9 @@ namespace Server.Tests
             Manager.Remote_access(false, "SN123", "Station 7");
             Manager.Robot_enable_telemetry(false);
             Assert.False(Events<RemoteAccessEvent>().Last().Is_connected);
-            Assert.False(servers.Post_remote_request(opened.Session_id, "get_settings"));
+            Assert.EndsWith("posted to 0 open session(s)", Type_on_servers_console("get_settings"));
+            servers_program.StandardInput.WriteLine();
+            Assert.True(servers_program.WaitForExit(5000));
         }
 
         [Fact]
