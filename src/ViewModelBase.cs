@@ -281,6 +281,9 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Only the names in the list are renotified. The slider's own name is not among them.
+        /// The main window's bar and the tab headers are told here, not in
+        /// Publish_property_change_to_all_views: Init_params calls that while MainWindowViewModel
+        /// is being made, so listing it there would make it again.
         /// </summary>
         public int Slider_size_added_value
         {
@@ -292,7 +295,9 @@ namespace ZALVEFEN
             set
             {
                 slider_size_added_value = value;
-                Publish_property_change_to_all_views(new List<string> { "Text_boxes_min_width", "Text_boxes_min_height", "Text_boxes_font_size", "Label_font_size", "Text_block_font_size" });
+                List<string> sizes = new List<string> { "Text_boxes_min_width", "Text_boxes_min_height", "Text_boxes_font_size", "Label_font_size", "Text_block_font_size" };
+                Publish_property_change_to_all_views(sizes);
+                sizes.ForEach(size => { MainWindowViewModel.Instance.On_property_changed(size); TabControlViewModel.Instance.On_property_changed(size); });
             }
         }
         #endregion
@@ -408,6 +413,9 @@ namespace ZALVEFEN
                 On_property_changed();
             }
         }
+        /// <summary>
+        /// Set by the remote-access screen; the main window's indicator shows it too.
+        /// </summary>
         public bool Remote_access_mode
         {
             get { return remote_access_mode; }
@@ -415,6 +423,7 @@ namespace ZALVEFEN
             {
                 remote_access_mode = value;
                 On_property_changed();
+                MainWindowViewModel.Instance.On_property_changed();
             }
         }
         #endregion
@@ -462,6 +471,7 @@ namespace ZALVEFEN
             {
                 ftp_Connection_background = value;
                 On_property_changed();
+                MainWindowViewModel.Instance.On_property_changed();
             }
         }
         
@@ -828,6 +838,9 @@ namespace ZALVEFEN
         }
 
         private static bool is_debug_window_popup_enable = false;
+        /// <summary>
+        /// The open popup keeps the robot's debug stream on, so the streams are chosen again.
+        /// </summary>
         public bool Is_debug_window_popup_enable
         {
             get { return is_debug_window_popup_enable; }
@@ -835,6 +848,7 @@ namespace ZALVEFEN
             {
                 is_debug_window_popup_enable = value;
                 On_property_changed();
+                TabControlViewModel.Instance.Tab_control_selection_change();
             }
         }
         #endregion
