@@ -122,17 +122,9 @@ namespace Server
             Add_message_handler(ApiMessageId.Debug_print, payload => Add_history_line(Protocol.Reader(payload).ReadString()));
             Add_message_handler(ApiMessageId.Analog_data, Handle_analog_data);
             Register_command_handlers();
-            Register_test_handlers();
-            Register_log_handlers();
-            Register_update_handlers();
-            Register_remote_handlers();
         }
 
         static partial void Register_command_handlers();
-        static partial void Register_test_handlers();
-        static partial void Register_log_handlers();
-        static partial void Register_update_handlers();
-        static partial void Register_remote_handlers();
         /// <summary>
         /// Fill Tests_table and Software_versions on each connect, before ServerPropertiesEvent carries them.
         /// </summary>
