@@ -594,7 +594,7 @@ namespace ZALVEFEN
                     Boolean flag = false;
                     foreach (TestParamToChangeFromDefualt item in params_to_change_from_defualt)
                     {
-                        if (((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == item.Param_id )
+                        if (((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == item.Param_id && item.Test_id == selected_test_id)
                         {
                             flag = true;
                             // Editing a row back to its default drops its override, so only values
