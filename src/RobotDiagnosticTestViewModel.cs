@@ -278,6 +278,7 @@ namespace ZALVEFEN
                 else
                 {
                     Update_process_dialog(process_state: GlobalVariables.ProcesState.Finished);
+                    Stop_test_init_param();
                     // When the test was canceled, the process dialog is ended with no
                     // result message.
                     if (diagnostic_test_result_event.Test.Test_state != GlobalVariables.TestState.Canceled)              // if test was not stopped
@@ -319,6 +320,7 @@ namespace ZALVEFEN
             string test_message = current_test.Test_message == String.Empty ? null : current_test.Test_message.Replace(@"\n", Environment.NewLine);
             string test_image_path = current_test.Test_image_path == String.Empty ? null : @"C:\RenbeLio\Zalvefen\Project\Files\Test Images\" + current_test.Test_image_path;
             
+            Start_test_init_param();
             // Manager.Start_test runs only through the confirmation action, so the test starts
             // only after the user confirms in the dialog.
             await Open_message_dialog(GuiVariables.DialogType.Process, "Robot test", test_message, test_image_path, 
