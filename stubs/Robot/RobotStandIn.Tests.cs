@@ -1,10 +1,11 @@
-// Stands in for the robot's test commands, its built-in tests (BIT) and its calibration flags. Each
-// answer is read from the stand-in's telemetry, so a test that sets a telemetry value can make a
-// step or a BIT fail.
+// Stands in for the robot's test commands, its built-in tests (BIT, on the Aerix, LE and Axis) and its
+// calibration flags. Each answer is read from the stand-in's telemetry, so a test that sets a
+// telemetry value can make a step or a BIT fail.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Server;
 using Server.RobotAPI;
 using Server.Serial_Connection;
 
@@ -27,8 +28,27 @@ namespace Robot
         /// </summary>
         private static readonly Dictionary<int, (string reading, double max)[]> bits = new Dictionary<int, (string, double)[]>
         {
-            [1] = new[] { ("drive_left_current", 2000.0), ("drive_right_current", 2000.0) },
-            [2] = new[] { ("accelerometer_x_reading", 100.0), ("accelerometer_y_reading", 100.0) }
+            [1] = new[] { ("bumper_x_reading", 100.0), ("bumper_y_reading", 100.0), ("bumper_z_reading", 100.0) },
+            [2] = new[] { ("front_wheel_dropoff_reading", 500.0), ("front_wheel_dropoff_state", 0.0), ("front_wheel_odometer_ticks", 0.0) },
+            [3] = new[] { ("humidity_reading", 600.0), ("mainboard_temperature", 70.0), ("battery_temperature", 60.0) },
+            [4] = new[] { ("ds_ir_detect_front", 0.0), ("ds_ir_detect_rear", 0.0), ("charge_source", 0.0) },
+            [5] = new[] { ("wire_left_amplitude", 50.0), ("wire_right_amplitude", 50.0), ("Wire_state", 0.0) },
+            [6] = new[] { ("robot_buttons", 0.0), ("handle_state", 0.0), ("handle_reading", 100.0) },
+            [7] = new[] { ("charge_voltage", 1000.0), ("charge_current", 100.0), ("charge_pwm", 0.0) },
+            [8] = new[] { ("battery_voltage", 30000.0), ("mainboard_temperature", 70.0), ("battery_temperature", 60.0) },
+            [9] = new[] { ("bumper_state", 0.0), ("bumper_left_reading", 100.0), ("bumper_right_reading", 100.0) },
+            [10] = new[] { ("lift_reading_front_left", 100.0), ("lift_reading_front_right", 100.0), ("lift_reading_rear", 100.0) },
+            [11] = new[] { ("drive_left_current", 2000.0), ("drive_right_current", 2000.0), ("tilt_angle_horizontal", 5.0) }
+        };
+
+        /// <summary>
+        /// The BITs each robot type has; it does not answer the others.
+        /// </summary>
+        private static readonly Dictionary<GlobalVariables.RobotType, int[]> robot_bits = new Dictionary<GlobalVariables.RobotType, int[]>
+        {
+            [GlobalVariables.RobotType.Aerix] = new[] { 1, 2, 3, 4, 5, 6 },
+            [GlobalVariables.RobotType.LE] = new[] { 2, 3, 5, 6 },
+            [GlobalVariables.RobotType.Axis] = new[] { 7, 8, 9, 10, 11 }
         };
 
         /// <summary>
@@ -50,7 +70,12 @@ namespace Robot
         {
             BinaryReader reader = Protocol.Reader(request);
             BitCommand command = (BitCommand)reader.ReadByte();
-            (string reading, double max)[] checks = bits[reader.ReadInt32()];
+            int bit_id = reader.ReadInt32();
+            if (!robot_bits.TryGetValue(Robot_type, out int[] own_bits) || !own_bits.Contains(bit_id))
+            {
+                return null;
+            }
+            (string reading, double max)[] checks = bits[bit_id];
             double[] max = checks.Select(check => check.max).ToArray();
             if (command == BitCommand.Get_inputs)
             {

@@ -101,27 +101,31 @@ namespace Server.Tests
         }
 
         [Fact]
-        public void A_bit_run_returns_its_outputs_and_its_failures_decoded()
+        public void A_bit_runs_with_an_edited_input_and_fails_with_its_message()
         {
-            fixture.Robot.Telemetry["drive_left_current"] = 2500;
-            fixture.Robot.Telemetry["drive_right_current"] = 500;
+            fixture.Connect(RobotType.Aerix);
+            fixture.Robot.Telemetry["bumper_x_reading"] = 150;
+            Dictionary<int, string> edited = new Dictionary<int, string> { [0] = 200.0.ToString() };
 
-            Manager.Get_bit_test_input_params(1);
-            Manager.Start_bit_test(1, 1, new Dictionary<int, string> { [1] = 400.0.ToString() });
+            // As the screen: the first press asks for the inputs, the next one asks again and runs.
+            BitTestInputsEvent inputs = fixture.Wait_for<BitTestInputsEvent>(() => Manager.Get_bit_test_input_params(1));
+            BitTestResultsEvent passed = fixture.Wait_for<BitTestResultsEvent>(() => { Manager.Get_bit_test_input_params(1); Manager.Start_bit_test(1, 1, edited); });
+            fixture.Robot.Telemetry["bumper_y_reading"] = -300;
+            BitTestResultsEvent failed = fixture.Wait_for<BitTestResultsEvent>(() => Manager.Start_bit_test(1, 1, edited));
 
-            BitTestInputsEvent inputs = Events<BitTestInputsEvent>().Single();
-            Assert.Equal(2, inputs.Input_names.Count);
-            Assert.Equal(2000.0.ToString(), inputs.Input_values[1]);
-            BitTestResultsEvent results = Events<BitTestResultsEvent>().Single();
-            Assert.Equal(new[] { "Failed", "3", "2500", "500" }, results.Output_values.Where((value, index) => index == 1 || index == 2 || index >= 4));
-            Assert.Equal(new[] { "Left drive motor current too high", "Right drive motor current too high" }, results.Errors_messages);
+            Assert.Equal(new[] { "Max bumper_x_reading", "Max bumper_y_reading", "Max bumper_z_reading" }, inputs.Input_names);
+            Assert.Equal(100.0.ToString(), inputs.Input_values[0]);
+            Assert.Equal(new[] { "Passed", "0", "150", "0", "0" }, passed.Output_values.Where((value, index) => index == 1 || index == 2 || index >= 4));
+            Assert.Empty(passed.Errors_messages);
+            Assert.Equal(new[] { "Failed", "2", "150", "-300", "0" }, failed.Output_values.Where((value, index) => index == 1 || index == 2 || index >= 4));
+            Assert.Equal(new[] { "Bumper Y reading too large" }, failed.Errors_messages);
         }
 
         [Fact]
         public void The_error_parser_decodes_a_failure_value_of_a_named_bit()
         {
-            Assert.Equal(new[] { "Drive motors BIT", "Accelerometer BIT" }, Manager.Get_robot_bits(RobotType.RK));
-            Assert.Equal(new[] { "Accelerometer Y offset too large", "Unknown failure bit 2" }, Manager.Get_bit_error_messages("Accelerometer BIT", RobotType.RK, 6));
+            Assert.Equal(new[] { "Front wheel BIT", "Rain sensor BIT", "Wire off BIT", "UI BIT" }, Manager.Get_robot_bits(RobotType.LE));
+            Assert.Equal(new[] { "Charge current too high off the station", "Unknown failure bit 3" }, Manager.Get_bit_error_messages("Charge BIT", RobotType.Axis, 10));
         }
 
         [Fact]
