@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Server.Events;
 using Server.RobotAPI;
@@ -36,6 +37,8 @@ namespace Server
         /// whose Indication_id is i is done.
         /// </summary>
         internal static int Calibration_flags;
+
+        private static Task bit_requests = Task.CompletedTask;
         #endregion
 
         #region Tests table
@@ -222,15 +225,41 @@ namespace Server
         //   Run, int repeats, int n, n x (int input, double value changed from its default)
         //                                                -> int failure bits, int n, n x (string output name, double value)
 
+        /// <summary>
+        /// The BIT requests run one after another off the caller's thread, each event coming as the
+        /// robot answers: the screen notes the chosen test only after asking for its inputs, and a
+        /// run's results lie over the inputs it asked for just before.
+        /// </summary>
+        private static void Queue_bit_request(Action request)
+        {
+            lock (lockObj)
+            {
+                bit_requests = bit_requests.ContinueWith(previous =>
+                {
+                    try
+                    {
+                        request();
+                    }
+                    catch (Exception ex)
+                    {
+                        Catch_exception(ex, nameof(Queue_bit_request));
+                    }
+                }, TaskScheduler.Default);
+            }
+        }
+
         public static void Get_bit_test_input_params(int test_id)
         {
-            BitTestInputsEvent inputs = new BitTestInputsEvent { Input_names = new List<string>(), Input_values = new List<string>() };
-            byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w => { w.Write((byte)BitCommand.Get_inputs); w.Write(test_id); }));
-            if (answer != null)
+            Queue_bit_request(() =>
             {
-                Read_named_values(Protocol.Reader(answer), inputs.Input_names, inputs.Input_values);
-            }
-            Publisher.Instance.Publish_event(inputs);
+                BitTestInputsEvent inputs = new BitTestInputsEvent { Input_names = new List<string>(), Input_values = new List<string>() };
+                byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w => { w.Write((byte)BitCommand.Get_inputs); w.Write(test_id); }));
+                if (answer != null)
+                {
+                    Read_named_values(Protocol.Reader(answer), inputs.Input_names, inputs.Input_values);
+                }
+                Publisher.Instance.Publish_event(inputs);
+            });
         }
 
         /// <summary>
@@ -240,33 +269,36 @@ namespace Server
         public static void Start_bit_test(int repeats, int test_id, Dictionary<int, string> changed_params = null)
         {
             changed_params = changed_params ?? new Dictionary<int, string>();
-            BitTestResultsEvent results = new BitTestResultsEvent { Output_names = new List<string>(), Output_values = new List<string>(), Errors_messages = new List<string>() };
-            byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w =>
+            Queue_bit_request(() =>
             {
-                w.Write((byte)BitCommand.Run);
-                w.Write(test_id);
-                w.Write(repeats);
-                w.Write(changed_params.Count);
-                foreach (KeyValuePair<int, string> input in changed_params)
+                BitTestResultsEvent results = new BitTestResultsEvent { Output_names = new List<string>(), Output_values = new List<string>(), Errors_messages = new List<string>() };
+                byte[] answer = Send_request(ApiMessageId.Bit_test, Protocol.Payload(w =>
                 {
-                    w.Write(input.Key);
-                    w.Write(double.Parse(input.Value));
+                    w.Write((byte)BitCommand.Run);
+                    w.Write(test_id);
+                    w.Write(repeats);
+                    w.Write(changed_params.Count);
+                    foreach (KeyValuePair<int, string> input in changed_params)
+                    {
+                        w.Write(input.Key);
+                        w.Write(double.Parse(input.Value));
+                    }
+                }), Robot_timeout_ms);
+                if (answer == null)
+                {
+                    results.Errors_messages.Add("The robot does not answer");
                 }
-            }), Robot_timeout_ms);
-            if (answer == null)
-            {
-                results.Errors_messages.Add("The robot does not answer");
-            }
-            else
-            {
-                BinaryReader reader = Protocol.Reader(answer);
-                int failure = reader.ReadInt32();
-                results.Output_names.AddRange(new[] { "Test id", "Result", "Failure bits", "Repeats" });
-                results.Output_values.AddRange(new[] { test_id.ToString(), failure == 0 ? "Passed" : "Failed", failure.ToString(), repeats.ToString() });
-                Read_named_values(reader, results.Output_names, results.Output_values);
-                results.Errors_messages = Bit_errors(Bit_tests(Connected_robot_type).FirstOrDefault(bit => bit.Test_commands.Exists(command => command.Api_message_type == test_id)), failure);
-            }
-            Publisher.Instance.Publish_event(results);
+                else
+                {
+                    BinaryReader reader = Protocol.Reader(answer);
+                    int failure = reader.ReadInt32();
+                    results.Output_names.AddRange(new[] { "Test id", "Result", "Failure bits", "Repeats" });
+                    results.Output_values.AddRange(new[] { test_id.ToString(), failure == 0 ? "Passed" : "Failed", failure.ToString(), repeats.ToString() });
+                    Read_named_values(reader, results.Output_names, results.Output_values);
+                    results.Errors_messages = Bit_errors(Bit_tests(Connected_robot_type).FirstOrDefault(bit => bit.Test_commands.Exists(command => command.Api_message_type == test_id)), failure);
+                }
+                Publisher.Instance.Publish_event(results);
+            });
         }
 
         private static void Read_named_values(BinaryReader reader, List<string> names, List<string> values)

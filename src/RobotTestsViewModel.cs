@@ -352,7 +352,7 @@ namespace ZALVEFEN
         {
             if (event_to_process is BitTestResultsEvent)
             {
-                Handle_bit_test_results_event(event_to_process as BitTestResultsEvent);
+                Application.Current.Dispatcher.Invoke(() => Handle_bit_test_results_event(event_to_process as BitTestResultsEvent));
             }
             else if (event_to_process is ConnectedRobotChangeEvent)
             {
@@ -360,7 +360,7 @@ namespace ZALVEFEN
             }
             else if (event_to_process is BitTestInputsEvent)
             {
-                Handle_bit_test_inputs_event(event_to_process as BitTestInputsEvent);
+                Application.Current.Dispatcher.Invoke(() => Handle_bit_test_inputs_event(event_to_process as BitTestInputsEvent));
             }
             else if (event_to_process is ServerPropertiesEvent)
             {

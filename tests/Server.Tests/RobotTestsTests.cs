@@ -101,20 +101,25 @@ namespace Server.Tests
         }
 
         [Fact]
-        public void A_bit_runs_with_an_edited_input_and_fails_with_its_message()
+        public void A_bit_answers_off_the_calling_thread_runs_with_an_edited_input_and_fails_with_its_message()
         {
             fixture.Connect(RobotType.Aerix);
             fixture.Robot.Telemetry["bumper_x_reading"] = 150;
+            int caller = Environment.CurrentManagedThreadId;
             Dictionary<int, string> edited = new Dictionary<int, string> { [0] = 200.0.ToString() };
 
             // As the screen: the first press asks for the inputs, the next one asks again and runs.
-            BitTestInputsEvent inputs = fixture.Wait_for<BitTestInputsEvent>(() => Manager.Get_bit_test_input_params(1));
-            BitTestResultsEvent passed = fixture.Wait_for<BitTestResultsEvent>(() => { Manager.Get_bit_test_input_params(1); Manager.Start_bit_test(1, 1, edited); });
+            BitTestInputsEvent inputs = fixture.Wait_for<BitTestInputsEvent>(() => Manager.Get_bit_test_input_params(1), e => Environment.CurrentManagedThreadId != caller);
+            BitTestResultsEvent passed = fixture.Wait_for<BitTestResultsEvent>(() => { Manager.Get_bit_test_input_params(1); Manager.Start_bit_test(1, 1, edited); },
+                e => Environment.CurrentManagedThreadId != caller);
             fixture.Robot.Telemetry["bumper_y_reading"] = -300;
             BitTestResultsEvent failed = fixture.Wait_for<BitTestResultsEvent>(() => Manager.Start_bit_test(1, 1, edited));
 
             Assert.Equal(new[] { "Max bumper_x_reading", "Max bumper_y_reading", "Max bumper_z_reading" }, inputs.Input_names);
             Assert.Equal(100.0.ToString(), inputs.Input_values[0]);
+            // A run's results come after the inputs asked for before it: the screen lays them over the inputs.
+            Assert.Equal(new[] { typeof(BitTestInputsEvent), typeof(BitTestInputsEvent), typeof(BitTestResultsEvent), typeof(BitTestResultsEvent) },
+                Events<BaseEventArgs>().Where(e => e is BitTestInputsEvent || e is BitTestResultsEvent).Select(e => e.GetType()));
             Assert.Equal(new[] { "Passed", "0", "150", "0", "0" }, passed.Output_values.Where((value, index) => index == 1 || index == 2 || index >= 4));
             Assert.Empty(passed.Errors_messages);
             Assert.Equal(new[] { "Failed", "2", "150", "-300", "0" }, failed.Output_values.Where((value, index) => index == 1 || index == 2 || index >= 4));
