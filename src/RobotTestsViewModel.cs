@@ -352,7 +352,7 @@ namespace ZALVEFEN
         {
             if (event_to_process is BitTestResultsEvent)
             {
-                Handle_bit_test_results_event(event_to_process as BitTestResultsEvent);
+                Application.Current.Dispatcher.Invoke(() => Handle_bit_test_results_event(event_to_process as BitTestResultsEvent));
             }
             else if (event_to_process is ConnectedRobotChangeEvent)
             {
@@ -360,7 +360,7 @@ namespace ZALVEFEN
             }
             else if (event_to_process is BitTestInputsEvent)
             {
-                Handle_bit_test_inputs_event(event_to_process as BitTestInputsEvent);
+                Application.Current.Dispatcher.Invoke(() => Handle_bit_test_inputs_event(event_to_process as BitTestInputsEvent));
             }
             else if (event_to_process is ServerPropertiesEvent)
             {
@@ -594,7 +594,7 @@ namespace ZALVEFEN
                     Boolean flag = false;
                     foreach (TestParamToChangeFromDefualt item in params_to_change_from_defualt)
                     {
-                        if (((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == item.Param_id )
+                        if (((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == item.Param_id && item.Test_id == selected_test_id)
                         {
                             flag = true;
                             // Editing a row back to its default drops its override, so only values
