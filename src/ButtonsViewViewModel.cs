@@ -514,6 +514,10 @@ namespace ZALVEFEN {
         /// shared by all instances.
         /// </summary>
         private static bool User_pressed;
+        /// <summary>
+        /// Presses still inside their second, so only the last one to end clears User_pressed.
+        /// </summary>
+        private static int user_presses;
 
         /// <summary>
         /// Panel pictures chosen per robot type. RX and RX evo share one picture.
@@ -799,6 +803,7 @@ namespace ZALVEFEN {
         private async void Fake_button(byte button_index) {
             if (User_type == UserType.Super_user) {
                 User_pressed = true;
+                user_presses++;
                 // One second of telemetry suppression. The highlights are not cleared here; the
                 // first telemetry response after the flag drops rewrites them.
                 int wait = 1000;
@@ -833,10 +838,11 @@ namespace ZALVEFEN {
                         Rc_home_button_background = "#FF008F4A";
                         break;
                 }
-                // Presses that overlap within the delay share the one static flag, so the first
-                // delay to finish clears it even if a later press is still inside its own second.
+                // Presses that overlap within the delay share the one static flag, so it is cleared
+                // only when no later press is still inside its own second.
                 await Task.Delay(wait);
-                User_pressed = false;
+                if (--user_presses == 0)
+                    User_pressed = false;
             }
         }
 

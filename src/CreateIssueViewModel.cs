@@ -452,11 +452,13 @@ namespace ZALVEFEN
         }
 
         /// <summary>
-        /// capture is null until Take_photo has run.
+        /// Clearing the flag ends the capture loop, so it does not go on reading the released
+        /// device. capture is null until Take_photo has run.
         /// </summary>
         private void Close_camera()
         {
-            capture.Release();
+            Is_camera_running = false;
+            capture?.Release();
         }
 
         private void Get_jira_data()
@@ -467,7 +469,8 @@ namespace ZALVEFEN
         }
 
         /// <summary>
-        /// Only OK sets Send_logs. Cancel or closing leaves the current value.
+        /// Runs when the box is unchecked: OK confirms the detach, and Cancel or closing attaches
+        /// the logs again.
         /// </summary>
         private async void Ensure_detach_log_files()
         {
@@ -476,42 +479,42 @@ namespace ZALVEFEN
                                           null, null, GlobalVariables.DialogsUserButton.Ok,
                                           GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                           null, false, null, null, "", GlobalVariables.DialogsUserButton.None, Visibility.Collapsed)
-                                          == GlobalVariables.DialogsUserButton.Ok)
+                                          != GlobalVariables.DialogsUserButton.Ok)
                 Send_logs = true;
         }
 
         /// <summary>
-        /// The first call starts the capture thread. Later calls only reopen device 0 and set the
-        /// flag on the calling thread. The thread is created once and not restarted here.
+        /// While the capture thread still runs, only the flag is raised, so it keeps reading the
+        /// device it opened. Otherwise (first call, a picture was selected, the camera was closed
+        /// or failed to open) a new capture thread is started. It is a background thread, so it
+        /// does not keep the program alive after the window closes.
         /// </summary>
         private void Take_photo()
         {
             {
-                if (camera != null)
+                if (camera != null && camera.IsAlive)
                 {
-                    // The field is set directly, so bindings to Is_camera_running get no change
-                    // notification.
-                    is_camera_running = true;
-                    capture = new VideoCapture(0);
-                    capture.Open(0);
+                    Is_camera_running = true;
                 }
                 else
                 {
-                    camera = new Thread(new ThreadStart(CaptureCameraCallback));
+                    camera = new Thread(new ThreadStart(CaptureCameraCallback)) { IsBackground = true };
                     camera.Start();
                 }
             }
         }
 
         /// <summary>
-        /// Runs on the background camera thread until is_camera_running is false. If device 0 fails
-        /// to open, the thread ends without reading a frame. frame is reused for every read. A
-        /// failing frame is swallowed and the loop goes on.
+        /// Runs on the background camera thread until is_camera_running is false. The device left
+        /// open by an earlier run is released before device 0 is opened once. If it fails to open,
+        /// the thread ends without reading a frame. frame is reused for every read. A failing frame
+        /// is swallowed and the loop goes on.
         /// </summary>
         private void CaptureCameraCallback()
         {
             frame = new Mat();
-            capture = new VideoCapture(0);
+            capture?.Release();
+            capture = new VideoCapture();
             capture.Open(0);
             is_camera_running = true;
 
@@ -523,6 +526,8 @@ namespace ZALVEFEN
                     {
                         capture.Read(frame);
 
+                        // The previous frame's bitmap is no longer shown or saved.
+                        image?.Dispose();
                         image = BitmapConverter.ToBitmap(frame);
 
 
@@ -536,12 +541,12 @@ namespace ZALVEFEN
 
                         if (Save_photo)
                         {
-                            // The index is Images.Count read before the new path is added: with 2
-                            // pictures this writes Display_photo_2. After a delete, Count drops
-                            // and an existing file name is written again.
-                            image.Save(@"C:\RenbeLio\Zalvefen\Project\Files\Temp\Display_photo_" + Images.Count);
+                            // Named by the time of the shot, so a name stays unique after a photo
+                            // is deleted and no listed photo is overwritten.
+                            string photo_path = @"C:\RenbeLio\Zalvefen\Project\Files\Temp\Display_photo_" + DateTime.Now.Ticks;
+                            image.Save(photo_path);
 
-                            Display_photo(@"C:\RenbeLio\Zalvefen\Project\Files\Temp\Display_photo_" + Images.Count);
+                            Display_photo(photo_path);
                             // Cleared after saving, so one click stores one frame.
                             Save_photo = false;
                         }
@@ -556,8 +561,7 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Images is bound to the UI, so it is changed only through the application dispatcher.
-        /// Picture_selected takes the new path only while fewer than 6 pictures exist. From 6 on,
-        /// the previously selected path is added instead.
+        /// At most 6 pictures are listed: from 6 on, a new path is not added.
         /// </summary>
         public void Display_photo(String path)
         {
@@ -565,9 +569,11 @@ namespace ZALVEFEN
             {
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    if (Images.Count < 6) Picture_selected = path;
-
-                    Images.Add(Picture_selected);
+                    if (Images.Count < 6)
+                    {
+                        Picture_selected = path;
+                        Images.Add(Picture_selected);
+                    }
                 }));
             }
             catch (Exception ex)

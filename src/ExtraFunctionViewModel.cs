@@ -1320,14 +1320,21 @@ namespace ZALVEFEN
             /// comma-separated text. For example, "1,2,255" gives bytes 1, 2 and 255, and empty or
             /// null text sends an empty list.
             /// </summary>
-            private void Miscellaneous_send()
+            private async void Miscellaneous_send()
             {
                 // Parse params
                 List<byte> params_list = new List<byte>();
                 // byte.Parse accepts spaces around each number, so "1, 2" works too. A value above
-                // 255 or a non-number throws here, before anything is sent.
+                // 255 or a non-number is refused here, before anything is sent.
                 if (Miscellaneous_params != null && Miscellaneous_params != string.Empty)
+                {
+                    if (!Miscellaneous_params.Split(',').All(value => byte.TryParse(value, out byte number)))
+                    {
+                        await Open_message_dialog(GuiVariables.DialogType.Ok, "Miscellaneous", "Enter a valid value");
+                        return;
+                    }
                     params_list = Miscellaneous_params.Split(',').Select(byte.Parse).ToList();
+                }
 
                 // Send request
                 Manager.Robot_miscellaneous(Selected_miscellaneous_id, params_list);
@@ -1510,14 +1517,21 @@ namespace ZALVEFEN
 
                 // Parse params
                 if (Api_message_params != null && Api_message_params != string.Empty)
+                {
+                    if (!Api_message_params.Split(',').All(value => uint.TryParse(value, out uint number)))
+                    {
+                        await Open_message_dialog(GuiVariables.DialogType.Ok, "Api Messages", "Enter a valid value");
+                        return;
+                    }
                     message_params = Api_message_params.Split(',').Select(uint.Parse).ToList();
+                }
 
                 // Check for message id
                 if (Api_message_param_id_visibility == Visibility.Visible && !int.TryParse(Api_message_param_id, out param_id))
                 {
-                    // The parameter text above is parsed with uint.Parse whenever it is non-empty,
-                    // even if its input is hidden, and a non-number throws. The id is checked only
-                    // while its input is visible and must parse as an int.
+                    // The parameter text above is parsed whenever it is non-empty, even if its input
+                    // is hidden, and a non-number is refused. The id is checked only while its
+                    // input is visible and must parse as an int.
                     await Open_message_dialog(GuiVariables.DialogType.Ok, "Api Messages", "Enter a valid value");
                     return;
                 }   

@@ -269,13 +269,11 @@ namespace ZALVEFEN
             // for any type when the feedback text is empty.
             if (Get_FeedbackType() == "Questions" && !Valid_email || Feedback_content == string.Empty)
                 return;
-            // For Comments or Bug_report an email is optional, but once one was entered and the
-            // indicator is visible it must be valid to send.
-            if ((Get_FeedbackType() == "Comments" || Get_FeedbackType() == "Bug_report") && !Valid_email && Valid_email_visibilty == Visibility.Visible)
+            // For Comments or Bug_report an email is optional, but once one was entered it must be
+            // valid to send. The indicator is not asked: a Questions submit leaves it visible.
+            if ((Get_FeedbackType() == "Comments" || Get_FeedbackType() == "Bug_report") && !Valid_email && Email != string.Empty)
                 return;
-            // Email is cleared only after all checks pass; message above already holds the
-            // address, so it is still sent.
-            Email = string.Empty;
+            // Email is kept until the send succeeds, so an automatic resend still carries it.
 
             // A first send passes Manager.Send_Feedback as the dialog's action; a resend calls
             // Manager directly because the dialog from the first attempt is still open. The lambda
@@ -287,11 +285,12 @@ namespace ZALVEFEN
         }
 
         /// <summary>
-        /// Only an Ok answer sets Send_logs back to true; any other answer leaves it unchanged.
+        /// Runs when the box is unchecked: an Ok answer confirms the detach, and any other answer
+        /// sets Send_logs back to true.
         /// </summary>
         private async void Ensure_detach_log_files()
         {
-            if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "", "Are You Sure? These Logs will Help Us to Improve the Product.", null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel) == GlobalVariables.DialogsUserButton.Ok)
+            if (await Open_message_dialog(GuiVariables.DialogType.Ok_cancel, "", "Are You Sure? These Logs will Help Us to Improve the Product.", null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel) != GlobalVariables.DialogsUserButton.Ok)
                 Send_logs = true;
         }
 

@@ -127,6 +127,8 @@ namespace ZALVEFEN
             Selected_debug_name = string.Empty;
             Undefined_debugs = new List<String>();
             Undefined_debugs_filtered = new List<String>();
+            // Empty until a file is analysed, so arrow keys in the filter box find nothing to step.
+            UnDefined_selected_list = new List<string>();
 
             Selected_UnDefined_debug = string.Empty;
 
@@ -197,8 +199,9 @@ namespace ZALVEFEN
                 DateTime closesttime = Undefined_debug_file_data.Select(undefined_timestamp => undefined_timestamp.DateTime).ToList().OrderBy(x => Math.Abs((timestamp.Ticks) - x.Ticks)).First();
                 // The match uses the display text before the first '-', which still ends with the
                 // space from " - ". E.g. "12:30:05:42 - stop" splits to "12:30:05:42 ". Entries
-                // within the same hundredth of a second resolve to the first in the list.
-                Selected_UnDefined_debug = Undefined_debugs.ToArray().FirstOrDefault(debug => debug.ToString().Split('-')[0] == closesttime.ToString("HH:mm:ss:ff") + " ").ToString();
+                // within the same hundredth of a second resolve to the first in the list. With no
+                // match (the display list was cleared) nothing is selected.
+                Selected_UnDefined_debug = Undefined_debugs.ToArray().FirstOrDefault(debug => debug.ToString().Split('-')[0] == closesttime.ToString("HH:mm:ss:ff") + " ")?.ToString();
             }
         }
 
@@ -394,8 +397,8 @@ namespace ZALVEFEN
             {
                 // Navigation wraps around: with three matches, next from index 2 goes to 0 and
                 // previous from 0 goes to 2. With no matches the index ends at 0 or -1 and nothing
-                // is selected. UnDefined_selected_list must already be set, which the analysis
-                // event and the filter do.
+                // is selected. UnDefined_selected_list starts empty and is set by the analysis
+                // event and the filter.
                 if (UnDefined_selected_index < UnDefined_selected_list.Count - 1) UnDefined_selected_index++;
                 else UnDefined_selected_index = 0;
             }

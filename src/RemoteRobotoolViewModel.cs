@@ -232,10 +232,15 @@ namespace ZALVEFEN
             Remote_access_mode = false;
         }
 
-        private void Remote_access_change_param()
+        private async void Remote_access_change_param()
         {
-            // Each field must hold integer text for int.Parse. If a parse throws, the Manager
-            // calls after it in this method do not run.
+            // Each field must hold integer text for int.Parse, so nothing is sent until all of
+            // them do.
+            if (!System.Array.TrueForAll(new[] { this.Http_server_type, this.Get_configuration_waiting_time, this.Http_pull_data_interval, this.Telemetry_push_data_interval, this.Check_conecction_push_data_interval }, value => int.TryParse(value, out int number)))
+            {
+                await Open_message_dialog(GuiVariables.DialogType.Ok, "Remote access", "Enter a valid value");
+                return;
+            }
             Manager.Set_incoming_timer_interval(int.Parse(this.Http_server_type), int.Parse(this.Get_configuration_waiting_time), int.Parse(this.Http_pull_data_interval));
             // Telemetry and connection checking are always switched on here; only their intervals
             // come from the fields.

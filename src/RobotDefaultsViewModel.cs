@@ -518,13 +518,14 @@ namespace ZALVEFEN
                 if (User_type != UserType.Friendly && await Open_message_dialog(DialogType.Custom, "Factory default", "Before we continue, it is recommended to save the robot settings", null, null, DialogsUserButton.Ok, DialogsUserButton.Close, 15, 15) == DialogsUserButton.Ok)
                 {
                     // A failed save aborts only when the user answers No.
-                    if (!Manager.Save_robot_setting())
+                    bool saved = Manager.Save_robot_setting();
+                    if (!saved)
                         if (await Open_message_dialog(DialogType.Yes_no, "Factory default", "Saving Process falied, do you want to continue?", null, null, DialogsUserButton.Ok, DialogsUserButton.Cancel, 15, 15) == DialogsUserButton.No)
                             return;
 
-                    // Set even when saving failed and the user chose to continue, so the next
-                    // successful reset offers to load the last settings.
-                    User_saved_settings = true;
+                    // Set only when saving succeeded, so the next successful reset offers to load
+                    // settings that were really saved.
+                    User_saved_settings = saved;
 
                     // Prevent fast window openaing in case the other process was closd.
                     await Task.Delay(1000);

@@ -351,8 +351,8 @@ namespace ZALVEFEN
             stopwatch = new Stopwatch();
             stopwatch.Start();
             Test_stop_time = String.Empty;
-            // The "hh" pattern gives a 12-hour clock with no AM/PM, so 14:05:09 shows as 02:05:09.
-            Test_start_time = DateTime.Now.ToString("hh:mm:ss");
+            // The "HH" pattern gives a 24-hour clock, so 14:05:09 shows as 14:05:09.
+            Test_start_time = DateTime.Now.ToString("HH:mm:ss");
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace ZALVEFEN
             // The stopwatch is stopped, not reset, so the last elapsed value stays readable until
             // the next start.
             stopwatch.Stop();
-            Test_stop_time = DateTime.Now.ToString("hh:mm:ss");
+            Test_stop_time = DateTime.Now.ToString("HH:mm:ss");
         }
 
         /// <summary>

@@ -504,7 +504,8 @@ namespace ZALVEFEN
 
         public void Handle_bit_test_inputs_event(BitTestInputsEvent bit_test_inputs_event)
         {
-           
+            // The defaults are this test's alone, as the rows are.
+            default_bit_test_param.Clear();
             for (Int32 a = 0; a < bit_test_inputs_event.Input_names.Count; a++)
             {
                 // The same values are copied into default_bit_test_param so that
@@ -577,9 +578,10 @@ namespace ZALVEFEN
             if (dg.SelectedItems.Count > 0)
             {
                 test_param_to_change = new TestParamToChangeFromDefualt();
-                // The last selected row is taken as the edited one. If parsing fails, the out
-                // parameter is left at 0, so text such as "abc" is stored as 0.
-                double.TryParse((dg.SelectedItems[dg.SelectedItems.Count - 1] as BitsParamModel).Input_value, out test_param_to_change.Param_value);
+                // The last selected row is taken as the edited one. Text that is not a number,
+                // such as "abc", is not recorded.
+                if (!double.TryParse((dg.SelectedItems[dg.SelectedItems.Count - 1] as BitsParamModel).Input_value, out test_param_to_change.Param_value))
+                    return;
                 test_param_to_change.Param_id = (dg.SelectedItems[dg.SelectedItems.Count - 1] as BitsParamModel).Row_number;
                 test_param_to_change.Test_id = selected_test_id;
 

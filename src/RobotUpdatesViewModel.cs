@@ -350,6 +350,10 @@ namespace ZALVEFEN
         }
 
         static bool is_manual_burning_path;
+        /// <summary>
+        /// The verification chosen for the last burn, so a retry burns the same way.
+        /// </summary>
+        static bool burning_verify;
         public bool Is_manual_burning_path
         {
             get
@@ -691,9 +695,10 @@ namespace ZALVEFEN
         {
             if (server_properties_event.Software_verions_table != null)
             {
-                // A new list replaces the old one, so ESBs from an earlier table do not carry
-                // over.
+                // New lists replace the old ones, so ESBs and types from an earlier table do not
+                // carry over.
                 Esb_list = new List<RobotEsbModel>();
+                Robot_types = new List<GlobalVariables.RobotType>();
                 foreach (GlobalVariables.RobotType robot_type in Enum.GetValues(typeof(GlobalVariables.RobotType)))
                 {
                     if (robot_type != GlobalVariables.RobotType.None)
@@ -904,6 +909,7 @@ namespace ZALVEFEN
             // Read later by Handle_burning_response_event to choose between the CRC check and
             // finishing directly.
             Is_manual_burning_path = is_manual_path;
+            burning_verify = verify;
 
             // Burning is refused while the robot is charging.
             if (await Check_robot_Charging(true, "Burning new software version","Remove the Robot from its docking station before start burning process"))
@@ -1023,13 +1029,17 @@ namespace ZALVEFEN
                                                         null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Skip, 15, 15) ==
                                                             GlobalVariables.DialogsUserButton.Ok)
                 {
-                    // User_saved_settings is set both when saving succeeded and when it failed and
-                    // the user chose to continue.
-                    if (!Manager.Save_robot_setting() && await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Burning new software version", "Saving Process falied, do you want to continue?",
+                    // User_saved_settings tells whether saving succeeded; a No after a failed save
+                    // ends here with periodic communication on again.
+                    bool saved = Manager.Save_robot_setting();
+                    if (!saved && await Open_message_dialog(GuiVariables.DialogType.Yes_no, "Burning new software version", "Saving Process falied, do you want to continue?",
                                             null, null, GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15) == GlobalVariables.DialogsUserButton.No)
+                    {
+                        Manager.Robot_enable_periodic_communication(true, 0);
                         return;
+                    }
                     else
-                        User_saved_settings = true;
+                        User_saved_settings = saved;
                 }
             }
 
@@ -1058,6 +1068,8 @@ namespace ZALVEFEN
                                                 GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                 () => Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port, verify));
                     }
+                    else
+                        Manager.Robot_enable_periodic_communication(true, 0);
                     break;
 
                 case GlobalVariables.RobotType.RC:
@@ -1072,6 +1084,8 @@ namespace ZALVEFEN
                                                 GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15,
                                                () => Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port, verify));
                     }
+                    else
+                        Manager.Robot_enable_periodic_communication(true, 0);
                     break;
 
                 case GlobalVariables.RobotType.RX:
@@ -1081,6 +1095,13 @@ namespace ZALVEFEN
                                                      GlobalVariables.DialogsUserButton.Ok, GlobalVariables.DialogsUserButton.Cancel, 15, 15)
                         == GlobalVariables.DialogsUserButton.Ok)
                         Manager.Robot_burnning(Burning_robot_type, Selected_baud_rate, Burning_path, Burning_port,verify);
+                    else
+                        Manager.Robot_enable_periodic_communication(true, 0);
+                    break;
+
+                // No other type is burned here, so the link is handed back.
+                default:
+                    Manager.Robot_enable_periodic_communication(true, 0);
                     break;
             }
 
@@ -1132,9 +1153,9 @@ namespace ZALVEFEN
                                                      GlobalVariables.DialogsUserButton.Cancel, 15, 12)
                                                       == GlobalVariables.DialogsUserButton.Retry)
                 {
-                    // A retry passes is_manual_path false and reuses the previous robot type,
-                    // port, path and version.
-                    await Start_burnning_process(false,true,"");
+                    // A retry reuses the previous robot type, port, path, version, manual flag and
+                    // verification.
+                    await Start_burnning_process(Is_manual_burning_path,true,"",burning_verify);
                 }
                 else
                 {

@@ -122,11 +122,12 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Runs on the UI thread because it replaces bound lists. Every SD card event re-enables
-        /// periodic communication before it is handled.
+        /// periodic communication before it is handled. The lambda is not async, so a failure
+        /// reaches the caller, where the publisher logs it, and is not lost in a discarded task.
         /// </summary>
         public void Handle_sd_card_event(SdCardEvent sd_card_event)
         {
-            Application.Current.Dispatcher.Invoke(async () =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 Manager.Robot_enable_periodic_communication(true, 0);
 

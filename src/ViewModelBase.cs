@@ -1145,43 +1145,40 @@ namespace ZALVEFEN
         }
         /// <summary>
         /// Returns true when the charge_voltage telemetry is above the per-type threshold: 19000
-        /// for RS and RC, 10000 for RX. The optional dialog shows the matching gif. Other robot
-        /// types always return false.
+        /// for RS and RC, 10000 for RX. The optional dialog shows the caller's image, else the
+        /// matching gif. Other robot types always return false.
         /// </summary>
         public async Task<bool> Check_robot_Charging(bool show_message, string header = null, string message = null, string image_path = null)
         {
-            if (image_path == null)
+            switch (Connected_robot_type)
             {
-                switch (Connected_robot_type)
-                {
-                    case RobotType.RS:
-                        image_path = "\\Pictures\\RS Remove From BS.gif";
-                        if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
-                        {
-                            if (show_message)
-                                await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
-                            return true;
-                        }
-                        break;
-                    case RobotType.RC:
-                        image_path = "\\Pictures\\RC Remove From BS.gif";
-                        if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
-                        {
-                            if (show_message)
-                                await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
-                            return true;
-                        }
-                        break;
-                    case RobotType.RX:
-                        image_path = "\\Pictures\\RX Remove From BS.gif";
-                        if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 10000)
-                        {
-                            if (show_message)
-                                await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
-                            return true;
-                        }
-                        break;
-                }
+                case RobotType.RS:
+                    image_path = image_path ?? "\\Pictures\\RS Remove From BS.gif";
+                    if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
+                    {
+                        if (show_message)
+                            await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
+                        return true;
+                    }
+                    break;
+                case RobotType.RC:
+                    image_path = image_path ?? "\\Pictures\\RC Remove From BS.gif";
+                    if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 19000)
+                    {
+                        if (show_message)
+                            await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
+                        return true;
+                    }
+                    break;
+                case RobotType.RX:
+                    image_path = image_path ?? "\\Pictures\\RX Remove From BS.gif";
+                    if (Manager.Get_robot_telemetry_by_index(Manager.Get_index_of_enum_value("TelemetryIndex", "charge_voltage")) > 10000)
+                    {
+                        if (show_message)
+                            await Open_message_dialog(GuiVariables.DialogType.Ok, header, message, image_path);
+                        return true;
+                    }
+                    break;
             }
             return false;
         }
@@ -1207,7 +1204,7 @@ namespace ZALVEFEN
         public async Task<string> Open_input_dialog(string title = null, string message = null, string image_path = null)
         {
 
-            if (await Open_message_dialog(GuiVariables.DialogType.Input, title, message, string.Empty, image_path) == DialogsUserButton.Cancel)
+            if (await Open_message_dialog(GuiVariables.DialogType.Input, title, message, image_path, string.Empty) == DialogsUserButton.Cancel)
                 return null;
             await Task.Delay(50);
             return CustomDialogViewModel.Instance.Input_text_box_content != null ? CustomDialogViewModel.Instance.Input_text_box_content : string.Empty;

@@ -12,8 +12,8 @@ using System.Windows.Media;
 namespace ZALVEFEN.Models
 {
     /// <summary>
-    /// Result text and width live in instance fields, and each Convert starts by resetting the
-    /// result.
+    /// Result text and width live in instance fields, and each Convert starts by resetting
+    /// both.
     /// </summary>
     public class MultiLanguageConveter : IValueConverter, IMultiValueConverter
     {
@@ -281,11 +281,13 @@ namespace ZALVEFEN.Models
 
         /// <summary>
         /// In the multi-value form, values[0] is the control and values[1] the bound text. The
-        /// result is only returned, and the control is not modified.
+        /// result is only returned, and the control is not modified. The width starts at 0, as in
+        /// the single-value form, so no control takes the width of the one before it.
         /// </summary>
         public object Convert(Object[] values, Type targetType, Object parameter, CultureInfo culture)
         {
             Translated_text = string.Empty;
+            Max_width = 0.0;
             try
             {
                 switch (values[0])
