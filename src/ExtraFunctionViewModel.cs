@@ -1113,15 +1113,19 @@ namespace ZALVEFEN
             }
 
             /// <summary>
-            /// Only an empty selection is skipped here. A null or unknown selection resolves to id
-            /// 0 through FirstOrDefault, so parameter 0 is read.
+            /// Only an empty selection is skipped here. A known name gives its id and a bare number
+            /// (an id above the named ones) is read as that id; anything else reads nothing.
             /// </summary>
             private void Eeprom_param_get()
             {
                 if (Selected_eeprom_param != "")
                 {
                     // Get selected eeprom index
-                    int eeprom_index = Eeprom_param_names.FirstOrDefault(x => x.Value == Selected_eeprom_param).Key;
+                    int eeprom_index;
+                    if (Eeprom_param_names.ContainsValue(Selected_eeprom_param))
+                        eeprom_index = Eeprom_param_names.FirstOrDefault(x => x.Value == Selected_eeprom_param).Key;
+                    else if (!int.TryParse(Selected_eeprom_param, out eeprom_index))
+                        return;
 
                     // Get eeprom value
                     Eeprom_param_result = Manager.Get_robot_eeprom_parameter_value_by_index((short)eeprom_index, false).ToString();
@@ -1213,12 +1217,14 @@ namespace ZALVEFEN
             }
 
             /// <summary>
-            /// Writes the given text to the string whose name is selected, with an unknown name
-            /// resolving to id 0. Only a false return from Manager is reported; success shows
-            /// nothing.
+            /// Writes the given text to the string whose name is selected; with no known name
+            /// selected nothing is written, so id 0 (the serial number) is not overwritten. Only a
+            /// false return from Manager is reported; success shows nothing.
             /// </summary>
             private async void Eeprom_string_set(string new_eeprom_val)
             {
+                if (!Eeprom_string_names.ContainsValue(Selected_eeprom_string))
+                    return;
                 // Get selected eeprom property id
                 int property_id = Eeprom_string_names.FirstOrDefault(x => x.Value == Selected_eeprom_string).Key;
 
@@ -1648,8 +1654,10 @@ namespace ZALVEFEN
                 if (ret == DialogsUserButton.Cancel)
                     return;
 
-                // Open process dialog
-                string selected_settings = settings_files[CustomDialogViewModel.Instance.Custom_content_selected_item];
+                // Open process dialog; OK with no file chosen loads nothing.
+                string selected_settings;
+                if (!settings_files.TryGetValue(CustomDialogViewModel.Instance.Custom_content_selected_item ?? string.Empty, out selected_settings))
+                    return;
                 // The dictionary maps each shown name to the value passed to
                 // Manager.Load_robot_settings. The chosen name is read from the custom dialog view
                 // model, which was cleared before the dialog opened so that an earlier pick cannot

@@ -450,7 +450,8 @@ namespace ZALVEFEN
 
         public void Handle_bit_test_results_event(BitTestResultsEvent bit_test_results_event)
         {
-
+            // The rows before the outputs arrive; rows appended below do not count.
+            Int32 input_rows = Bit_test_param.Count;
 
             for (Int32 a = 1; a < bit_test_results_event.Output_names.Count; a++)
             {
@@ -464,10 +465,11 @@ namespace ZALVEFEN
                     // before the loop moves it on.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        // This guard keeps the written index in range. For a >= 4, Count >= a-2
-                        // means row a-3 exists. For a == 1, a-2 is -1, so only Count > 2 matters.
+                        // This guard keeps the written index in range. For a >= 4, input_rows >=
+                        // a-2 means row a-3 exists. For a == 1, a-2 is -1, so only input_rows > 2
+                        // matters.
                         // With two or fewer rows, every output is appended as a new row instead.
-                        if (Bit_test_param.Count >= a - 2 && Bit_test_param.Count>2 )
+                        if (input_rows >= a - 2 && input_rows>2 )
                         {
                             if (a == 1)
                             {
