@@ -773,11 +773,14 @@ namespace ZALVEFEN
                 if(result == GlobalVariables.DialogsUserButton.Yes)
                     verify = true;
                 // Only a Yes adds verification. Any other answer burns without it.
+                // A plain burn, even after a mainboard replacement that never reached its burn.
+                Is_mainboard_replacament_process = false;
                 await Start_burnning_process(true, false, dialog.FileName, verify);
             }
         }
         private async void Burnning_new_software_version()
         {
+            Is_mainboard_replacament_process = false;
             await Start_burnning_process(false, false, "",false);
         }
         /// <summary>

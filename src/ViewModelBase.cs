@@ -1438,6 +1438,7 @@ namespace ZALVEFEN
             dv.Main_text_Font_Size = main_text_Font_Size;
             dv.Sub_text_Font_Size = sub_text_Font_Size;
             dv.Input_Visiblity = input_visibility;
+            dv.Input_text_box_content = string.Empty;
             dv.Properties_text = string.Empty;
             dv.Properties_text_untranslated = string.Empty;
             dv.Content_control_visibility = Custom_content_visibility;
