@@ -105,7 +105,7 @@ namespace ZALVEFEN
 
         /// <summary>
         /// Wires the commands and starts with the drag-and-drop hint icon shown and not animated.
-        /// Subscribed once, for the handlers in TabControlViewModel.2.cs.
+        /// Subscribed once, for the handlers in TabControlViewModel.EventHandlers.cs.
         /// </summary>
         public TabControlViewModel()
         {
