@@ -110,7 +110,7 @@ namespace ZALVEFEN
         public TabControlViewModel()
         {
             //Initialize commands
-            Tab_control_selection_change_command = new RelayCommand<System.Windows.Controls.SelectionChangedEventArgs>(this.tab_control_selection_change);
+            Tab_control_selection_change_command = new RelayCommand<System.Windows.Controls.SelectionChangedEventArgs>(this.On_tab_control_selection_changed);
             Tab_information_size_changed_command = new RelayCommand<LayoutUpdatedCommandParameters>(this.Tab_information_size_changed);
             Drop_command = new RelayCommand<object>(DropTarget_Drop);
 
@@ -142,7 +142,7 @@ namespace ZALVEFEN
         /// <summary>
         /// The command method for tab changed event.
         /// </summary>
-        public void tab_control_selection_change(System.Windows.Controls.SelectionChangedEventArgs e)
+        public void On_tab_control_selection_changed(System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // Marks the routed event handled so outer elements don't also receive this selection
             // change.
@@ -317,7 +317,7 @@ namespace ZALVEFEN
         /// view with a new control matching the dragged item. Every drop builds a fresh control
         /// with a white background and left-to-right flow.
         /// </summary>
-        public void DropTarget_Drop(object x)
+        public void DropTarget_Drop(object drop_target)
         {
             System_view_flyout_is_open = true;
             System.Windows.Media.SolidColorBrush Child_background;
@@ -396,7 +396,7 @@ namespace ZALVEFEN
                 case "TextBlock":
                     switch (Drag_and_drop_text_block_instance.Name)
                     {
-                        // Only DebugTextBox is moved, into the drop target x. x must then be a
+                        // Only DebugTextBox is moved, into the drop target. It must then be a
                         // ContentControl, because the as-cast gives null otherwise and setting
                         // Content throws.
                         case "DebugTextBox":
@@ -404,7 +404,7 @@ namespace ZALVEFEN
                             // viewer lets go of it first.
                             if (Drag_and_drop_text_block_instance.Parent is ContentControl host)
                                 host.Content = null;
-                            (x as System.Windows.Controls.ContentControl).Content = Drag_and_drop_text_block_instance;
+                            (drop_target as System.Windows.Controls.ContentControl).Content = Drag_and_drop_text_block_instance;
                             break;
                         default:
                             break;
