@@ -865,8 +865,7 @@ namespace ZALVEFEN
         {
             if (!once)
             {
-                AppDomain currentDomain = AppDomain.CurrentDomain;
-                currentDomain.UnhandledException += new UnhandledExceptionEventHandler(Soft_handler_exeception);
+                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Soft_handler_exeception);
                 once = true;
             }
         }
@@ -1182,9 +1181,9 @@ namespace ZALVEFEN
             }
             return false;
         }
-        public  void RunAsync(Task tssk)
+        public  void RunAsync(Task task)
         {
-            tssk
+            task
                 .ContinueWith(i =>
                 {
                 }, TaskScheduler.FromCurrentSynchronizationContext())
@@ -1263,8 +1262,8 @@ namespace ZALVEFEN
             // so nothing carries over from the previous dialog.
             Update_message_dialog(title, message, image_path, ok_button, cancel_button, sub_text, main_text_Font_Size, sub_text_Font_Size, input_Visiblity, progressbar_indeterminate, custom_content_visibility, Custom_content, selection_visibility, selection_items, selection_items_select, skip_button, skip_visibility, sub_text_const);
 
-            var cust = await ViewModelBase.dialogCoordinator.GetCurrentDialogAsync<CustomDialog>(this);
-            string open_dialog = cust == null ? "Null" : cust.ToString();
+            var current_dialog = await ViewModelBase.dialogCoordinator.GetCurrentDialogAsync<CustomDialog>(this);
+            string open_dialog = current_dialog == null ? "Null" : current_dialog.ToString();
             Shown_dialogs.Add("Open: " + ToString() + " , " + title + " , " + message + " , " + open_dialog);
             // Every message dialog reuses the single CustomDialog instance, so one still shown on
             // this view model is hidden before it is shown again.
@@ -1302,8 +1301,8 @@ namespace ZALVEFEN
                 // only on Cancel, on timeout, or when Procces_state becomes Finished, which
                 // Close_message_dialog or Update_process_dialog sets.
                 Procces_state = ProcesState.Processing;
-                Thread t = new Thread(() => action.Invoke());
-                t.Start();
+                Thread action_thread = new Thread(() => action.Invoke());
+                action_thread.Start();
                 Stopwatch sw = new Stopwatch();
                 sw.Restart();
                 // Cleared before polling so that a Cancel left over from an earlier dialog does
@@ -1319,7 +1318,7 @@ namespace ZALVEFEN
                         Manager.Cancel_diagnostic_process();
                         try
                         {
-                            t.Abort();
+                            action_thread.Abort();
                         }
                         catch(Exception ex)
                         {
@@ -1339,7 +1338,7 @@ namespace ZALVEFEN
                         Manager.Cancel_diagnostic_process();
                         try
                         {
-                            t.Abort();
+                            action_thread.Abort();
                         }
                         catch (Exception ex)
                         {
@@ -1384,9 +1383,9 @@ namespace ZALVEFEN
             catch (System.InvalidOperationException)
             {
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                Manager.Catch_exception(x);
+                Manager.Catch_exception(ex);
             }
         }
         #endregion
@@ -1576,7 +1575,7 @@ namespace ZALVEFEN
         public string Interval(decimal format)
         {
             DateTime myDateTime = new DateTime();
-            return myDateTime.AddHours((double)(double)(format * 24)).ToString("HH:mm");
+            return myDateTime.AddHours((double)(format * 24)).ToString("HH:mm");
         }
 
         /// <summary>
@@ -1586,7 +1585,7 @@ namespace ZALVEFEN
         public string Interval_minutes(decimal format)
         {
             DateTime myDateTime = new DateTime();
-            return myDateTime.AddMinutes((double)(double)format).ToString("HH:mm");
+            return myDateTime.AddMinutes((double)format).ToString("HH:mm");
         }
 
         /// <summary>
@@ -1599,11 +1598,11 @@ namespace ZALVEFEN
             DateTime myDateTime = new DateTime();
             // Truncates toward zero. A negative input throws once it is added to
             // DateTime.MinValue.
-            var m = (int)Math.Truncate(format);
-            var mm = (double)(double)Math.Round(100 * Math.Abs(format - m));
+            var whole_hours = (int)Math.Truncate(format);
+            var hour_hundredths = (double)Math.Round(100 * Math.Abs(format - whole_hours));
 
-            myDateTime = myDateTime.AddHours(m);
-            myDateTime = myDateTime.AddMinutes(mm / 100 * 60);
+            myDateTime = myDateTime.AddHours(whole_hours);
+            myDateTime = myDateTime.AddMinutes(hour_hundredths / 100 * 60);
 
             return myDateTime.ToString("HH:mm");
         }
