@@ -35,93 +35,89 @@ namespace ZALVEFEN.Models
                 switch (value)
                 {
                     #region TextBlock
-                    case TextBlock block:
-                        TextBlock d = block;
-                        if (!double.IsNaN(d.Width) && !double.IsInfinity(d.Width))
+                    case TextBlock text_block:
+                        if (!double.IsNaN(text_block.Width) && !double.IsInfinity(text_block.Width))
                         {
-                            Max_width = d.Width;
+                            Max_width = text_block.Width;
                         }
-                        else if (!double.IsNaN(d.MaxWidth) && !double.IsInfinity(d.MaxWidth))
+                        else if (!double.IsNaN(text_block.MaxWidth) && !double.IsInfinity(text_block.MaxWidth))
                         {
-                            Max_width = d.MaxWidth;
+                            Max_width = text_block.MaxWidth;
                         }
-                        if (Max_width != 0.0 && d.TextWrapping != TextWrapping.NoWrap)
+                        if (Max_width != 0.0 && text_block.TextWrapping != TextWrapping.NoWrap)
                         {
                             // Wrapping text with no height limit can grow downward, so its width
                             // is treated as 0. E.g. Width 120 with wrapping on, Height unset and
                             // MaxHeight infinite gives 0.
-                            if (double.IsInfinity(d.MaxHeight) && double.IsNaN(d.Height))
+                            if (double.IsInfinity(text_block.MaxHeight) && double.IsNaN(text_block.Height))
                             {
                                 Max_width = 0.0;
                             }
                         }
-                        if (d.Text != null)
+                        if (text_block.Text != null)
                         {
-                            Translated_text = Get_translation(d.Text, d.Name, Max_width, d.FontWeight.ToString(), d.FontFamily.ToString(), d.FontStyle.ToString(), d.FontStretch.ToString(), d.FontSize);
+                            Translated_text = Get_translation(text_block.Text, text_block.Name, Max_width, text_block.FontWeight.ToString(), text_block.FontFamily.ToString(), text_block.FontStyle.ToString(), text_block.FontStretch.ToString(), text_block.FontSize);
                             // The control is updated directly, as well as through the return
                             // value.
-                            d.Text = Translated_text;
-                            d.GetBindingExpression(TextBlock.TextProperty);
+                            text_block.Text = Translated_text;
+                            text_block.GetBindingExpression(TextBlock.TextProperty);
                         }
                         break;
                     #endregion
 
                     #region Label
                     case Label label:
-                        Label l = label;
-                        if (!double.IsNaN(l.Width) && !double.IsInfinity(l.Width))
+                        if (!double.IsNaN(label.Width) && !double.IsInfinity(label.Width))
                         {
-                            Max_width = l.Width;
+                            Max_width = label.Width;
                         }
-                        else if (!double.IsNaN(l.MaxWidth) && !double.IsInfinity(l.MaxWidth))
+                        else if (!double.IsNaN(label.MaxWidth) && !double.IsInfinity(label.MaxWidth))
                         {
-                            Max_width = l.MaxWidth;
+                            Max_width = label.MaxWidth;
                         }
                         // Only plain string content is translated. Content that is another element
                         // is left alone.
-                        if (l.Content is string)
+                        if (label.Content is string)
                         {
 
-                            Translated_text = Get_translation(l.Content.ToString(), l.Name, Max_width, l.FontWeight.ToString(), l.FontFamily.ToString(), l.FontStyle.ToString(), l.FontStretch.ToString(), l.FontSize);
-                            l.Content = Translated_text;
+                            Translated_text = Get_translation(label.Content.ToString(), label.Name, Max_width, label.FontWeight.ToString(), label.FontFamily.ToString(), label.FontStyle.ToString(), label.FontStretch.ToString(), label.FontSize);
+                            label.Content = Translated_text;
                         }
                         break;
                     #endregion
 
                     #region Button
                     case Button button:
-                        Button b = button;
-                        if (!double.IsNaN(b.Width) && !double.IsInfinity(b.Width))
+                        if (!double.IsNaN(button.Width) && !double.IsInfinity(button.Width))
                         {
-                            Max_width = b.Width;
+                            Max_width = button.Width;
                         }
-                        else if (!double.IsNaN(b.MaxWidth) && !double.IsInfinity(b.MaxWidth))
+                        else if (!double.IsNaN(button.MaxWidth) && !double.IsInfinity(button.MaxWidth))
                         {
-                            Max_width = b.MaxWidth;
+                            Max_width = button.MaxWidth;
                         }
-                        if (b.Content is string)
+                        if (button.Content is string)
                         {
-                            Translated_text = Get_translation(b.Content.ToString(), b.Name, Max_width, b.FontWeight.ToString(), b.FontFamily.ToString(), b.FontStyle.ToString(), b.FontStretch.ToString(), b.FontSize);
-                            b.Content = Translated_text;
+                            Translated_text = Get_translation(button.Content.ToString(), button.Name, Max_width, button.FontWeight.ToString(), button.FontFamily.ToString(), button.FontStyle.ToString(), button.FontStretch.ToString(), button.FontSize);
+                            button.Content = Translated_text;
                         }
                         break;
                     #endregion
 
                     #region CheckBox
-                    case CheckBox checkBox:
-                        CheckBox c = checkBox;
-                        if (!double.IsNaN(c.Width) && !double.IsInfinity(c.Width))
+                    case CheckBox check_box:
+                        if (!double.IsNaN(check_box.Width) && !double.IsInfinity(check_box.Width))
                         {
-                            Max_width = c.Width;
+                            Max_width = check_box.Width;
                         }
-                        else if (!double.IsNaN(c.MaxWidth) && !double.IsInfinity(c.MaxWidth))
+                        else if (!double.IsNaN(check_box.MaxWidth) && !double.IsInfinity(check_box.MaxWidth))
                         {
-                            Max_width = c.MaxWidth;
+                            Max_width = check_box.MaxWidth;
                         }
-                        if (c.Content is string)
+                        if (check_box.Content is string)
                         {
-                            Translated_text = Get_translation(c.Content.ToString(), c.Name, Max_width, c.FontWeight.ToString(), c.FontFamily.ToString(), c.FontStyle.ToString(), c.FontStretch.ToString(), c.FontSize);
-                            c.Content = Translated_text;
+                            Translated_text = Get_translation(check_box.Content.ToString(), check_box.Name, Max_width, check_box.FontWeight.ToString(), check_box.FontFamily.ToString(), check_box.FontStyle.ToString(), check_box.FontStretch.ToString(), check_box.FontSize);
+                            check_box.Content = Translated_text;
                         }
                         break;
                     #endregion
@@ -131,62 +127,59 @@ namespace ZALVEFEN.Models
                         break;
 
                     #region MetroTabItem
-                    case MetroTabItem tabItem:
-                        MetroTabItem t = tabItem;
+                    case MetroTabItem tab_item:
 
-                        if (!double.IsNaN(t.Width) && !double.IsInfinity(t.Width))
+                        if (!double.IsNaN(tab_item.Width) && !double.IsInfinity(tab_item.Width))
                         {
-                            Max_width = t.Width;
+                            Max_width = tab_item.Width;
                         }
-                        else if (!double.IsNaN(t.MaxWidth) && !double.IsInfinity(t.MaxWidth))
+                        else if (!double.IsNaN(tab_item.MaxWidth) && !double.IsInfinity(tab_item.MaxWidth))
                         {
-                            Max_width = t.MaxWidth;
+                            Max_width = tab_item.MaxWidth;
                         }
                         // Any non-null header is translated through ToString, so a non-string
                         // header is replaced by its text form.
-                        if (t.Header != null)
+                        if (tab_item.Header != null)
                         {
-                            Translated_text = Get_translation(t.Header.ToString(), t.Name, Max_width, t.FontWeight.ToString(), t.FontFamily.ToString(), t.FontStyle.ToString(), t.FontStretch.ToString(), t.FontSize);
-                            t.Header = Translated_text;
+                            Translated_text = Get_translation(tab_item.Header.ToString(), tab_item.Name, Max_width, tab_item.FontWeight.ToString(), tab_item.FontFamily.ToString(), tab_item.FontStyle.ToString(), tab_item.FontStretch.ToString(), tab_item.FontSize);
+                            tab_item.Header = Translated_text;
                         }
                         break;
                     #endregion
 
                     #region Expander
                     case Expander expander:
-                        Expander e = expander;
                         
-                        if (!double.IsNaN(e.Width) && !double.IsInfinity(e.Width))
+                        if (!double.IsNaN(expander.Width) && !double.IsInfinity(expander.Width))
                         {
-                            Max_width = e.Width;
+                            Max_width = expander.Width;
                         }
-                        else if (!double.IsNaN(e.MaxWidth) && !double.IsInfinity(e.MaxWidth))
+                        else if (!double.IsNaN(expander.MaxWidth) && !double.IsInfinity(expander.MaxWidth))
                         {
-                            Max_width = e.MaxWidth;
+                            Max_width = expander.MaxWidth;
                         }
-                        if (e.Header is string)
+                        if (expander.Header is string)
                         {
-                            Translated_text = Get_translation(e.Header.ToString(), e.Name, Max_width, e.FontWeight.ToString(), e.FontFamily.ToString(), e.FontStyle.ToString(), e.FontStretch.ToString(), e.FontSize);
-                            e.Header = Translated_text;
+                            Translated_text = Get_translation(expander.Header.ToString(), expander.Name, Max_width, expander.FontWeight.ToString(), expander.FontFamily.ToString(), expander.FontStyle.ToString(), expander.FontStretch.ToString(), expander.FontSize);
+                            expander.Header = Translated_text;
                         }
                         break;
                     #endregion
 
                     #region RadioButton
-                    case RadioButton radioButton:
-                        RadioButton r = radioButton;
-                        if (!double.IsNaN(r.Width) && !double.IsInfinity(r.Width))
+                    case RadioButton radio_button:
+                        if (!double.IsNaN(radio_button.Width) && !double.IsInfinity(radio_button.Width))
                         {
-                            Max_width = r.Width;
+                            Max_width = radio_button.Width;
                         }
-                        else if (!double.IsNaN(r.MaxWidth) && !double.IsInfinity(r.MaxWidth))
+                        else if (!double.IsNaN(radio_button.MaxWidth) && !double.IsInfinity(radio_button.MaxWidth))
                         {
-                            Max_width = r.MaxWidth;
+                            Max_width = radio_button.MaxWidth;
                         }
-                        if (r.Content is string)
+                        if (radio_button.Content is string)
                         {
-                            Translated_text = Get_translation(r.Content.ToString(), r.Name, Max_width, r.FontWeight.ToString(), r.FontFamily.ToString(), r.FontStyle.ToString(), r.FontStretch.ToString(), r.FontSize);
-                            r.Content = Translated_text;
+                            Translated_text = Get_translation(radio_button.Content.ToString(), radio_button.Name, Max_width, radio_button.FontWeight.ToString(), radio_button.FontFamily.ToString(), radio_button.FontStyle.ToString(), radio_button.FontStretch.ToString(), radio_button.FontSize);
+                            radio_button.Content = Translated_text;
                         }
                         break;
                     #endregion
@@ -293,45 +286,42 @@ namespace ZALVEFEN.Models
                 switch (values[0])
                 {
                     #region TextBlock
-                    case TextBlock block:
-                        TextBlock d = block;
+                    case TextBlock text_block:
                         // Unlike the single-value form, an unset Width falls back to MaxWidth even
                         // when that is infinite.
-                        if (!double.IsNaN(d.Width))
+                        if (!double.IsNaN(text_block.Width))
                         {
-                            Max_width = d.Width;
+                            Max_width = text_block.Width;
                         }
-                        else if (!double.IsInfinity(d.MaxWidth))
+                        else if (!double.IsInfinity(text_block.MaxWidth))
                         {
-                            Max_width = d.MaxWidth;
+                            Max_width = text_block.MaxWidth;
                         }
                         else
-                            Max_width = d.MaxWidth;
-                        if (d.Text != null)
+                            Max_width = text_block.MaxWidth;
+                        if (text_block.Text != null)
                         {
-                            // This translates the bound text in values[1], not d.Text, which only
-                            // has to be non-null.
-                            Translated_text = Get_translation(values[1].ToString(), d.Name, Max_width, d.FontWeight.ToString(), d.FontFamily.ToString(), d.FontStyle.ToString(), d.FontStretch.ToString(), d.FontSize);
+                            // This translates the bound text in values[1], not text_block.Text, which
+                            // only has to be non-null.
+                            Translated_text = Get_translation(values[1].ToString(), text_block.Name, Max_width, text_block.FontWeight.ToString(), text_block.FontFamily.ToString(), text_block.FontStyle.ToString(), text_block.FontStretch.ToString(), text_block.FontSize);
                         }
                         break;
                     #endregion
 
                     #region Label
                     case Label label:
-                        Label l = label;
-                        if (l.Content is string)
+                        if (label.Content is string)
                         {
-                            Translated_text = Get_translation(l.Content.ToString(), l.Name, Max_width, l.FontWeight.ToString(), l.FontFamily.ToString(), l.FontStyle.ToString(), l.FontStretch.ToString(), l.FontSize);
+                            Translated_text = Get_translation(label.Content.ToString(), label.Name, Max_width, label.FontWeight.ToString(), label.FontFamily.ToString(), label.FontStyle.ToString(), label.FontStretch.ToString(), label.FontSize);
                         }
                         break;
                     #endregion
 
                     #region Button
                     case Button button:
-                        Button b = button;
-                        if (b.Content is string)
+                        if (button.Content is string)
                         {
-                            Translated_text = Get_translation(b.Content.ToString(), b.Name, Max_width, b.FontWeight.ToString(), b.FontFamily.ToString(), b.FontStyle.ToString(), b.FontStretch.ToString(), b.FontSize);
+                            Translated_text = Get_translation(button.Content.ToString(), button.Name, Max_width, button.FontWeight.ToString(), button.FontFamily.ToString(), button.FontStyle.ToString(), button.FontStretch.ToString(), button.FontSize);
                         }
                         break;
                     #endregion
