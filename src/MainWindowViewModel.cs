@@ -88,7 +88,7 @@ namespace ZALVEFEN
             Selected_languages = All_languages.First(language => language.Key == Selected_language.ToString());
 
             // The log analyzer's browse lets the user pick the file here, since Server has no UI.
-            Manager.Browse_debug_file = () => { var d = new Microsoft.Win32.OpenFileDialog(); return d.ShowDialog() == true ? d.FileName : null; };
+            Manager.Browse_debug_file = () => { var file_dialog = new Microsoft.Win32.OpenFileDialog(); return file_dialog.ShowDialog() == true ? file_dialog.FileName : null; };
         }
 
         private void Process_event_core(object sender, BaseEventArgs event_to_process)
