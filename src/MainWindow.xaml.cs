@@ -1,9 +1,5 @@
 using MahApps.Metro.Controls;
 
-using System.Windows;
-using System.Windows.Controls;
-
-
 namespace ZALVEFEN {
     public partial class MainWindow: MetroWindow {
         public MainWindow()

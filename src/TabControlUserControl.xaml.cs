@@ -1,5 +1,3 @@
-using MahApps.Metro.Controls;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace ZALVEFEN

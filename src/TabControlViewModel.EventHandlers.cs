@@ -1,15 +1,6 @@
-using System.Timers;
 using System.Windows;
-using System.Windows.Controls;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.CommandWpf;
-using Microsoft.Win32;
 using Server;
 using Server.Events;
-using DispatcherTimer = System.Windows.Threading.DispatcherTimer;
-using FontFamily = System.Windows.Media.FontFamily;
-using System.Windows.Media.Animation;
-using GalaSoft.MvvmLight.Messaging;
 using Server.Serial_Connection;
 
 namespace ZALVEFEN

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using MahApps.Metro;
 using MahApps.Metro.Controls.Dialogs;
 using Server;
 using Server.Events;
@@ -7,13 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
-using System.Drawing.Imaging;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Interop;
 using System.Windows.Media;
 using static Server.GlobalVariables;
 

@@ -1,8 +1,4 @@
-using GalaSoft.MvvmLight;
-using Server;
-using System.Security.Permissions;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace ZALVEFEN.Models
 {

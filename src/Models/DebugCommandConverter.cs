@@ -1,10 +1,7 @@
 using System;
 using System.Globalization;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 using Server;
-using static Server.GlobalVariables;
 
 namespace ZALVEFEN.Models
 {

@@ -1,7 +1,4 @@
-using GalaSoft.MvvmLight;
-using Server;
 using System.Collections.Generic;
-using static Server.GlobalFunctions;
 
 namespace ZALVEFEN.Models
 {

@@ -1,5 +1,3 @@
-using GalaSoft.MvvmLight;
-
 namespace ZALVEFEN.Models
 {
     public class EsbModel : ViewModelBase

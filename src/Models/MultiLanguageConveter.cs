@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls;
 using Server;
 using System;
@@ -7,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Media;
 
 namespace ZALVEFEN.Models
 {

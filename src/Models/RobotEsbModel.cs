@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight;
 using System.Collections.Generic;
 
 namespace ZALVEFEN.Models
