@@ -1268,7 +1268,7 @@ namespace ZALVEFEN
             {
                 // This returns once the dialog is shown, not when it closes. The waiting happens
                 // below.
-                await ViewModelBase.dialogCoordinator.ShowMetroDialogAsync(this, (BaseMetroDialog)CustomDialog, null);
+                await ViewModelBase.dialogCoordinator.ShowMetroDialogAsync(this, CustomDialog, null);
             }
             catch (Exception ex)
             {
@@ -1369,7 +1369,7 @@ namespace ZALVEFEN
                 if (customDialog != null)
                 {
                     Application.Current.Dispatcher.Invoke(() => {
-                        dialogCoordinator.HideMetroDialogAsync(Dialog_View_model, (BaseMetroDialog)customDialog);
+                        dialogCoordinator.HideMetroDialogAsync(Dialog_View_model, customDialog);
                         Shown_dialogs.Add("Close: " + ToString());
                         // Setting Finished is what ends the polling loop in Open_message_dialog.
                         Procces_state = ProcesState.Finished;
