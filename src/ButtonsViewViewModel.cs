@@ -446,10 +446,10 @@ namespace ZALVEFEN {
             // buttons visible and the other two layouts collapsed. This holds until the first
             // connected-robot change.
             Buttons_border_height = "Auto";
-            Rs_go_button_image_path = RS_GO_BUTTON_IMAGE_PATH_COLOR;
-            Rs_return_button_image_path = RS_RETURN_BUTTON_IMAGE_PATH_COLOR;
-            Rs_up_button_image_path = RS_UP_BUTTON_IMAGE_PATH_COLOR;
-            Rs_down_button_image_path = RS_DOWN_BUTTON_IMAGE_PATH_COLOR;
+            Rs_go_button_image_path = RS_GO_BUTTON_IMAGE_PATH_BLACK;
+            Rs_return_button_image_path = RS_RETURN_BUTTON_IMAGE_PATH_BLACK;
+            Rs_up_button_image_path = RS_UP_BUTTON_IMAGE_PATH_BLACK;
+            Rs_down_button_image_path = RS_DOWN_BUTTON_IMAGE_PATH_BLACK;
             Displayed_image_path = RS_PANEL_IMAGE_PATH;
 
             Rs_buttons_visibility = Visibility.Visible;
@@ -530,10 +530,10 @@ namespace ZALVEFEN {
         /// Released-state RS images, used by the constructor and whenever telemetry reports the
         /// button up.
         /// </summary>
-        private const string RS_DOWN_BUTTON_IMAGE_PATH_COLOR = @"/Icons/Panels/Rs Down button black.png";
-        private const string RS_UP_BUTTON_IMAGE_PATH_COLOR = @"/Icons/Panels/Rs Up button black.png";
-        private const string RS_GO_BUTTON_IMAGE_PATH_COLOR = @"/Icons/Panels/Rs Go button black.png";
-        private const string RS_RETURN_BUTTON_IMAGE_PATH_COLOR = @"/Icons/Panels/Rs Return button black.png";
+        private const string RS_DOWN_BUTTON_IMAGE_PATH_BLACK = @"/Icons/Panels/Rs Down button black.png";
+        private const string RS_UP_BUTTON_IMAGE_PATH_BLACK = @"/Icons/Panels/Rs Up button black.png";
+        private const string RS_GO_BUTTON_IMAGE_PATH_BLACK = @"/Icons/Panels/Rs Go button black.png";
+        private const string RS_RETURN_BUTTON_IMAGE_PATH_BLACK = @"/Icons/Panels/Rs Return button black.png";
 
         /// <summary>
         /// Pressed-state RS images, shown when the matching telemetry bit is set.
@@ -635,7 +635,7 @@ namespace ZALVEFEN {
                                 Rs_down_button_image_path = RS_DOWN_BUTTON_IMAGE_PATH;
                                 Rs_down_arrow_background = "#FF008F4A";
                             } else {
-                                Rs_down_button_image_path = RS_DOWN_BUTTON_IMAGE_PATH_COLOR;
+                                Rs_down_button_image_path = RS_DOWN_BUTTON_IMAGE_PATH_BLACK;
                                 Rs_down_arrow_background = "";
                             }
                             if (Check_button_pressed(RS_robot_buttons_index.button_go.GetHashCode(), response_info[telemetry_api_table_index].api_parameters[telemetry_api_parameter_index["robot_buttons"]].parameter)) {
@@ -643,7 +643,7 @@ namespace ZALVEFEN {
                                 Rs_go_button_image_path = RS_GO_BUTTON_IMAGE_PATH;
                                 Rs_go_arrow_background = "#FF008F4A";
                             } else {
-                                Rs_go_button_image_path = RS_GO_BUTTON_IMAGE_PATH_COLOR;
+                                Rs_go_button_image_path = RS_GO_BUTTON_IMAGE_PATH_BLACK;
                                 Rs_go_arrow_background = "";
                             }
                             if (Check_button_pressed(RS_robot_buttons_index.button_cancel.GetHashCode(), response_info[telemetry_api_table_index].api_parameters[telemetry_api_parameter_index["robot_buttons"]].parameter)) {
@@ -651,7 +651,7 @@ namespace ZALVEFEN {
                                 Rs_return_button_image_path = RS_RETURN_BUTTON_IMAGE_PATH;
                                 Rs_return_arrow_background = "#FF008F4A";
                             } else {
-                                Rs_return_button_image_path = RS_RETURN_BUTTON_IMAGE_PATH_COLOR;
+                                Rs_return_button_image_path = RS_RETURN_BUTTON_IMAGE_PATH_BLACK;
                                 Rs_return_arrow_background = "";
                             }
                             if (Check_button_pressed(RS_robot_buttons_index.button_up.GetHashCode(), response_info[telemetry_api_table_index].api_parameters[telemetry_api_parameter_index["robot_buttons"]].parameter)) {
@@ -659,7 +659,7 @@ namespace ZALVEFEN {
                                 Rs_up_button_image_path = RS_UP_BUTTON_IMAGE_PATH;
                                 Rs_up_arrow_background = "#FF008F4A";
                             } else {
-                                Rs_up_button_image_path = RS_UP_BUTTON_IMAGE_PATH_COLOR;
+                                Rs_up_button_image_path = RS_UP_BUTTON_IMAGE_PATH_BLACK;
                                 Rs_up_arrow_background = "";
                             }
                         }
@@ -854,7 +854,7 @@ namespace ZALVEFEN {
         /// Returns the mask for a bit position: bit 0 gives 1, bit 3 gives 8 and bit 5 gives 32. C#
         /// uses only the low five bits of an int shift count, so bit 32 gives 1 again.
         /// </summary>
-        private int Bit_bitmap(int bit) { int n = (1 << bit); return n; }
+        private int Bit_bitmap(int bit) { return (1 << bit); }
 
         /// <summary>
         /// Bit masks for the RS telemetry value, read through GetHashCode, which for these
