@@ -503,7 +503,7 @@ namespace ZALVEFEN
         /// </summary>
         public void Handle_eeprom_string_response_event(EepromStringResponseEvent eeprom_string_response_event)
         {
-            int local_process_index = 9;
+            int local_process_index = (int)Server.RobotAPI.ApiMessageId.Eeprom_string_get;
             Dictionary<string, int> local_dictionary = eeprom_string_response_event.Eeprom_string_dictionary;
             ObservableCollection<ResponseInfoType> response_info = new ObservableCollection<ResponseInfoType>(eeprom_string_response_event.Response_info);
             // The strings are read only once all of them have been returned. Until then "*****"
@@ -647,7 +647,7 @@ namespace ZALVEFEN
                         Wire_signal_type_visibility = Visibility.Visible;
                         // The wire signal type is read from the robot's EEPROM parameter found by
                         // this enum name, then converted to text.
-                        Wire_signal_type = Convert_robot_wire_signal_type_to_string((long)Get_robot_eeprom_parameter_value_by_index((short)Get_index_of_enum_value("EepromParameterId", "API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID"), false));
+                        Wire_signal_type = Convert_robot_wire_signal_type_to_string(Get_robot_eeprom_parameter_value_by_index((short)Get_index_of_enum_value("EepromParameterId", "API_EEPROM_PARAM_ID_ACTIVE_WIRE_SIGNAL_TYPE_ID"), false));
 
                     }
                     break;
