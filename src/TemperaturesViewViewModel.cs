@@ -42,7 +42,7 @@ namespace ZALVEFEN
         /// Backs the State property; the only values set in this class are Disable, Enable and
         /// Error.
         /// </summary>
-        private GuiVariables.ComponentState accelerometer_state;
+        private GuiVariables.ComponentState temperatures_state;
         private string temperatures_left_mow;
         private string temperatures_right_mow;
         private string temperatures_battery; 
@@ -100,8 +100,8 @@ namespace ZALVEFEN
         #region //STRING DATA
         public GuiVariables.ComponentState State
         {
-            get => accelerometer_state;
-            set { accelerometer_state = value;
+            get => temperatures_state;
+            set { temperatures_state = value;
                 On_property_changed(nameof(State));
             }
         }
