@@ -136,10 +136,10 @@ namespace ZALVEFEN
             // The view starts with one empty chart to drop parameters onto.
             Line_charts.Add(new LineChartUserControl());
 
-            List<string> tmp = Enum.GetNames(typeof(RobotType)).ToList();
+            List<string> robot_type_names = Enum.GetNames(typeof(RobotType)).ToList();
             // None is left out so the user cannot pick it; OPF is the default.
-            tmp.Remove(RobotType.None.ToString());
-            Robots_type = new ObservableCollection<string>(tmp);
+            robot_type_names.Remove(RobotType.None.ToString());
+            Robots_type = new ObservableCollection<string>(robot_type_names);
             Selected_robot_type = RobotType.OPF.ToString();
             Fixed_rows_count = "0";
             Fixed_rows_count_tooltip = "";
@@ -249,10 +249,9 @@ namespace ZALVEFEN
                 // it.
                 selection_changed_event_args.Handled = true;
                 var debug_params_source = (ListBox)selection_changed_event_args.Source;
-                var listBox = debug_params_source;
                 // The item is found from the mouse position because this runs on a mouse press,
                 // not on a selection change.
-                string selected_param_name = (string)GetDataFromListBox(listBox, selection_changed_event_args.GetPosition(debug_params_source));
+                string selected_param_name = (string)GetDataFromListBox(debug_params_source, selection_changed_event_args.GetPosition(debug_params_source));
                 DebugFileParamType dataObject = Selected_debug.Debug_parameters.Find(param => param.Name == selected_param_name);
                 List<DateTime> timetamp_list = dataObject.Values.Select(x => x.Timestamp).ToList();
                 List<double> values_list = dataObject.Values.Select(y => y.Value).ToList();
@@ -273,7 +272,6 @@ namespace ZALVEFEN
             try
             {
                 var debug_params_source = (ListBox)selection_changed_event_args.Source;
-                var listBox = debug_params_source;
                 GraphType graph;
                 List<Parameter> parameter_list = new List<Parameter>();
                 List<Graph> graph_list = new List<Graph>();
