@@ -100,7 +100,7 @@ namespace ZALVEFEN
 
         public SdCardViewModel()
         {
-            Publisher.Instance.Raise_custom_event += new EventHandler<BaseEventArgs>(Process_event_core);
+            Publisher.Instance.Raise_custom_event += Process_event_core;
 
             Get_files_name_command = new RelayCommand(Get_files_name);
             Files_selected_changed_command = new RelayCommand<SelectionChangedEventArgs>(Files_selected_changed);
@@ -154,14 +154,14 @@ namespace ZALVEFEN
                         break;
                     case GlobalVariables.SdCardCommand.Delete_file:
                         {
-                            var temp = new List<GlobalVariables.SdFileType>();                    
+                            var next_selection = new List<GlobalVariables.SdFileType>();                    
                             // The entry after the deleted one is looked up in the old list, before
                             // it is replaced. An unknown name makes IndexOf return -1, so the
                             // first file is chosen. Deleting the last file leaves the selection
                             // empty.
                             var next_index = All_files.IndexOf(All_files.Find((file) => file.Name == sd_card_event.File_name)) + 1;
-                            if (next_index < All_files.Count) temp.Add(All_files[next_index]);
-                            Selected_files = temp;
+                            if (next_index < All_files.Count) next_selection.Add(All_files[next_index]);
+                            Selected_files = next_selection;
 
                             All_files = new List<GlobalVariables.SdFileType>(sd_card_event.Sd_files);
 
