@@ -381,7 +381,7 @@ namespace ZALVEFEN
         /// </summary>
         public CreateIssueViewModel()
         {
-            Publisher.Instance.Raise_custom_event += new EventHandler<BaseEventArgs>(Process_event_core);
+            Publisher.Instance.Raise_custom_event += Process_event_core;
 
             Save_photo_command = new RelayCommand(Save_photos);
             Take_photo_command = new RelayCommand(Take_photo);
@@ -567,14 +567,14 @@ namespace ZALVEFEN
         {
             try
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (Images.Count < 6)
                     {
                         Picture_selected = path;
                         Images.Add(Picture_selected);
                     }
-                }));
+                });
             }
             catch (Exception ex)
             {
