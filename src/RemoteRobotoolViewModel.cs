@@ -181,10 +181,10 @@ namespace ZALVEFEN
         {
             if (remote_access_event.Is_update_setting_process)
             {
-                // Progress as a percentage: index 3 of count 12 gives (3 / 12) * 100 = 25. Both
-                // casts to double prevent integer division, which would give 0 for any index below
-                // the count.
-                double state = ((double)remote_access_event.Recived_eeprom_index / (double)remote_access_event.Eeprom_count) * 100;
+                // Progress as a percentage: index 3 of count 12 gives (3 / 12) * 100 = 25. The cast
+                // to double prevents integer division, which would give 0 for any index below the
+                // count.
+                double state = ((double)remote_access_event.Recived_eeprom_index / remote_access_event.Eeprom_count) * 100;
                 Update_process_dialog(GlobalVariables.ProcesState.Processing, state, "Wait For robot setting", remote_access_event.User_message, false);
                 // Progress events end here and leave the session fields and the mode unchanged.
                 return;
