@@ -17,35 +17,35 @@ namespace Server.Tests
     [Collection("Robot")]
     public class LogsTests
     {
-        private readonly RobotFixture robot;
+        private readonly RobotFixture fixture;
 
-        public LogsTests(RobotFixture robot)
+        public LogsTests(RobotFixture fixture)
         {
-            this.robot = robot;
+            this.fixture = fixture;
         }
 
         #region SD card
         [Fact]
         public void Sd_card_files_are_listed_read_and_deleted()
         {
-            robot.Connect(RobotType.RX);
-            SdCardEvent listed = robot.Wait_for<SdCardEvent>(Manager.Get_sd_card_files_name);
+            fixture.Connect(RobotType.RX);
+            SdCardEvent listed = fixture.Wait_for<SdCardEvent>(Manager.Get_sd_card_files_name);
             Assert.Equal(SdCardCommand.Get_files_name, listed.Sd_card_command);
             Assert.Equal(25, listed.Files_count);
             Assert.Equal(25, listed.Sd_files.Count);
 
             string name = listed.Sd_files[1].Name;
-            string content = robot.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name })).File_content;
+            string content = fixture.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name })).File_content;
             Assert.True(content.Length > 4096);
             Assert.Equal(200, content.Split('\n').Length);
 
-            SdCardEvent deleted = robot.Wait_for<SdCardEvent>(() => Manager.Delete_sd_card_files(new List<string> { name }));
+            SdCardEvent deleted = fixture.Wait_for<SdCardEvent>(() => Manager.Delete_sd_card_files(new List<string> { name }));
             Assert.Equal(SdCardCommand.Delete_file, deleted.Sd_card_command);
             Assert.Equal(name, deleted.File_name);
             Assert.DoesNotContain(deleted.Sd_files, file => file.Name == name);
             Assert.Equal(24, deleted.Files_count);
 
-            SdCardEvent read_deleted = robot.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name }));
+            SdCardEvent read_deleted = fixture.Wait_for<SdCardEvent>(() => Manager.Get_sd_card_files_content(new List<string> { name }));
             Assert.Equal(SdCardCommand.Read_less, read_deleted.Sd_card_command);
             Assert.Equal(name + " is not on the SD card", read_deleted.File_content);
             Manager.Robot_enable_periodic_communication(true, 0);
@@ -54,15 +54,15 @@ namespace Server.Tests
         [Fact]
         public void A_delete_with_no_file_chosen_leaves_telemetry_and_the_keep_alive_running()
         {
-            robot.Connect(RobotType.RX);
+            fixture.Connect(RobotType.RX);
             Manager.Robot_enable_telemetry(true, 50);
             try
             {
                 Manager.Delete_sd_card_files(new List<string>());
                 // Frames already on their way when the stream would have stopped.
                 Thread.Sleep(300);
-                Assert.NotNull(robot.Wait_for<TelemetryResponseEvent>(() => { }, null, 1000));
-                Assert.Equal(RobotType.None, robot.Wait_for<ConnectedRobotChangeEvent>(() => robot.Robot.Answering = false)?.Robot_type);
+                Assert.NotNull(fixture.Wait_for<TelemetryResponseEvent>(() => { }, null, 1000));
+                Assert.Equal(RobotType.None, fixture.Wait_for<ConnectedRobotChangeEvent>(() => fixture.Robot.Answering = false)?.Robot_type);
             }
             finally
             {
@@ -76,17 +76,17 @@ namespace Server.Tests
         [Fact]
         public void Operation_logs_arrive_as_tables_and_an_erase_raises_them_as_the_robot_now_holds_them()
         {
-            robot.Connect(RobotType.RX);
-            OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
+            fixture.Connect(RobotType.RX);
+            OperationLogResponseEvent logs = fixture.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
             Assert.Equal(10, logs.Operation_events_log_table.Rows.Count);
             Assert.Equal(typeof(DateTime), logs.Battery_run_time_log_table.Columns[0].DataType);
             Assert.Equal(10, logs.Battery_run_time_log_table.Rows.Count);
 
-            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_battery_run_time_log_data);
+            logs = fixture.Wait_for<OperationLogResponseEvent>(Manager.Erase_battery_run_time_log_data);
             Assert.Empty(logs.Battery_run_time_log_table.Rows);
             Assert.Equal(10, logs.Operation_events_log_table.Rows.Count);
 
-            logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Erase_operation_log_data);
+            logs = fixture.Wait_for<OperationLogResponseEvent>(Manager.Erase_operation_log_data);
             Assert.Empty(logs.Operation_events_log_table.Rows);
             Assert.Empty(logs.Battery_run_time_log_table.Rows);
         }
@@ -94,9 +94,9 @@ namespace Server.Tests
         [Fact]
         public void A_silent_robot_gives_no_log_tables()
         {
-            robot.Connect(RobotType.RX);
-            robot.Robot.Answering = false;
-            OperationLogResponseEvent logs = robot.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
+            fixture.Connect(RobotType.RX);
+            fixture.Robot.Answering = false;
+            OperationLogResponseEvent logs = fixture.Wait_for<OperationLogResponseEvent>(Manager.Get_operation_log_data);
             Assert.Null(logs.Operation_events_log_table);
             Assert.Null(logs.Battery_run_time_log_table);
             Assert.Null(Manager.Last_robot_operation_get_tables());
@@ -105,7 +105,7 @@ namespace Server.Tests
         [Fact]
         public void Last_robot_operations_arrive_as_a_table()
         {
-            robot.Connect(RobotType.RX);
+            fixture.Connect(RobotType.RX);
             Assert.Equal(10, Manager.Last_robot_operation_get_tables().Rows.Count);
         }
         #endregion
@@ -116,7 +116,7 @@ namespace Server.Tests
         [Fact]
         public void A_debug_log_yields_its_records_and_undefined_lines()
         {
-            DebugFileAnalizeEvent analysis = robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, Sample_log));
+            DebugFileAnalizeEvent analysis = fixture.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, Sample_log));
             Assert.Equal(new[] { "BATTERY", "MOTORS", "BLADE" }, analysis.Standard_debug_file_data.Select(debug => debug.Debug_name));
             Assert.Equal(new[] { "Fixed debugs:", "BATTERY", "MOTORS" }, analysis.Fixed_debugs);
             Assert.Equal(new[] { "Unfixed debugs:", "BLADE" }, analysis.Unfixed_debugs);
@@ -136,7 +136,7 @@ namespace Server.Tests
         [Fact]
         public void The_robot_type_chooses_the_fixed_records()
         {
-            DebugFileAnalizeEvent analysis = robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RS, Sample_log));
+            DebugFileAnalizeEvent analysis = fixture.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RS, Sample_log));
             Assert.Equal(new[] { "Fixed debugs:", "BATTERY", "MOTORS", "GPS" }, analysis.Fixed_debugs);
         }
 
@@ -146,9 +146,9 @@ namespace Server.Tests
             try
             {
                 Manager.Browse_debug_file = () => null;
-                Assert.Null(robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null), null, 0));
+                Assert.Null(fixture.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null), null, 0));
                 Manager.Browse_debug_file = () => Sample_log;
-                Assert.Equal(3, robot.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null)).Standard_debug_file_data.Count);
+                Assert.Equal(3, fixture.Wait_for<DebugFileAnalizeEvent>(() => Manager.Load_debug_file(RobotType.RX, null)).Standard_debug_file_data.Count);
             }
             finally
             {
