@@ -51,8 +51,8 @@ namespace LiveCharts.Wpf
         public AxesCollection AxisX { get; } = new AxesCollection();
         public AxesCollection AxisY { get; } = new AxesCollection();
 
-        public static readonly DependencyProperty DataClickCommandProperty = DependencyProperty.Register(nameof(DataClickCommand), typeof(System.Windows.Input.ICommand), typeof(CartesianChart));
-        public System.Windows.Input.ICommand DataClickCommand { get => (System.Windows.Input.ICommand)GetValue(DataClickCommandProperty); set => SetValue(DataClickCommandProperty, value); }
+        public static readonly DependencyProperty DataClickCommandProperty = DependencyProperty.Register(nameof(DataClickCommand), typeof(ICommand), typeof(CartesianChart));
+        public ICommand DataClickCommand { get => (ICommand)GetValue(DataClickCommandProperty); set => SetValue(DataClickCommandProperty, value); }
 
         public CartesianChart()
         {
