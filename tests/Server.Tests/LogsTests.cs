@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Server;
 using Server.Events;
 using Xunit;
 using static Server.GlobalVariables;

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Server;
 using Server.Events;
 using Server.Other_API;
 using Server.RobotAPI;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Robot;
-using Server;
 using Server.Events;
 using Xunit;
 
