@@ -145,9 +145,9 @@ namespace Server.Tests
         /// <summary>
         /// Runs action and keeps every event it raised.
         /// </summary>
-        private static void Collect(List<BaseEventArgs> events, System.Action action)
+        private static void Collect(List<BaseEventArgs> events, Action action)
         {
-            System.EventHandler<BaseEventArgs> handler = (sender, e) => events.Add(e);
+            EventHandler<BaseEventArgs> handler = (sender, e) => events.Add(e);
             Publisher.Instance.Raise_custom_event += handler;
             action();
             Publisher.Instance.Raise_custom_event -= handler;
