@@ -1,6 +1,6 @@
 /*
  * The feedback mail and the remote-access link, both with servers the settings name.
- * Feedback goes by SMTP (Smtp_host, Smtp_port) from Feedback_sender to Feedback_email, the core's log
+ * Feedback goes by SMTP (Smtp_host, Smtp_port) from Feedback_sender to Feedback_email, the program's log
  * files attached when asked. A remote-access session is plain HTTP to Remote_access_server:
  *   open?serial=S&station=T -> the session id; close?session=ID;
  *   request?session=ID&type=N -> the next request of the remote side ("get_settings"), or nothing;
