@@ -179,13 +179,13 @@ namespace ZALVEFEN
             }
 
             /// <summary>
-            /// Backed by robot_function_visibility. It is visible only while a robot of a type
+            /// Backed by robot_connection_visibility. It is visible only while a robot of a type
             /// other than None is connected.
             /// </summary>
             public Visibility Robot_connection_visibility
             {
-                get { return robot_function_visibility; }
-                set { robot_function_visibility = value; On_property_changed("Robot_connection_visibility"); }
+                get { return robot_connection_visibility; }
+                set { robot_connection_visibility = value; On_property_changed("Robot_connection_visibility"); }
             }
 
             /// <summary>
@@ -1432,10 +1432,8 @@ namespace ZALVEFEN
                     Api_message_param_id_visibility = Visibility.Collapsed;
                     Api_message_bitmap_visibility = Visibility.Collapsed;
 
-                    string message = Selected_api_message_id;
-
                     // Set visibility for required fields
-                    switch (message)
+                    switch (Selected_api_message_id)
                     {
                         // These messages are sent with no parameters, no id and no bitmap.
                         case "A2d":
@@ -1783,7 +1781,7 @@ namespace ZALVEFEN
             private static  bool Save_settings_process_enable;
 
             private static Visibility final_test_functions_visibility;
-            private static Visibility robot_function_visibility;
+            private static Visibility robot_connection_visibility;
 
             private static Visibility gsm_enable_visibility;
             private static Visibility right_sensor_visibility;
