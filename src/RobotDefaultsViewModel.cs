@@ -33,9 +33,9 @@ namespace ZALVEFEN
         private string factory_default_software_comments;
         private string factory_default_hardware_comments;
         private string factory_default_setting_comments;
-        private string factory_default_software_content;
-        private string factory_default_hardware_content;
-        private string factory_default_setting_content;
+        private string factory_default_software_image_path;
+        private string factory_default_hardware_image_path;
+        private string factory_default_setting_image_path;
         /// <summary>
         /// Static fields behind instance properties: every instance shares these values, and change
         /// notifications come only from the instance whose setter ran.
@@ -90,9 +90,9 @@ namespace ZALVEFEN
         public string Factory_default_software_comments { get { return factory_default_software_comments; } set { factory_default_software_comments = value; On_property_changed("Factory_default_software_comments"); } }
         public string Factory_default_hardware_comments { get { return factory_default_hardware_comments; } set { factory_default_hardware_comments = value; On_property_changed("Factory_default_hardware_comments"); } }
         public string Factory_default_setting_comments { get { return factory_default_setting_comments; } set { factory_default_setting_comments = value; On_property_changed("Factory_default_setting_comments"); } }
-        public string Factory_default_software_image_path { get { return factory_default_software_content; } set { factory_default_software_content = value; On_property_changed("Factory_default_software_image_path"); } }
-        public string Factory_default_hardware_image_path { get { return factory_default_hardware_content; } set { factory_default_hardware_content = value; On_property_changed("Factory_default_hardware_image_path"); } }
-        public string Factory_default_setting_image_path { get { return factory_default_setting_content; } set { factory_default_setting_content = value; On_property_changed("Factory_default_setting_image_path"); } }
+        public string Factory_default_software_image_path { get { return factory_default_software_image_path; } set { factory_default_software_image_path = value; On_property_changed("Factory_default_software_image_path"); } }
+        public string Factory_default_hardware_image_path { get { return factory_default_hardware_image_path; } set { factory_default_hardware_image_path = value; On_property_changed("Factory_default_hardware_image_path"); } }
+        public string Factory_default_setting_image_path { get { return factory_default_setting_image_path; } set { factory_default_setting_image_path = value; On_property_changed("Factory_default_setting_image_path"); } }
         public Visibility Bumper_calibration_visibility { get { return bumper_calibration_visibility; } set { bumper_calibration_visibility = value; On_property_changed("Bumper_calibration_visibility"); } }
         public Visibility Front_wheel_calibration_visibility { get { return front_wheel_calibration_visibility; } set { front_wheel_calibration_visibility = value; On_property_changed("Front_wheel_calibration_visibility"); } }
         public ObservableCollection<Button> Diagnostic_calibrations_buttons { get { return diagnostic_calibrations_buttons; } set { diagnostic_calibrations_buttons = value; On_property_changed("Diagnostic_calibrations_buttons"); } }
@@ -355,7 +355,7 @@ namespace ZALVEFEN
                 else
                 {
                     // Update and show immediate resullt event (reques event).
-                    Update_message_dialog(null, user_message, image_path, ok_button_content, cancel_button_content, null, new int?(15));
+                    Update_message_dialog(null, user_message, image_path, ok_button_content, cancel_button_content, null, 15);
                 }
             }
         }
