@@ -17,13 +17,9 @@ using System.Timers;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Shapes;
-using LiveCharts;
-using System.IO;
 using ZALVEFEN.Models;
 using Server.Events;
 using Server;
-using Path = System.Windows.Shapes.Path;
 
 namespace ZALVEFEN
 {
@@ -396,8 +392,7 @@ namespace ZALVEFEN
 
                 // The meaning of the three false flags passed to Get_robot_test is not visible
                 // here.
-                List<GlobalVariables.TestType> tests_type = Get_robot_test(robot_type, true, false, false, false);
-                foreach (GlobalVariables.TestType test in tests_type)
+                foreach (GlobalVariables.TestType test in Get_robot_test(robot_type, true, false, false, false))
                 {
                     // Only tests that pass Manager.Check_robot_validation for their configuration,
                     // software release and test ids and API version get a button.
