@@ -1,12 +1,9 @@
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using LiveCharts;
-using LiveCharts.Wpf;
 using Server;
 using static Server.GlobalVariables;
 using Server.Events;
@@ -595,12 +592,12 @@ namespace ZALVEFEN
                      ((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == last_selected_row_index)
                 {
                     last_selected_row_value = Bit_test_param[test_param_to_change.Param_id].Input_value;
-                    Boolean flag = false;
+                    Boolean param_already_changed = false;
                     foreach (TestParamToChangeFromDefualt item in params_to_change_from_defualt)
                     {
                         if (((obj as DataGrid).SelectedItems[(obj as DataGrid).SelectedItems.Count - 1] as BitsParamModel).Row_number == item.Param_id && item.Test_id == selected_test_id)
                         {
-                            flag = true;
+                            param_already_changed = true;
                             // Editing a row back to its default drops its override, so only values
                             // that differ are sent. The comparison is on strings, so "1.0" against
                             // a default of "1" still counts as changed.
@@ -618,7 +615,7 @@ namespace ZALVEFEN
                         }
                     }
 
-                    if (!flag)
+                    if (!param_already_changed)
                         params_to_change_from_defualt.Add(test_param_to_change);
                 }
             }
@@ -655,13 +652,11 @@ namespace ZALVEFEN
                 Bit_calibration_buttons = new List<Button>();
 
                 // Tests
-                List<TestType> test_list = Get_robot_test(robot_type, false, false, true, false);
-
-                foreach (TestType test in test_list)
+                foreach (TestType test in Get_robot_test(robot_type, false, false, true, false))
                 {
                     // A test gets a button only if Manager accepts its robot configuration,
                     // software release, software test and API version for the connected robot.
-                    if (Manager.Check_robot_validation(test.Robot_configuration, (Int32)test.Software_release_id, (Int32)test.Software_test_id, (Int32)test.Api_version_id))
+                    if (Manager.Check_robot_validation(test.Robot_configuration, test.Software_release_id, test.Software_test_id, test.Api_version_id))
                     {
                         temp_button = new Button();
                         temp_button.Tag = Button_icons_path + test.Button_image_path;
@@ -685,11 +680,9 @@ namespace ZALVEFEN
                 // Callibrations
                 temp_button = new Button();
                 temp_button_list = new List<Button>();
-                List<TestType> calibration_list = Get_robot_test(robot_type, false, false, false, true);
-
-                foreach (TestType test in calibration_list)
+                foreach (TestType test in Get_robot_test(robot_type, false, false, false, true))
                 {
-                    if (Manager.Check_robot_validation(test.Robot_configuration, (Int32)test.Software_release_id, (Int32)test.Software_test_id, (Int32)test.Api_version_id))
+                    if (Manager.Check_robot_validation(test.Robot_configuration, test.Software_release_id, test.Software_test_id, test.Api_version_id))
                     {
                         temp_button = new Button();
                         temp_button.Tag = Button_icons_path + test.Button_image_path;
