@@ -1,8 +1,6 @@
 namespace ZALVEFEN
 {
     using GalaSoft.MvvmLight.Command;
-    using MahApps.Metro.Controls;
-    using MahApps.Metro.Controls.Dialogs;
     using Models;
     using Server;
     using System;
@@ -10,9 +8,6 @@ namespace ZALVEFEN
     using System.Collections.ObjectModel;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Shapes;
-    using System.Linq;
-    using System.Diagnostics;
     using Server.Events;
     using System.Threading;
     using System.Threading.Tasks;
@@ -518,7 +513,7 @@ namespace ZALVEFEN
         {
             // The serial number sits in the response-info entry at index 9. Its parameter slot
             // comes from the lookup by name; a missing key throws KeyNotFoundException.
-            int ResponseInfo_EepromString_Index = 9;
+            int ResponseInfo_EepromString_Index = (int)Server.RobotAPI.ApiMessageId.Eeprom_string_get;
             Dictionary<string, int> Eeprom_string_lookup;
             ObservableCollection<GlobalVariables.ResponseInfoType> Response_info;
 
@@ -850,7 +845,7 @@ namespace ZALVEFEN
 
                 // Upper-cased so the server check and the stored value do not depend on the case
                 // typed.
-                Robot_serial_number = user_input?.ToString()?.ToUpper();
+                Robot_serial_number = user_input?.ToUpper();
 
                 // A null result ends the flow without a message. An empty string goes on to the
                 // invalid-serial message.
