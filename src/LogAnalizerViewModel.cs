@@ -333,9 +333,9 @@ namespace ZALVEFEN
             else if (drag_event_args.Data.GetDataPresent("FileGroupDescriptor"))
             {
                 //see the shell structures defined in the shlobj.h MSDN documentation file.
-                Stream Stream = (Stream)drag_event_args.Data.GetData("FileGroupDescriptor");
+                Stream descriptor_stream = (Stream)drag_event_args.Data.GetData("FileGroupDescriptor");
                 byte[] fileGroupDescriptor = new byte[512];
-                Stream.Read(fileGroupDescriptor, 0, 512);
+                descriptor_stream.Read(fileGroupDescriptor, 0, 512);
                 StringBuilder fileName = new StringBuilder("");
                 // The name is read from byte 76 up to the first zero byte or the end of the
                 // 512-byte buffer. Each byte becomes one char, so multibyte names are not decoded.
@@ -343,7 +343,7 @@ namespace ZALVEFEN
                 {
                     fileName.Append(Convert.ToChar(fileGroupDescriptor[i]));
                 }
-                Stream.Close();
+                descriptor_stream.Close();
                 string Tempname = Path.GetTempPath();
                 // GetFileName strips any directory part, so the copy always lands in the temp
                 // folder. FileMode.Create overwrites an earlier copy with the same name.
@@ -351,10 +351,10 @@ namespace ZALVEFEN
 
                 // The file body comes as a separate "FileContents" format and is copied whole into
                 // memory before it is written to disk.
-                MemoryStream s = (MemoryStream)drag_event_args.Data.GetData("FileContents", true);
-                byte[] fileBytes = new byte[s.Length];
-                s.Position = 0;
-                s.Read(fileBytes, 0, (int)s.Length);
+                MemoryStream contents_stream = (MemoryStream)drag_event_args.Data.GetData("FileContents", true);
+                byte[] fileBytes = new byte[contents_stream.Length];
+                contents_stream.Position = 0;
+                contents_stream.Read(fileBytes, 0, (int)contents_stream.Length);
                 FileStream fs = new FileStream(Filename, FileMode.Create);
                 fs.Write(fileBytes, 0, fileBytes.Length);
                 fs.Close();
