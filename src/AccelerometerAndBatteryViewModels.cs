@@ -239,7 +239,7 @@ namespace ZALVEFEN
         public AccelerometerViewViewModel()
         {
             // Event_aggregator 
-            Server.Publisher.Instance.Raise_custom_event += new System.EventHandler<Server.Events.BaseEventArgs>(Process_event_core);
+            Server.Publisher.Instance.Raise_custom_event += Process_event_core;
             // Disable until the first telemetry message sets Enable or Work. The image set below
             // is the one also chosen for RobotType.RS, and it stays until a robot change event
             // arrives.
@@ -782,7 +782,7 @@ namespace ZALVEFEN
         public BatteryViewViewModel()
         {
             // Event_aggregator 
-            Server.Publisher.Instance.Raise_custom_event += new System.EventHandler<Server.Events.BaseEventArgs>(Process_event_core);
+            Server.Publisher.Instance.Raise_custom_event += Process_event_core;
 
             // GUI logic
             Border_double_click_command = new GalaSoft.MvvmLight.Command.RelayCommand<object>(Border_resize);

@@ -794,7 +794,7 @@ namespace ZALVEFEN
         {
             // The handler is attached to the shared Publisher and never detached in this class, so
             // the object receives every custom event for as long as it exists.
-            Publisher.Instance.Raise_custom_event += new EventHandler<BaseEventArgs>(Process_event_core);
+            Publisher.Instance.Raise_custom_event += Process_event_core;
 
             State = GuiVariables.ComponentState.Disable;
             Border_double_click_command = new GalaSoft.MvvmLight.Command.RelayCommand<Object>(Border_resize, false);
